@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class HumanHarvestRate {
+    public float HumansPerSecond;
+    public int TransitionRateAfter;
+}
