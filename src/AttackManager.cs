@@ -1,4 +1,3 @@
-using GameAudio;
 using UnityEngine;
 
 

@@ -124,7 +124,7 @@ public class CloneArea : MonoBehaviour
     {
         // The clone is spawned as a full player. It then waits as a neutral sword holder with no
         // camera or input until activated.
-        FirstPersonMover clone = Singleton<GameFlowManager>.Instance.SpawnPlayer(PlayerSpawnPoint, true);
+        FirstPersonMover clone = Singleton<GameFlowManager>.Instance.SpawnPlayer(PlayerSpawnPoint, true, false);
 
         clone.transform.SetParent(Singleton<WorldRoot>.Instance.transform, true);
         clone.transform.eulerAngles = CloneRotation;

@@ -54,7 +54,7 @@ public class GarbageEscapeCutscene : MonoBehaviour
     FirstPersonMover firstPersonMover = Singleton<CharacterTracker>.Instance.GetPlayer();
     firstPersonMover.ReparentCamera(CutSceneCamera.transform, 
                                     InitialMoveTime, 
-                                    onMoveCompleteCallback: null);
+                                    completeCallback: null);
 
     // disable input control for player
     firstPersonMover.GetComponent<PlayerInputController>().enabled = false;

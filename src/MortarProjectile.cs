@@ -57,7 +57,7 @@ public class MortarProjectile : MonoBehaviour
             for(int i = 0; i < mechsAroundTheExplosion.Count; i++)
             {
                 // Each nearby character falls away from the blast center.
-                mechsAroundTheExplosion[i].SendFalling((mechsAroundTheExplosion[i].transform.position - transform.position).normalized);
+                mechsAroundTheExplosion[i].SendFalling((mechsAroundTheExplosion[i].transform.position - transform.position).normalized, 1f);
             }
         }
     }

@@ -142,7 +142,7 @@ public class TwitchManager : Singleton<TwitchManager> {
 
     public void StartEnemyVoting() {
         Singleton<ArenaCameraManager>.Instance.SnapToView(Singleton<ArenaCameraManager>.Instance.WideArenaTarget);
-        Singleton<ArenaCameraManager>.Instance.ReparentPlayerCamera();
+        Singleton<ArenaCameraManager>.Instance.ReparentPlayerCamera(0f);
         Singleton<GameUIRoot>.Instance.TwitchEnemyVoteUI.Show();
     }
 
@@ -150,7 +150,7 @@ public class TwitchManager : Singleton<TwitchManager> {
         Singleton<ArenaCameraManager>.Instance.SnapToView(Singleton<ArenaCameraManager>.Instance.CommentatorTarget);
         FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
         if (player != null) {
-            player.MovePlayerCameraBack();
+            player.MovePlayerCameraBack(0.5f);
         }
     }
 

@@ -1,0 +1,96 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The player's actions, one a line, as the host reads them (see README.md).</summary>
+public static class Actions {
+	public const float FrameTime = 1f / 60f;
+
+	public static void RunSeconds(float seconds) {
+		int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+		for (int i = 0; i < frames && !Engine.QuitRequested; i++) runFrame();
+	}
+
+	private static void runFrame() {
+		Engine.RunFrame(FrameTime);
+		if (Engine.PendingSceneLoad != null) {
+			Console.WriteLine("[scene] loading " + Engine.PendingSceneLoad);
+			GameScene.Load();
+		}
+	}
+
+	/// <summary>Runs one action line; returns false for a line it cannot read.</summary>
+	public static bool Run(string line) {
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return true;
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string rest = line.Substring(words[0].Length).Trim();
+		switch (words[0]) {
+			case "wait":
+				RunSeconds(parse(words[1]));
+				return true;
+			case "key":
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+				Input.SetKey(key, true);
+				RunSeconds(words.Length > 2 ? parse(words[2]) : FrameTime);
+				Input.SetKey(key, false);
+				runFrame();
+				return true;
+			case "mouse":
+				Input.MoveMouse(parse(words[1]), parse(words[2]));
+				runFrame();
+				return true;
+			case "type":
+				InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.isFocused);
+				if (field == null) Console.WriteLine("[host] no input field is focused");
+				else field.text += rest;
+				runFrame();
+				return true;
+			case "call":
+				call(words[1], words.Skip(2).ToArray());
+				runFrame();
+				return true;
+			case "chat":
+				TwitchChatClient.singleton.ReceiveViewerMessage(null, words[1], rest.Substring(words[1].Length).Trim());
+				runFrame();
+				return true;
+			case "touch":
+				touch(words[1], words.Length > 2 ? words[2] : null);
+				runFrame();
+				return true;
+			case "screen":
+				foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>()) if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) Console.WriteLine("[screen] " + text.name + ": " + text.text);
+				return true;
+			default:
+				Console.WriteLine("[host] unknown action: " + line);
+				return false;
+		}
+	}
+
+	private static float parse(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+	/// <summary>Calls a public method of the scene's object of that type, as a UI button wired to it does.</summary>
+	public static object call(string typeAndMethod, string[] args) {
+		int dot = typeAndMethod.LastIndexOf('.');
+		Component target = GameScene.Find(typeAndMethod.Substring(0, dot));
+		string methodName = typeAndMethod.Substring(dot + 1);
+		MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+			.First(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+		object[] values = method.GetParameters().Select((p, i) => i < args.Length ? convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		return method.Invoke(target, values);
+	}
+
+	private static object convert(string value, Type type) =>
+		type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+
+	/// <summary>The engine's OnTriggerEnter on the scene's object of a type, with the collider of another (default: the player).</summary>
+	private static void touch(string typeName, string otherTypeName) {
+		Component target = GameScene.Find(typeName);
+		Component other = otherTypeName != null ? GameScene.Find(otherTypeName) : GameScene.Find("FirstPersonMover");
+		Collider collider = other.GetComponentInChildren<Collider>() ?? other.gameObject.AddComponent<BoxCollider>();
+		target.SendMessage("OnTriggerEnter", collider);
+	}
+}

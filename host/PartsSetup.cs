@@ -1,0 +1,61 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The garbage parts a blank scene lacks: a GarbageTarget on the player, every enemy and the
+/// severed-part prefab (their code reads it unchecked); the garbage robot prefabs with the parts
+/// their code looks up; how many robots go out, from where, and after what wait. Call it after the
+/// player and enemy prefabs are built.
+/// </summary>
+public static class PartsSetup {
+	public static void Configure() {
+		addGarbageTarget(Singleton<GameFlowManager>.Instance.PlayerPrefab.transform);
+		addGarbageTarget(Singleton<SeveredVolumeGenerator>.Instance.SeveredBodyPartPrefab.Prefab);
+		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) addGarbageTarget(enemy.EnemyPrefab);
+		GarbageManager garbageManager = Singleton<GarbageManager>.Instance;
+		garbageManager.CleanerRobotPrefab = BuildGarbageRobotPrefab("CleanerRobot", typeof(AIGarbageRobotController));
+		garbageManager.NumCleanerRobots = 2;
+		garbageManager.NumEscapeRobots = 3;
+		garbageManager.EscapeRobotOffset = new Vector3(3f, 2f, 0f);
+		garbageManager.RobotSpawnPoints = new[] { garbageManager.FlyBackTarget };
+		garbageManager.DelayBeforeGarbageCollection = 2f;
+		garbageManager.GarbageRoomDropRadius = 2f;
+		ensureEscapeRobotRow(Singleton<EnemyFactory>.Instance);
+	}
+
+	/// <summary>A garbage robot: GarbageRobot with the given controller, speaker, rigidbody and GarbageTarget, its other fields blank.</summary>
+	public static Transform BuildGarbageRobotPrefab(string name, Type controllerType) {
+		using (Engine.PrefabScope()) {
+			var robot = new GameObject(name);
+			robot.AddComponent<Rigidbody>();
+			robot.AddComponent<GarbageTarget>();
+			robot.AddComponent<EnemySpeaker>();
+			robot.AddComponent(controllerType);
+			GarbageRobot garbageRobot = robot.AddComponent<GarbageRobot>();
+			foreach (MonoBehaviour component in robot.GetComponents<MonoBehaviour>()) BlankScene.Fill(component, robot.transform, true, 0);
+			garbageRobot.MaxSpeed = 10f;
+			garbageRobot.MoveStopDistance = 0.5f;
+			garbageRobot.RadiusToPickUpGarbage = 3f;
+			garbageRobot.MaxPiecesToPickUp = 4;
+			garbageRobot.RotationSpeed = 5f;
+			return robot.transform;
+		}
+	}
+
+	/// <summary>The escape robots come from EnemyFactory's EscapeGarbageRobot row; it is added, or its prefab replaced, when it lacks the escape controller.</summary>
+	private static void ensureEscapeRobotRow(EnemyFactory enemyFactory) {
+		Transform prefab = BuildGarbageRobotPrefab("EscapeGarbageRobot", typeof(AIGarbageRobotEscapeController));
+		prefab.GetComponent<GarbageRobot>().CharacterType = EnemyType.EscapeGarbageRobot;
+		foreach (EnemyConfiguration row in enemyFactory.Enemies) {
+			if (row.EnemyType != EnemyType.EscapeGarbageRobot) continue;
+			if (row.EnemyPrefab == null || row.EnemyPrefab.GetComponent<AIGarbageRobotEscapeController>() == null) row.EnemyPrefab = prefab;
+			return;
+		}
+		Array.Resize(ref enemyFactory.Enemies, enemyFactory.Enemies.Length + 1);
+		enemyFactory.Enemies[enemyFactory.Enemies.Length - 1] = new EnemyConfiguration { EnemyType = EnemyType.EscapeGarbageRobot, EnemyPrefab = prefab };
+	}
+
+	private static void addGarbageTarget(Transform prefab) {
+		if (prefab != null && prefab.GetComponent<GarbageTarget>() == null) prefab.gameObject.AddComponent<GarbageTarget>();
+	}
+}

@@ -1,0 +1,5 @@
+public enum ArenaTVChannel
+{
+	Main,
+	Commentators
+}

@@ -1,0 +1,6 @@
+public enum BlockReaction
+{
+	None,
+	KnockAside,
+	KnockAsideHard
+}

@@ -1,0 +1,10 @@
+public enum DifficultyTier
+{
+	None,
+	Bronze,
+	Silver,
+	Gold,
+	Diamond,
+	Titanium,
+	DebugTest
+}

@@ -1,0 +1,20 @@
+public enum EnemyType
+{
+	Swordsman1,
+	Swordsman2,
+	Swordsman3,
+	Hammer1,
+	Hammer2,
+	Hammer3,
+	Sprinter1,
+	Sprinter2,
+	Bowman1,
+	Bowman2,
+	Bowman3,
+	Bowman2_Stationary,
+	SprinterBowman,
+	Spidertron5000,
+	Spidertron6000,
+	SummonWalker,
+	EscapeGarbageRobot
+}

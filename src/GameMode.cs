@@ -1,0 +1,7 @@
+public enum GameMode
+{
+	None,
+	Story,
+	Endless,
+	Twitch
+}

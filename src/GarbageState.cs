@@ -1,0 +1,8 @@
+public enum GarbageState
+{
+	NotGarbage,
+	ReadyToCollect,
+	BeingCollected,
+	BeingSorted,
+	InGarbageShute
+}

@@ -1,0 +1,5 @@
+public enum LevelTags
+{
+	GarbageEscape,
+	GarbageBotEscape
+}

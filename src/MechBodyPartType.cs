@@ -1,0 +1,10 @@
+public enum MechBodyPartType
+{
+	Head,
+	Torso,
+	Spine,
+	LeftArm,
+	RightArm,
+	LeftLeg,
+	RightLeg
+}

@@ -1,0 +1,6 @@
+public enum SpeakerNames
+{
+	Emperor,
+	Ghost,
+	NameAnnouncer
+}

@@ -1,0 +1,5 @@
+public enum StrikeReaction
+{
+	None,
+	KnockAway
+}

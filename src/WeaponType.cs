@@ -1,0 +1,7 @@
+public enum WeaponType
+{
+	None,
+	Sword,
+	Bow,
+	Hammer
+}

@@ -1,0 +1,70 @@
+// Stand-in for the engine's Input: the key, mouse-button and mouse-movement state is set by the host through the
+// stand-in-only calls SetKey and MoveMouse; GetKeyDown/GetKeyUp are true in the one frame where the key changes. The
+// "Horizontal"/"Vertical" axes are the raw arrow and WASD keys (no smoothing). No devices are read.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public static class Input {
+		private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> _current = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> _previous = new HashSet<KeyCode>();
+		private static Vector2 _pendingMouse, _mouse;
+
+		/// <summary>Stand-in only: holds or releases a key (Mouse0/Mouse1/Mouse2 are the mouse buttons).</summary>
+		public static void SetKey(KeyCode key, bool down) {
+			if (down) _held.Add(key);
+			else _held.Remove(key);
+		}
+
+		/// <summary>Stand-in only: moves the mouse by dx, dy in the next frame.</summary>
+		public static void MoveMouse(float dx, float dy) => _pendingMouse += new Vector2(dx, dy);
+
+		internal static void beginFrame() {
+			_previous = _current;
+			_current = new HashSet<KeyCode>(_held);
+			_mouse = _pendingMouse;
+			_pendingMouse = Vector2.zero;
+		}
+
+		internal static void endFrame() { }
+
+		internal static void reset() {
+			_held.Clear();
+			_current.Clear();
+			_previous.Clear();
+			_mouse = _pendingMouse = Vector2.zero;
+		}
+
+		public static bool GetKey(KeyCode key) => _current.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => _current.Contains(key) && !_previous.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => !_current.Contains(key) && _previous.Contains(key);
+		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+		public static bool anyKeyDown { get { foreach (KeyCode k in _current) if (!_previous.Contains(k)) return true; return false; } }
+
+		public static float GetAxis(string axisName) {
+			switch (axisName) {
+				case "Mouse X": return _mouse.x;
+				case "Mouse Y": return _mouse.y;
+				case "Horizontal": return axis(KeyCode.D, KeyCode.RightArrow) - axis(KeyCode.A, KeyCode.LeftArrow);
+				case "Vertical": return axis(KeyCode.W, KeyCode.UpArrow) - axis(KeyCode.S, KeyCode.DownArrow);
+				default: return 0f;
+			}
+		}
+
+		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+
+		private static float axis(KeyCode a, KeyCode b) => GetKey(a) || GetKey(b) ? 1f : 0f;
+	}
+
+	public enum KeyCode {
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+}
