@@ -80,7 +80,12 @@ public static class Actions {
 		MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
 			.First(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
 		object[] values = method.GetParameters().Select((p, i) => i < args.Length ? convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-		return method.Invoke(target, values);
+		try {
+			return method.Invoke(target, values);
+		} catch (TargetInvocationException e) {
+			Debug.LogException(e.InnerException ?? e);
+			return null;
+		}
 	}
 
 	private static object convert(string value, Type type) =>

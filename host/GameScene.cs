@@ -31,6 +31,7 @@ public static class GameScene {
 
 	private static void configure() {
 		SaveDataSetup.Configure();
+		PrefabSetup.Configure();
 		SoundSetup.Configure();
 		UiSetup.Configure();
 		PartsSetup.Configure();

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The inspector values of the save and data-table managers that a blank scene leaves empty: the
 /// resource names of the level and name tables (src/Resources/*.txt), the favourite colours and age
-/// range of a new human, the settings defaults, and the endless tiers the level picking walks.
+/// range of a new human, the settings defaults, the endless tiers the level picking walks, and the
+/// human facts panel (a UI object no singleton refers to, so the blank scene lacks it).
 /// Runs before the scene's Awake, since LevelManager reads its tables there.
 /// </summary>
 public static class SaveDataSetup {
@@ -21,6 +22,10 @@ public static class SaveDataSetup {
 			new HumanFavouriteColor { ColorName = "Blue", ColorValue = Color.blue },
 			new HumanFavouriteColor { ColorName = "Yellow", ColorValue = Color.yellow },
 		};
+
+		GameObject factsPanel = new GameObject("HumanFactsUI");
+		factsPanel.transform.SetParent(Singleton<GameUIRoot>.Instance.transform, false);
+		BlankScene.Fill(factsPanel.AddComponent<HumanFactsUI>(), factsPanel.transform, false, 1);
 
 		SettingsManager settings = Singleton<SettingsManager>.Instance;
 		settings.MinMouseSensitivity = 0.5f;

@@ -77,6 +77,7 @@ public class SettingsManager : Singleton<SettingsManager>
 			_data.MaxTwitchEnemiesPerRound = new Dictionary<string, int>();
 			_data.MaxTwitchEnemiesPerRound["spidertron6000"] = 1; // Seed the Spidertron
 			_data.MaxTwitchEnemiesPerPlayerPerRound = DefaultMaxTwitchEnemiesPerPlayerPerRound;
+			_data.HasMigratedFrom04 = true; // a fresh save is already past the 0.4 migration
 			saveData();
 		}
 		// Re-sampled after SetResolution so the change made during loading is not picked up by

@@ -1,0 +1,359 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PicaVoxel;
+using UnityEngine;
+
+/// <summary>
+/// The prefabs whose parts the code looks up after Instantiate, with just those parts and blank art: the player
+/// (GameFlowManager.PlayerPrefab) and its character model (voxel body parts joined to their parents, sword, bow and
+/// hammer models, the sword block area, the floor collider, the animators, the construction props); one enemy for each
+/// EnemyType the level tables name, in EnemyFactory, with the AI controller its type uses; one level per prefab name of
+/// the tables, holding a SpawnPoint for each enemy its rows name, returned by Resources.Load("Prefabs/Levels/NAME").
+/// Also the lift, arena camera and arena light parts the round runs through: the lift's tween proxy (an ITweenMover
+/// outside the lift), its start, upgrade-room and arena positions and travel times, its enter trigger, the spawn points
+/// of the start and upgrade rooms, a Camera on the arena camera mover and a Light on the light tweener.
+/// Call it after SaveDataSetup (it reads the level tables) and before PartsSetup and CombatSetup.
+/// </summary>
+public static class PrefabSetup {
+	private const float VoxelSize = 0.1f;
+	private static readonly Color _patternColor = new Color(0.9f, 0.1f, 0.1f);
+
+	public static void Configure() {
+		Dictionary<string, Dictionary<EnemyType, int>> levels = readLevelTables();
+		Singleton<GameFlowManager>.Instance.PlayerPrefab = buildPlayer();
+
+		EnemyFactory enemyFactory = Singleton<EnemyFactory>.Instance;
+		List<EnemyType> types = levels.Values.SelectMany(l => l.Keys).Append(EnemyType.Swordsman1).Distinct().ToList();
+		enemyFactory.Enemies = types.Select(t => new EnemyConfiguration { EnemyType = t, EnemyPrefab = buildEnemy(t) })
+			.Concat(enemyFactory.Enemies.Where(e => !types.Contains(e.EnemyType))).ToArray();
+		foreach (KeyValuePair<string, Dictionary<EnemyType, int>> level in levels) Resources.Register("Prefabs/Levels/" + level.Key, buildLevel(level.Key, level.Value));
+
+		configureArena();
+	}
+
+	/// <summary>For each level prefab name, the most enemies of each type that one of its rows names.</summary>
+	private static Dictionary<string, Dictionary<EnemyType, int>> readLevelTables() {
+		var levels = new Dictionary<string, Dictionary<EnemyType, int>>();
+		LevelManager levelManager = Singleton<LevelManager>.Instance;
+		foreach (string table in new[] { levelManager.PathUnderAssets, levelManager.EndlessPathUnderAssets }) {
+			string prefabName = null;
+			foreach (string line in ((TextAsset)Resources.Load(table)).text.Split('\n').Skip(1)) {
+				string[] cells = line.TrimEnd('\r').Split('\t');
+				if (cells.Length < 5) continue;
+				if (cells[2].Trim().Length > 0) prefabName = cells[2].Trim();
+				if (prefabName == null || cells[3].Trim().Length == 0) continue;
+				if (!levels.TryGetValue(prefabName, out Dictionary<EnemyType, int> counts)) levels[prefabName] = counts = new Dictionary<EnemyType, int>();
+				var type = (EnemyType)Enum.Parse(typeof(EnemyType), cells[3].Trim());
+				counts[type] = Math.Max(counts.TryGetValue(type, out int n) ? n : 0, int.Parse(cells[4].Trim()));
+			}
+		}
+		return levels;
+	}
+
+	// ---- characters ----
+
+	private static FirstPersonMover buildPlayer() {
+		using (Engine.PrefabScope()) {
+			FirstPersonMover player = newMover("Player", buildCharacterModel(true));
+			player.gameObject.AddComponent<PlayerInputController>();
+			Transform camera = child(player.CameraHolderTransform, "PlayerCamera", Vector3.zero);
+			camera.gameObject.tag = "MainCamera";
+			player.PlayerCamera = camera.gameObject.AddComponent<Camera>();
+			PlayerCameraMover cameraMover = camera.gameObject.AddComponent<PlayerCameraMover>();
+			cameraMover.CenteredCameraRoot = player.CameraHolderTransform;
+			cameraMover.CameraRoot = player.CameraHolderTransform;
+			player.CameraHolderAnimator = player.CameraHolderTransform.gameObject.AddComponent<Animator>();
+			player.MaxSpeed = 6f;
+			return player;
+		}
+	}
+
+	private static Transform buildEnemy(EnemyType type) {
+		using (Engine.PrefabScope()) {
+			if (type == EnemyType.Spidertron5000 || type == EnemyType.Spidertron6000 || type == EnemyType.SummonWalker) return buildSummonWalker(type);
+			FirstPersonMover enemy = newMover(type.ToString(), buildCharacterModel(false));
+			bool bowman = type.ToString().Contains("Bowman");
+			bool hammer = type.ToString().StartsWith("Hammer");
+			enemy.MaxSpeed = type.ToString().Contains("Sprinter") ? 7f : 4.5f;
+			describe(enemy, type);
+			var upgrades = enemy.gameObject.AddComponent<UpgradeCollection>();
+			if (bowman) upgrades.EnemyUpgrades.Add(new UpgradeCollection.UpgradeLevel { UpgradeType = UpgradeType.BowUnlock, Level = 1 });
+			if (hammer) upgrades.EnemyUpgrades.Add(new UpgradeCollection.UpgradeLevel { UpgradeType = UpgradeType.Hammer, Level = 1 });
+			if (bowman) {
+				AIBowmanController ai = enemy.gameObject.AddComponent<AIBowmanController>();
+				ai.MaxRangeToAttack = 30f;
+				ai.HorzinotalCursorMovementPerRelativeRotation = 0.05f;
+				ai.VerticalCursorMovementPerRelativeRotation = 0.05f;
+				ai.WaitBetweenAttacks = range(2f, 4f);
+				ai.WaitBetweenJumps = range(6f, 12f);
+				ai.JumpKickFrequency = range(6f, 12f);
+				ai.AttackDuration = range(1f, 2f);
+				ai.AimHeightRange = range(0f, 0.5f);
+				ai.StrafeDuration = range(0.5f, 1.5f);
+				ai.WaitbetweenStrafes = range(2f, 4f);
+				ai.AllowStrafing = true;
+				ai.AllowMovingTowardsPlayer = true;
+				ai.TargetDistanceToPlayer = range(8f, 14f);
+				ai.TimeToStayAtTargetDistance = range(2f, 4f);
+				ai.WaitbetweenJetpacks = range(10f, 20f);
+				ai.WaitBetweenAimMeasurements = 0.2f;
+			} else {
+				AISwordsmanController ai = enemy.gameObject.AddComponent<AISwordsmanController>();
+				ai.EquippedWeapon = hammer ? WeaponType.Hammer : WeaponType.Sword;
+				ai.HorzinotalCursorMovementPerRelativeRotation = 0.05f;
+				ai.WaitBetweenAttacks = range(1f, 2.5f);
+				ai.WaitBetweenJumps = range(6f, 12f);
+				ai.JumpKickFrequency = range(6f, 12f);
+				ai.StrafeDuration = range(0.5f, 1.5f);
+				ai.WaitbetweenStrafes = range(2f, 4f);
+				ai.WaitbetweenJetpacks = range(10f, 20f);
+				ai.AllowStrafing = true;
+				ai.ClosestAllyRefreshInterval = 1f;
+				ai.ClosestAllyMoveAwayDuration = 0.5f;
+			}
+			return enemy.transform;
+		}
+	}
+
+	/// <summary>The summoning walker: head, torso and two legs, two minion spawn points beside it.</summary>
+	private static Transform buildSummonWalker(EnemyType type) {
+		var walkerObject = new GameObject(type.ToString());
+		walkerObject.AddComponent<Rigidbody>();
+		SummonWalker walker = walkerObject.AddComponent<SummonWalker>();
+		describe(walker, type);
+		walker.MaxSpeed = 2f;
+		walker.MinionType = EnemyType.Swordsman1;
+		walker.MinionSpawnPoints = new[] { child(walker.transform, "MinionSpawnLeft", new Vector3(-2f, 0f, 1f)), child(walker.transform, "MinionSpawnRight", new Vector3(2f, 0f, 1f)) };
+		walkerObject.AddComponent<AISummonWalker>().SummonInterval = range(8f, 12f);
+		MechBodyPart torso = bodyPart(walker.transform, MechBodyPartType.Torso, new Vector3(-0.5f, 1f, -0.5f), 10, 5, 10, null);
+		bodyPart(walker.transform, MechBodyPartType.Head, new Vector3(-0.2f, 1.5f, -0.2f), 4, 3, 4, torso);
+		bodyPart(walker.transform, MechBodyPartType.LeftLeg, new Vector3(-0.5f, 0f, -0.1f), 2, 10, 2, torso);
+		bodyPart(walker.transform, MechBodyPartType.RightLeg, new Vector3(0.3f, 0f, -0.1f), 2, 10, 2, torso);
+		return walkerObject.transform;
+	}
+
+	private static void describe(Character character, EnemyType type) {
+		character.CharacterType = type;
+		character.CharacterName = type.ToString();
+		character.SpawnID = type.ToString().ToLower();
+		character.SpawnCost = 10 + 5 * (int)type;
+		character.MaxLegsRotation = 45f;
+		character.NumFramesToSumCursorMovements = 5;
+	}
+
+	/// <summary>A FirstPersonMover with its rigidbody, camera holder and movement values, wearing the given model.</summary>
+	private static FirstPersonMover newMover(string name, CharacterModel model) {
+		var moverObject = new GameObject(name);
+		moverObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+		FirstPersonMover mover = moverObject.AddComponent<FirstPersonMover>();
+		mover.CharacterModelPrefab = model;
+		mover.CameraHolderTransform = child(mover.transform, "CameraHolder", new Vector3(0f, 1.5f, 0f));
+		mover.NumFramesToSumCursorMovements = 5;
+		mover.MaxLegsRotation = 45f;
+		mover.AttackSpeed = 1f;
+		mover.CursorRotationSpeedHorizontal = 1f;
+		mover.CursorRotationSpeedVertical = 1f;
+		mover.CollisionRadius = 0.5f;
+		mover.VelocityKnockbackOnImpact = 8f;
+		mover.DistanceToKnockback = 1f;
+		mover.ArrowRotationPerScrollWheelDelta = 10f;
+		mover.MinCameraTilt = -60f;
+		mover.MaxCameraTilt = 60f;
+		mover.JumpVelocity = new Vector3(0f, 8f, 0f);
+		mover.KickVelocityMagnitude = 8f;
+		mover.KickedVelocityMagnitude = 12f;
+		mover.MaxDistanceToKick = 2f;
+		mover.KickedTimeToStayDown = 1.5f;
+		mover.HammerIdleRightFractionPerRotation = 0.01f;
+		mover.HammerIdleRightFractionPerMoveRight = 0.5f;
+		return mover;
+	}
+
+	/// <summary>
+	/// A voxel robot about 1.6 tall: legs under the spine, the torso on the spine with head and arms; the sword and
+	/// hammer in the right hand, the bow in the left; only the sword shown.
+	/// </summary>
+	private static CharacterModel buildCharacterModel(bool withConstructionProps) {
+		var modelObject = new GameObject("CharacterModel");
+		CharacterModel model = modelObject.AddComponent<CharacterModel>();
+		model.PatternColor = _patternColor;
+		model.LegsTransform = child(model.transform, "Legs", Vector3.zero);
+		model.LegsAnimator = model.LegsTransform.gameObject.AddComponent<Animator>();
+		model.SpineTransform = child(model.transform, "Spine", Vector3.zero);
+		model.TorsoTransform = child(model.SpineTransform, "Torso", new Vector3(0f, 0.8f, 0f));
+		model.UpperAnimator = model.TorsoTransform.gameObject.AddComponent<Animator>();
+		model.FloorCollider = child(model.LegsTransform, "FloorCollider", Vector3.zero);
+		model.FloorCollider.gameObject.AddComponent<BoxCollider>();
+
+		MechBodyPart torso = bodyPart(model.TorsoTransform, MechBodyPartType.Torso, new Vector3(-0.3f, 0f, -0.15f), 6, 5, 3, null);
+		MechBodyPart spine = bodyPart(model.SpineTransform, MechBodyPartType.Spine, new Vector3(-0.2f, 0.6f, -0.1f), 4, 2, 2, torso);
+		bodyPart(model.TorsoTransform, MechBodyPartType.Head, new Vector3(-0.15f, 0.5f, -0.15f), 3, 3, 3, torso);
+		MechBodyPart leftArm = bodyPart(model.TorsoTransform, MechBodyPartType.LeftArm, new Vector3(-0.5f, 0f, -0.1f), 2, 5, 2, torso);
+		MechBodyPart rightArm = bodyPart(model.TorsoTransform, MechBodyPartType.RightArm, new Vector3(0.3f, 0f, -0.1f), 2, 5, 2, torso);
+		model.LowerLegLeft = child(bodyPart(model.LegsTransform, MechBodyPartType.LeftLeg, new Vector3(-0.2f, 0f, -0.1f), 2, 6, 2, spine).transform, "LowerLegLeft", new Vector3(0.1f, 0.1f, 0.1f));
+		model.LowerLegRight = child(bodyPart(model.LegsTransform, MechBodyPartType.RightLeg, new Vector3(0f, 0f, -0.1f), 2, 6, 2, spine).transform, "LowerLegRight", new Vector3(0.1f, 0.1f, 0.1f));
+		paintPattern(torso);
+
+		Transform rightHand = child(rightArm.transform, "RightHand", new Vector3(0.1f, 0f, 0.2f));
+		Transform leftHand = child(leftArm.transform, "LeftHand", new Vector3(0.1f, 0f, 0.2f));
+		model.WeaponModels = new[] { buildSword(rightHand), buildBow(leftHand), buildHammer(rightHand) };
+		model.WeaponModels[1].gameObject.SetActive(false);
+		model.WeaponModels[2].gameObject.SetActive(false);
+		model.ArrowHolder = child(leftHand, "ArrowHolder", new Vector3(0f, 0f, 0.3f));
+		model.ArrowHolder.gameObject.SetActive(false);
+
+		model.JetpackVFX = child(model.TorsoTransform, "JetpackVFX", new Vector3(0f, 0.2f, -0.3f)).gameObject.AddComponent<JetpackVFX>();
+		model.JetpackVFX.FlameParticleSystems = new ParticleSystem[0];
+		if (withConstructionProps) {
+			model.ConstructionProps = child(model.transform, "ConstructionProps", Vector3.zero).gameObject.AddComponent<ConstructionProps>();
+			model.ConstructionProps.UpperConstructionController = new RuntimeAnimatorController { name = "UpperConstruction" };
+			model.ConstructionProps.LowerConstructionController = new RuntimeAnimatorController { name = "LowerConstruction" };
+		}
+		return model;
+	}
+
+	/// <summary>The sword: a blade volume with its cut area (two edge points) and the block area the code finds.</summary>
+	private static WeaponModel buildSword(Transform hand) {
+		WeaponModel sword = weapon(hand, "Sword", WeaponType.Sword);
+		Transform blade = bladeVolume(sword.transform, 1, 10, 1);
+		SwordHitArea hitArea = blade.gameObject.AddComponent<SwordHitArea>();
+		hitArea.EdgePoint1 = child(blade, "EdgePoint1", new Vector3(0.05f, 0f, 0.05f));
+		hitArea.EdgePoint2 = child(blade, "EdgePoint2", new Vector3(0.05f, 1f, 0.05f));
+		sword.MeleeImpactArea = hitArea;
+		Transform blockArea = child(blade, "SwordBlockArea", new Vector3(0.05f, 0.5f, 0.05f));
+		blockArea.gameObject.AddComponent<BoxCollider>();
+		blockArea.gameObject.AddComponent<SwordBlockArea>().SwordHitArea = hitArea;
+		sword.PartsToDrop = new[] { blade };
+		return sword;
+	}
+
+	private static WeaponModel buildHammer(Transform hand) {
+		WeaponModel hammer = weapon(hand, "Hammer", WeaponType.Hammer);
+		Transform head = bladeVolume(hammer.transform, 3, 3, 3);
+		head.localPosition = new Vector3(-0.15f, 0.8f, -0.15f);
+		HammerImpactMeleeArea impactArea = head.gameObject.AddComponent<HammerImpactMeleeArea>();
+		impactArea.ImpactCenterPoint = child(head, "ImpactCenterPoint", new Vector3(0.15f, 0.15f, 0.15f));
+		impactArea.NumOfPieces = 3;
+		hammer.MeleeImpactArea = impactArea;
+		hammer.PartsToDrop = new[] { head };
+		return hammer;
+	}
+
+	private static WeaponModel buildBow(Transform hand) {
+		WeaponModel bow = weapon(hand, "Bow", WeaponType.Bow);
+		bow.PartsToDrop = new[] { bladeVolume(bow.transform, 1, 8, 1) };
+		return bow;
+	}
+
+	private static WeaponModel weapon(Transform hand, string name, WeaponType type) {
+		WeaponModel weaponModel = child(hand, name, Vector3.zero).gameObject.AddComponent<WeaponModel>();
+		weaponModel.WeaponType = type;
+		return weaponModel;
+	}
+
+	/// <summary>A weapon's voxel piece (a trigger volume, not a body part).</summary>
+	private static Transform bladeVolume(Transform parent, int x, int y, int z) {
+		Volume volume = volumeOn(child(parent, "Volume", Vector3.zero), x, y, z, Color.gray);
+		return volume.transform;
+	}
+
+	/// <summary>A body part: a solid volume of x*y*z voxels at the local position, joined to its parent part where they touch.</summary>
+	private static MechBodyPart bodyPart(Transform bone, MechBodyPartType type, Vector3 localPosition, int x, int y, int z, MechBodyPart parentPart) {
+		Transform partTransform = child(bone, type.ToString(), localPosition);
+		volumeOn(partTransform, x, y, z, Color.white);
+		MechBodyPart part = partTransform.gameObject.AddComponent<MechBodyPart>();
+		part.ParentConnection = new BodyPartConnection();
+		if (parentPart != null) connect(part, parentPart);
+		return part;
+	}
+
+	private static Volume volumeOn(Transform transform, int x, int y, int z, Color color) {
+		Volume volume = transform.gameObject.AddComponent<Volume>();
+		volume.XSize = x;
+		volume.YSize = y;
+		volume.ZSize = z;
+		volume.VoxelSize = VoxelSize;
+		Frame frame = volume.GetCurrentFrame();
+		for (int i = 0; i < frame.Voxels.Length; i++) frame.Voxels[i] = new Voxel { State = VoxelState.Active, Color = color };
+		return volume;
+	}
+
+	/// <summary>The joint: each voxel of the child next to (one voxel away from) a voxel of the parent, pairwise.</summary>
+	private static void connect(MechBodyPart childPart, MechBodyPart parentPart) {
+		BodyPartConnection connection = childPart.ParentConnection;
+		connection.ParentBodyPart = parentPart;
+		connection.ChildBodyPart = childPart;
+		Frame childFrame = childPart.GetComponent<Volume>().GetCurrentFrame();
+		Frame parentFrame = parentPart.GetComponent<Volume>().GetCurrentFrame();
+		Vector3[] steps = { Vector3.up, Vector3.down, Vector3.left, Vector3.right, Vector3.forward, Vector3.back };
+		for (int x = 0; x < childFrame.XSize; x++) for (int y = 0; y < childFrame.YSize; y++) for (int z = 0; z < childFrame.ZSize; z++) {
+			foreach (Vector3 step in steps) {
+				Vector3 neighbour = childFrame.GetVoxelWorldPosition(x, y, z) + step * VoxelSize;
+				if (parentFrame.GetVoxelAtWorldPosition(neighbour) == null) continue;
+				connection.PositionsInChild.Add(childFrame.GetArrayIndex(x, y, z));
+				connection.PositionsInParent.Add(parentFrame.GetArrayIndex(parentFrame.GetVoxelArrayPosition(neighbour)));
+			}
+		}
+	}
+
+	/// <summary>The chest stripe in the pattern colour, which the human's favourite colour replaces.</summary>
+	private static void paintPattern(MechBodyPart torso) {
+		Frame frame = torso.GetComponent<Volume>().GetCurrentFrame();
+		for (int x = 0; x < frame.XSize; x++) frame.SetVoxelAtArrayPosition(x, 2, 0, new Voxel { State = VoxelState.Active, Color = _patternColor });
+	}
+
+	// ---- levels ----
+
+	/// <summary>A level: one SpawnPoint per enemy, on a circle 10 units around the arena's centre.</summary>
+	private static Transform buildLevel(string name, Dictionary<EnemyType, int> counts) {
+		using (Engine.PrefabScope()) {
+			Transform level = new GameObject(name).transform;
+			List<EnemyType> slots = counts.SelectMany(c => Enumerable.Repeat(c.Key, c.Value)).ToList();
+			for (int i = 0; i < slots.Count; i++) {
+				float angle = Mathf.PI * 2f * i / slots.Count;
+				child(level, "SpawnPoint" + slots[i], new Vector3(Mathf.Sin(angle) * 10f, 0f, 10f + Mathf.Cos(angle) * 10f)).gameObject.AddComponent<SpawnPoint>().EnemyType = slots[i];
+			}
+			return level;
+		}
+	}
+
+	// ---- the lift, the arena camera and light ----
+
+	private static void configureArena() {
+		ArenaLift lift = Singleton<ArenaLiftManager>.Instance.Lift;
+		lift.StartPosition.position = new Vector3(0f, -40f, -10f);
+		lift.UpgradeRoomPosition.position = new Vector3(0f, -20f, 0f);
+		lift.UpPosition.position = Vector3.zero;
+		lift.MoveUpHash.TimeToTravel = 4f;
+		lift.MoveUpFromStartHash.TimeToTravel = 6f;
+		lift.MoveDownHash.TimeToTravel = 4f;
+		lift.TweenProxy.SetParent(null, true);
+		lift.TweenProxy.gameObject.AddComponent<ITweenMover>();
+		lift.ExitTrigger.Lift = lift;
+		lift.ExitTrigger.gameObject.AddComponent<BoxCollider>();
+		Transform enterTrigger = child(lift.transform, "ArenaLiftEnterTrigger", Vector3.zero);
+		enterTrigger.gameObject.AddComponent<BoxCollider>();
+		enterTrigger.gameObject.AddComponent<ArenaLiftEnterTrigger>().Lift = lift;
+
+		GameFlowManager gameFlow = Singleton<GameFlowManager>.Instance;
+		gameFlow.StartRoomSpawnPoint.position = lift.StartPosition.position + new Vector3(0f, 0f, -3f);
+		gameFlow.UpgradeRoomSpawnPoint.position = lift.UpgradeRoomPosition.position + new Vector3(0f, 0f, -3f);
+
+		ArenaCameraManager cameras = Singleton<ArenaCameraManager>.Instance;
+		if (cameras.ArenaCameraMover.GetComponent<Camera>() == null) cameras.ArenaCameraMover.gameObject.AddComponent<Camera>();
+		ArenaLightManager lights = Singleton<ArenaLightManager>.Instance;
+		lights.DirectionalLight = lights.DirectionalLightTweener.gameObject.AddComponent<Light>();
+	}
+
+	// ---- helpers ----
+
+	private static MinMaxRange range(float min, float max) => new MinMaxRange { Min = min, Max = max };
+
+	private static Transform child(Transform parent, string name, Vector3 localPosition) {
+		Transform transform = new GameObject(name).transform;
+		transform.SetParent(parent, false);
+		transform.localPosition = localPosition;
+		return transform;
+	}
+}
