@@ -91,11 +91,16 @@ public static class Actions {
 	private static object convert(string value, Type type) =>
 		type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
-	/// <summary>The engine's OnTriggerEnter on the scene's object of a type, with the collider of another (default: the player).</summary>
+	/// <summary>
+	/// The engine's OnTriggerEnter on the scene's object of a type, with the collider of another (default: the player);
+	/// on a trigger that reacts only to leaving it (ArenaLiftExitTrigger), its OnTriggerExit.
+	/// </summary>
 	private static void touch(string typeName, string otherTypeName) {
 		Component target = GameScene.Find(typeName);
-		Component other = otherTypeName != null ? GameScene.Find(otherTypeName) : GameScene.Find("FirstPersonMover");
+		Component other = otherTypeName != null ? GameScene.Find(otherTypeName) : Singleton<CharacterTracker>.Instance.GetPlayer();
 		Collider collider = other.GetComponentInChildren<Collider>() ?? other.gameObject.AddComponent<BoxCollider>();
-		target.SendMessage("OnTriggerEnter", collider);
+		bool exitOnly = target.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null
+			&& target.GetType().GetMethod("OnTriggerExit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null;
+		target.SendMessage(exitOnly ? "OnTriggerExit" : "OnTriggerEnter", collider);
 	}
 }

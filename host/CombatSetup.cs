@@ -1,10 +1,15 @@
+using System;
+using PicaVoxel;
 using UnityEngine;
 
 /// <summary>
 /// The combat parts a blank scene lacks: the player prefab is the player's side (IsPlayer) and
 /// carries its UpgradeCollection and EnergySource; every other FirstPersonMover prefab of
 /// EnemyFactory carries an UpgradeCollection (levels from its EnemyUpgrades list, empty unless set);
-/// an arrow costs one unit of energy. Call it after the player and enemy prefabs are built.
+/// an arrow costs one unit of energy. Each body part's type is the one its name tells. The pooled
+/// prefabs the code fills with its own parts: the arrow (its blade cuts), its ground-impact effect,
+/// the mortar shell, its explosion and shrapnel, and the severed body part; two sword trails. Call it after the
+/// player and enemy prefabs are built.
 /// </summary>
 public static class CombatSetup {
 	public static void Configure() {
@@ -12,17 +17,110 @@ public static class CombatSetup {
 		player.IsPlayer = true;
 		addIfMissing<UpgradeCollection>(player.gameObject);
 		addIfMissing<EnergySource>(player.gameObject);
+		nameBodyParts(player.CharacterModelPrefab.transform);
 
 		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) {
-			if (enemy.EnemyPrefab != null && enemy.EnemyPrefab.GetComponent<FirstPersonMover>() != null) {
+			FirstPersonMover mover = enemy.EnemyPrefab != null ? enemy.EnemyPrefab.GetComponent<FirstPersonMover>() : null;
+			if (mover != null) {
 				addIfMissing<UpgradeCollection>(enemy.EnemyPrefab.gameObject);
+				nameBodyParts(mover.CharacterModelPrefab.transform);
+			} else if (enemy.EnemyPrefab != null) {
+				nameBodyParts(enemy.EnemyPrefab);
 			}
 		}
 
-		Singleton<ProjectileManager>.Instance.ArrowEnergyCost = 1f;
+		ProjectileManager projectiles = Singleton<ProjectileManager>.Instance;
+		projectiles.ArrowEnergyCost = 1f;
+		using (Engine.PrefabScope()) {
+			projectiles.ArrowPool.Prefab = buildArrow();
+			projectiles.ArrowGroundImpactVFXPool.Prefab = buildEffect("ArrowGroundImpactVFX");
+			projectiles.MortarProjectilePool.Prefab = buildMortarShell();
+			projectiles.MortarExplosionVFXPool.Prefab = buildEffect("MortarExplosionVFX");
+			projectiles.MortarExplosionVFXPool.Prefab.gameObject.AddComponent<Animator>();
+			projectiles.MortarExplosionShrapnelPool.Prefab = buildShrapnel();
+			fillSeveredBodyPart(Singleton<SeveredVolumeGenerator>.Instance.SeveredBodyPartPrefab.Prefab);
+		}
+		SwordLineRenderManager trails = Singleton<SwordLineRenderManager>.Instance;
+		trails.Renderers = new[] { trailRenderer(trails.transform), trailRenderer(trails.transform) };
 	}
 
 	private static void addIfMissing<T>(GameObject prefab) where T : Component {
 		if (prefab.GetComponent<T>() == null) prefab.AddComponent<T>();
+	}
+
+	private static void nameBodyParts(Transform prefab) {
+		foreach (MechBodyPart part in prefab.GetComponentsInChildren<MechBodyPart>(true)) {
+			if (Enum.TryParse(part.name, out MechBodyPartType type)) part.PartType = type;
+		}
+	}
+
+	/// <summary>An arrow 40 units a second, 4 s to live, its blade edge across its tip.</summary>
+	private static Transform buildArrow() {
+		var arrowObject = new GameObject("Arrow");
+		ArrowProjectile arrow = arrowObject.AddComponent<ArrowProjectile>();
+		arrow.MainCollider = arrowObject.AddComponent<BoxCollider>();
+		arrow.VelocityMagnitude = 40f;
+		arrow.TimeToLive = 4f;
+		arrow.DeflectKnockBackVelocity = 4f;
+		arrow.DeflectKnockBackDistance = 0.5f;
+		arrow.RangeToMakeFlyBySound = 3f;
+		arrow.BladeTransform = child(arrowObject.transform, "Blade", new Vector3(0f, 0f, 0.4f));
+		arrow.BladeCutArea = arrow.BladeTransform.gameObject.AddComponent<BladeCutArea>();
+		arrow.BladeCutArea.EdgePoint1 = child(arrow.BladeTransform, "EdgePoint1", new Vector3(-0.05f, 0f, 0f));
+		arrow.BladeCutArea.EdgePoint2 = child(arrow.BladeTransform, "EdgePoint2", new Vector3(0.05f, 0f, 0f));
+		return arrowObject.transform;
+	}
+
+	/// <summary>A mortar shell: a rigidbody the engine would throw; it explodes 1 s after landing into 6 pieces, knocking down within 3 units.</summary>
+	private static Transform buildMortarShell() {
+		var shellObject = new GameObject("MortarShell");
+		shellObject.AddComponent<Rigidbody>();
+		shellObject.AddComponent<BoxCollider>();
+		MortarProjectile shell = shellObject.AddComponent<MortarProjectile>();
+		shell.TimeToLiveAfterLand = 1f;
+		shell.NumShrapnelsToCreate = 6;
+		shell.KnockbackRange = 3f;
+		return shellObject.transform;
+	}
+
+	private static Transform buildShrapnel() {
+		var shrapnelObject = new GameObject("MortarShrapnel");
+		BulletProjectile bullet = shrapnelObject.AddComponent<BulletProjectile>();
+		bullet.MainCollider = shrapnelObject.AddComponent<BoxCollider>();
+		bullet.VelocityMagnitude = 20f;
+		bullet.TimeToLive = 1f;
+		bullet.VoxelDestructionRadius = 1;
+		return shrapnelObject.transform;
+	}
+
+	private static Transform buildEffect(string name) {
+		var effectObject = new GameObject(name);
+		effectObject.AddComponent<ParticleSystem>();
+		effectObject.AddComponent<DestroyPooledAfterWait>();
+		return effectObject.transform;
+	}
+
+	/// <summary>The severed piece: a rigidbody holding one body-part volume, which SeveredVolumeGenerator fills with the cut-off voxels.</summary>
+	private static void fillSeveredBodyPart(Transform prefab) {
+		prefab.gameObject.AddComponent<Rigidbody>();
+		prefab.gameObject.AddComponent<PlaySoundOnHitGround>();
+		Transform volume = child(prefab, "Volume", Vector3.zero);
+		volume.gameObject.AddComponent<Volume>();
+		MechBodyPart part = volume.gameObject.AddComponent<MechBodyPart>();
+		part.ParentConnection = new BodyPartConnection();
+		prefab.gameObject.AddComponent<SeveredBodyPart>().RootBodyPart = part;
+	}
+
+	private static SwordLineRenderer trailRenderer(Transform parent) {
+		Transform trail = child(parent, "SwordLineRenderer", Vector3.zero);
+		trail.gameObject.AddComponent<LineRenderer>();
+		return trail.gameObject.AddComponent<SwordLineRenderer>();
+	}
+
+	private static Transform child(Transform parent, string name, Vector3 localPosition) {
+		Transform transform = new GameObject(name).transform;
+		transform.SetParent(parent, false);
+		transform.localPosition = localPosition;
+		return transform;
 	}
 }

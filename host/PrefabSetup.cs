@@ -322,13 +322,14 @@ public static class PrefabSetup {
 
 	private static void configureArena() {
 		ArenaLift lift = Singleton<ArenaLiftManager>.Instance.Lift;
+		// The stops and the proxy stand in the world, not on the lift that moves to them.
+		foreach (Transform stop in new[] { lift.StartPosition, lift.UpgradeRoomPosition, lift.UpPosition, lift.TweenProxy }) stop.SetParent(null, true);
 		lift.StartPosition.position = new Vector3(0f, -40f, -10f);
 		lift.UpgradeRoomPosition.position = new Vector3(0f, -20f, 0f);
 		lift.UpPosition.position = Vector3.zero;
 		lift.MoveUpHash.TimeToTravel = 4f;
 		lift.MoveUpFromStartHash.TimeToTravel = 6f;
 		lift.MoveDownHash.TimeToTravel = 4f;
-		lift.TweenProxy.SetParent(null, true);
 		lift.TweenProxy.gameObject.AddComponent<ITweenMover>();
 		lift.ExitTrigger.Lift = lift;
 		lift.ExitTrigger.gameObject.AddComponent<BoxCollider>();

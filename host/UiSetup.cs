@@ -2,8 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The UI as the scene holds it: the panels that start hidden until their Show (the blank scene makes
-/// every placeholder active), and the debug menu under the canvas, hidden, so its buttons can be
-/// called. Runs before the scene's Awake, so hidden panels wake when first shown.
+/// every placeholder active); the Animator of the panels that play their intro on it; the options menu's controls wired to its handlers, as the scene wires
+/// them, so moving a slider or a toggle changes the setting; and the debug menu under the canvas,
+/// hidden, so its buttons can be called. Runs before the scene's Awake, so hidden panels wake when
+/// first shown.
 /// </summary>
 public static class UiSetup {
 	public static void Configure() {
@@ -15,6 +17,22 @@ public static class UiSetup {
 			ui.TwitchEnemyVoteUI, ui.TwitchModeSidebar, Singleton<ErrorManager>.Instance.ErrorWindow,
 		};
 		foreach (Component panel in hiddenAtStart) panel.gameObject.SetActive(false);
+		foreach (GameObject animated in new[] { ui.DifficultyShiftUI.gameObject, ui.EndlessResultScreen.gameObject, ui.GhostWinUI.ContinuePanel }) {
+			if (animated.GetComponent<Animator>() == null) animated.AddComponent<Animator>();
+		}
+
+		SettingsMenu menu = ui.SettingsMenu;
+		menu.InvertMouseToggle.onValueChanged.AddListener(_ => menu.OnInvertMouseValueChanged());
+		menu.MouseSensitivitySlider.onValueChanged.AddListener(_ => menu.OnMouseSensitivityValueChanged());
+		menu.ScreenResolutionDropDown.onValueChanged.AddListener(_ => menu.OnScreenResolutionChanged());
+		menu.QualityDropDown.onValueChanged.AddListener(_ => menu.OnQualityValueChanged());
+		menu.FullScreenToggle.onValueChanged.AddListener(_ => menu.OnFullScreenToggleChanged());
+		menu.SoundVolume.onValueChanged.AddListener(_ => menu.OnSoundVolumeChanged());
+		menu.MusicVolume.onValueChanged.AddListener(_ => menu.OnMusicVolumeChanged());
+		menu.CommentatorsVolume.onValueChanged.AddListener(_ => menu.OnCommentatorsVolumeChanged());
+		menu.SubtitlesToggle.onValueChanged.AddListener(_ => menu.OnSubtitleValueChanged());
+		TwitchEnemySettingsMenu enemyLimits = ui.TwitchEnemySettingsMenu;
+		enemyLimits.MaxEnemiesPerPlayerSlider.onValueChanged.AddListener(_ => enemyLimits.OnSliderValueChanged());
 
 		GameObject debugMenu = new GameObject("DebugMenu");
 		debugMenu.transform.SetParent(ui.transform, false);

@@ -312,12 +312,9 @@ public class GameDataManager : Singleton<GameDataManager> {
 		return getCurrentGameData().NumHumansInStorage;
 	}
 
-	/// <summary>
-	/// Unlike the other setters this never marks the record dirty, so the change is written only
-	/// when some other field next is.
-	/// </summary>
 	public void IncreaseNumHumansInStorage(int numHumansToHarvest) {
 		getCurrentGameData().NumHumansInStorage += numHumansToHarvest;
+		setDirty();
 	}
 
 	public void ResetHumansInStorage() {

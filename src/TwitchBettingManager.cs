@@ -431,7 +431,7 @@ public class TwitchBettingManager : Singleton<TwitchBettingManager>
     /// </summary>
     public float SettleKillerBetAndGetUIWaitTime(Character playerKiller)
     {
-        string killerID = (playerKiller != null) ? playerKiller.SpawnID : EnvironmentKillerID;
+        string killerID = (playerKiller != null) ? playerKiller.SpawnID.ToLower() : EnvironmentKillerID;
 
         List<TwitchBet> bets = settleBetAndGetWinAmounts(_killerBets, killerID);
         if (bets.Count == 0)

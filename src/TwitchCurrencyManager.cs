@@ -125,14 +125,14 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 		string userName = msg.userName.ToLower();
 		OnUserSeen(userName);
 
-		if (msg.chatMessagePlainText.StartsWith("!coins"))
+		if (msg.chatMessagePlainText.ToLower().StartsWith("!coins"))
 		{
 			Singleton<TwitchManager>.Instance.SendChatMessage(msg.userName + " - You have " + GetNumCoins(msg.userName) + " Danger Coins!");
 		}
 
 		// With one argument every active watcher gets the coins; with two, as in "!givecoins name
 		// 50", only that watcher does. Amounts of zero or less are ignored without a reply.
-		if (msg.chatMessagePlainText.StartsWith("!givecoins") && VerifyUserIsStreamerOrComplain(userName))
+		if (msg.chatMessagePlainText.ToLower().StartsWith("!givecoins") && VerifyUserIsStreamerOrComplain(userName))
 		{
 			string[] message = msg.chatMessagePlainText.Split(" ".ToCharArray());
 			int numCoins;
@@ -164,7 +164,7 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 
 		// Works like !givecoins but sets the balance, and zero is allowed; the single-argument
 		// form applies to every known watcher, not only active ones.
-		if (msg.chatMessagePlainText.StartsWith("!setcoins") && VerifyUserIsStreamerOrComplain(userName))
+		if (msg.chatMessagePlainText.ToLower().StartsWith("!setcoins") && VerifyUserIsStreamerOrComplain(userName))
 		{
 			string[] message = msg.chatMessagePlainText.Split(" ".ToCharArray());
 			int numCoins;

@@ -18,10 +18,10 @@ public class TwitchEnemySettingDiplay : MonoBehaviour
 	{
 		this._ownerMenu = ownerMenu;
 
-		this._enemySpawnID = enemySpawnID;
+		this._enemySpawnID = enemySpawnID.ToLower();
 		this.EnemyLabel.text = enemySpawnID;
 
-		var count = Singleton<SettingsManager>.Instance.GetMaxNumTwitchEnemiesPerRound(enemySpawnID);
+		var count = Singleton<SettingsManager>.Instance.GetMaxNumTwitchEnemiesPerRound(this._enemySpawnID);
 
 		this.MaxCountLabel.text = count.ToString();
 		this.MaxEnemiesSlider.value = count;

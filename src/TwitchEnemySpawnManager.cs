@@ -225,7 +225,7 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 
 	public void TrySetEmoteForLaterSpawn(string username, TwitchChatter.TwitchChatMessage.EmoteData emoteData)
 	{
-		List<TwitchSpawnRequestData> spawnRequestsForUser = this._currentRound.TryGetSpawnRequestForUser(username);
+		List<TwitchSpawnRequestData> spawnRequestsForUser = this._currentRound.TryGetSpawnRequestForUser(username.ToLower());
 		if (spawnRequestsForUser == null)
 		{
 			return;
@@ -293,7 +293,7 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 			}
 			this._userEnemySpawnsThisRound[userName].Add(twitchSpawnRequestData);
 
-			string spawnID = twitchSpawnRequestData.EnemyPrefab.SpawnID;
+			string spawnID = twitchSpawnRequestData.EnemyPrefab.SpawnID.ToLower();
 			if (!this._enemyTypeSpawnCountDictionary.ContainsKey(spawnID))
 			{
 				this._enemyTypeSpawnCountDictionary[spawnID] = 1;

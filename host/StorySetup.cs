@@ -1,0 +1,129 @@
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The story scenes' parts the code looks up and the blank scene lacks: the Animators the cutscenes play (their clips
+/// would call the animation-event methods; the host or a test calls them instead); the garbage escape cutscene's win
+/// scene being the cut-scene manager's one, and its trigger (with the chute's) in the scene; the garbage-bot escape
+/// scene prefab (travel points, one speeding-building band with its building pool, the hideout building with its
+/// route, containers, trigger and under-room animator); the station scene prefab (jetpack spawn and destination points,
+/// a jetpack bot pool) and the harvest rates; and a dramatic pillar in the level of the station arrival row.
+/// Call it after PrefabSetup (it adds to a level prefab).
+/// </summary>
+public static class StorySetup {
+	public static void Configure() {
+		CutSceneManager cutScenes = Singleton<CutSceneManager>.Instance;
+		GarbageEscapeCutscene escape = cutScenes.GarbageEscapeCutScene;
+		escape.gameObject.AddComponent<Animator>();
+		escape.InitialMoveTime = 1f;
+		Object.DestroyImmediate(escape.GhostWinScene.gameObject);
+		escape.GhostWinScene = cutScenes.GhostWinCutscene;
+		cutScenes.GhostWinCutscene.gameObject.AddComponent<Animator>();
+		trigger(cutScenes.CityEscapeArea.transform).AddComponent<GarbageEscapeCutsceneTrigger>().CutScene = escape;
+		trigger(cutScenes.transform).AddComponent<GarbageShuteEnterTrigger>();
+		Singleton<GameUIRoot>.Instance.GhostWinUI.ContinuePanel.AddComponent<Animator>();
+		cutScenes.GarbageBotEscapeScenePrefab = buildGarbageBotEscapeScene();
+
+		CentauriStationCinematicManager station = Singleton<CentauriStationCinematicManager>.Instance;
+		station.ScenePrefab = buildStationScene();
+		station.JetpackBotSpawnTime = 2f;
+		station.HarvestRates = new[] { new HumanHarvestRate { HumansPerSecond = 2f, TransitionRateAfter = 20 }, new HumanHarvestRate { HumansPerSecond = 10f } };
+		addPillar(stationLevelPrefab());
+	}
+
+	private static GarbageBotEscapeScene buildGarbageBotEscapeScene() {
+		using (Engine.PrefabScope()) {
+			GarbageBotEscapeScene scene = blank<GarbageBotEscapeScene>(new GameObject("GarbageBotEscapeScene"));
+			scene.GarbageBotTravelPoints = new[] { child(scene.TravelPointsRoot.transform, "TravelPoint1", new Vector3(0f, 15f, 10f)),
+				child(scene.TravelPointsRoot.transform, "TravelPoint2", new Vector3(0f, 15f, 30f)) };
+			SpeedingBuildingContainer band = blank<SpeedingBuildingContainer>(child(scene.transform, "SpeedingBuildings", Vector3.zero).gameObject);
+			band.BuildingMinZ.localPosition = new Vector3(0f, 0f, 40f);
+			band.BuildingMaxZ.localPosition = new Vector3(0f, 0f, 80f);
+			band.BuildingTravelSpeed = 20f;
+			band.PaddingBetweenBuildings = 2f;
+			band.StopScrollingDuration = 1f;
+			scene.SpeedingBuildingContainers = new[] { band };
+			scene.SpeedingBuildingPools = new[] { new PooledPrefab { Prefab = building(new GameObject("SpeedingBuilding")).transform } };
+			scene.HideoutBuildingPrefab = buildHideout();
+			scene.WaitBeforeHidingFloor = 1f;
+			return scene;
+		}
+	}
+
+	/// <summary>A building 10 long in z; the hideout is one too, with its route down the shaft and its rooms.</summary>
+	private static SpeedingBuilding building(GameObject gameObject) {
+		SpeedingBuilding building = gameObject.AddComponent<SpeedingBuilding>();
+		building.MinZTransform = child(building.transform, "MinZ", new Vector3(0f, 0f, -5f));
+		building.MaxZTransform = child(building.transform, "MaxZ", new Vector3(0f, 0f, 5f));
+		return building;
+	}
+
+	private static Transform buildHideout() {
+		GameObject hideoutObject = new GameObject("HideoutBuilding");
+		building(hideoutObject);
+		HideoutBuilding hideout = blank<HideoutBuilding>(hideoutObject);
+		hideout.GarbageBotTravelPoints = new[] { child(hideout.TravelPointsRoot.transform, "ShaftTop", new Vector3(0f, 15f, 0f)),
+			child(hideout.TravelPointsRoot.transform, "ShaftBottom", new Vector3(0f, 3f, 0f)) };
+		hideout.PlayerParentMoveTime = 1f;
+		hideout.CameraReparentTime = 1f;
+		hideout.UnderRoomAnimator.gameObject.AddComponent<HideoutAnimationTrigger>();
+		trigger(hideout.transform).AddComponent<HideoutPlayerTrigger>().Hideout = hideout;
+		return hideout.transform;
+	}
+
+	private static CentauriStationScene buildStationScene() {
+		using (Engine.PrefabScope()) {
+			GameObject stationObject = new GameObject("CentauriStationScene");
+			stationObject.AddComponent<Animator>();
+			CentauriStationScene scene = blank<CentauriStationScene>(stationObject);
+			scene.JetpackSpawnPoints = new[] { child(scene.transform, "JetpackSpawn1", new Vector3(-5f, 30f, 60f)), child(scene.transform, "JetpackSpawn2", new Vector3(5f, 30f, 60f)) };
+			scene.JetpackDestinationPoints = new[] { child(scene.transform, "JetpackDestination1", new Vector3(-20f, 10f, 20f)), child(scene.transform, "JetpackDestination2", new Vector3(20f, 10f, 20f)) };
+			GameObject bot = new GameObject("CentauriJetpacker");
+			bot.AddComponent<CentauriJetpackMover>().MoveSpeed = 20f;
+			scene.CentauriJetpackerPrefab = new PooledPrefab { Prefab = bot.transform };
+			scene.TimeBetweenInitialJetpackSpawns = new MinMaxRange { Min = 0.5f, Max = 1f };
+			scene.TimeBetweenJetpackSpawns = new MinMaxRange { Min = 2f, Max = 4f };
+			scene.WaitBeforeExplodingStation = 2f;
+			return scene;
+		}
+	}
+
+	private static Transform stationLevelPrefab() {
+		LevelManager levels = Singleton<LevelManager>.Instance;
+		string row = ((TextAsset)Resources.Load(levels.PathUnderAssets)).text.Split('\n')
+			.First(line => line.Contains("\t" + MetagameProgress.P3_ReachedAlphaCentauri + "\t"));
+		return Resources.Load<Transform>("Prefabs/Levels/" + row.Split('\t')[2].Trim());
+	}
+
+	/// <summary>A pillar at the arena's edge that rises 5 over a second, lifting the enemy nearest it.</summary>
+	private static void addPillar(Transform level) {
+		using (Engine.PrefabScope()) {
+			DramaticPillar pillar = blank<DramaticPillar>(child(level, "DramaticPillar", new Vector3(0f, 0f, 20f)).gameObject);
+			pillar.PillarMover.gameObject.AddComponent<ITweenMover>();
+			pillar.PillarMover.EndLocalPosition = new Vector3(0f, 5f, 0f);
+			pillar.PillarMover.MoveHash.TimeToTravel = 1f;
+			pillar.PillarMover.MoveHash.IsLocal = true;
+			pillar.AlreadySeenOverrideHash.TimeToTravel = 0.3f;
+			pillar.AlreadySeenOverrideHash.IsLocal = true;
+		}
+	}
+
+	private static T blank<T>(GameObject gameObject) where T : MonoBehaviour {
+		T component = gameObject.AddComponent<T>();
+		BlankScene.Fill(component, gameObject.transform, true, 0);
+		return component;
+	}
+
+	private static GameObject trigger(Transform parent) {
+		Transform transform = child(parent, "Trigger", Vector3.zero);
+		transform.gameObject.AddComponent<BoxCollider>();
+		return transform.gameObject;
+	}
+
+	private static Transform child(Transform parent, string name, Vector3 localPosition) {
+		Transform transform = new GameObject(name).transform;
+		transform.SetParent(parent, false);
+		transform.localPosition = localPosition;
+		return transform;
+	}
+}
