@@ -54,7 +54,11 @@ public static class Actions {
 				runFrame();
 				return true;
 			case "chat":
-				TwitchChatClient.singleton.ReceiveViewerMessage(null, words[1], rest.Substring(words[1].Length).Trim());
+				try {
+					TwitchChatClient.singleton.ReceiveViewerMessage(null, words[1], rest.Substring(words[1].Length).Trim());
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
 				runFrame();
 				return true;
 			case "touch":
@@ -92,15 +96,23 @@ public static class Actions {
 		type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
 	/// <summary>
-	/// The engine's OnTriggerEnter on the scene's object of a type, with the collider of another (default: the player);
-	/// on a trigger that reacts only to leaving it (ArenaLiftExitTrigger), its OnTriggerExit.
+	/// The engine's OnTriggerEnter on the scene's object of a type (the player's own, if it has one), with the collider
+	/// of another: an object of type OTHER, else the active object named OTHER (e.g. ArenaFloor), default the player.
+	/// On a trigger that reacts only to leaving it (ArenaLiftExitTrigger), its OnTriggerExit.
 	/// </summary>
-	private static void touch(string typeName, string otherTypeName) {
+	private static void touch(string typeName, string otherName) {
+		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
 		Component target = GameScene.Find(typeName);
-		Component other = otherTypeName != null ? GameScene.Find(otherTypeName) : Singleton<CharacterTracker>.Instance.GetPlayer();
+		Component own = player == null ? null : player.GetComponentsInChildren<Component>().FirstOrDefault(c => c.GetType() == target.GetType());
+		target = own ?? target;
+		Component other = otherName == null ? player : findTypeOrNamed(otherName);
 		Collider collider = other.GetComponentInChildren<Collider>() ?? other.gameObject.AddComponent<BoxCollider>();
-		bool exitOnly = target.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null
-			&& target.GetType().GetMethod("OnTriggerExit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null;
+		BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		bool exitOnly = target.GetType().GetMethod("OnTriggerEnter", any) == null && target.GetType().GetMethod("OnTriggerExit", any) != null;
 		target.SendMessage(exitOnly ? "OnTriggerExit" : "OnTriggerEnter", collider);
+	}
+
+	private static Component findTypeOrNamed(string name) {
+		try { return GameScene.Find(name); } catch (ArgumentException) { return GameObject.Find(name).transform; }
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// The combat parts a blank scene lacks: the player prefab is the player's side (IsPlayer) and
 /// carries its UpgradeCollection and EnergySource; every other FirstPersonMover prefab of
 /// EnemyFactory carries an UpgradeCollection (levels from its EnemyUpgrades list, empty unless set);
-/// an arrow costs one unit of energy. Each body part's type is the one its name tells. The pooled
+/// an arrow costs one unit of energy. The pooled
 /// prefabs the code fills with its own parts: the arrow (its blade cuts), its ground-impact effect,
 /// the mortar shell, its explosion and shrapnel, and the severed body part; two sword trails. Call it after the
 /// player and enemy prefabs are built.
@@ -17,15 +17,10 @@ public static class CombatSetup {
 		player.IsPlayer = true;
 		addIfMissing<UpgradeCollection>(player.gameObject);
 		addIfMissing<EnergySource>(player.gameObject);
-		nameBodyParts(player.CharacterModelPrefab.transform);
 
 		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) {
-			FirstPersonMover mover = enemy.EnemyPrefab != null ? enemy.EnemyPrefab.GetComponent<FirstPersonMover>() : null;
-			if (mover != null) {
+			if (enemy.EnemyPrefab != null && enemy.EnemyPrefab.GetComponent<FirstPersonMover>() != null) {
 				addIfMissing<UpgradeCollection>(enemy.EnemyPrefab.gameObject);
-				nameBodyParts(mover.CharacterModelPrefab.transform);
-			} else if (enemy.EnemyPrefab != null) {
-				nameBodyParts(enemy.EnemyPrefab);
 			}
 		}
 
@@ -46,12 +41,6 @@ public static class CombatSetup {
 
 	private static void addIfMissing<T>(GameObject prefab) where T : Component {
 		if (prefab.GetComponent<T>() == null) prefab.AddComponent<T>();
-	}
-
-	private static void nameBodyParts(Transform prefab) {
-		foreach (MechBodyPart part in prefab.GetComponentsInChildren<MechBodyPart>(true)) {
-			if (Enum.TryParse(part.name, out MechBodyPartType type)) part.PartType = type;
-		}
 	}
 
 	/// <summary>An arrow 40 units a second, 4 s to live, its blade edge across its tip.</summary>

@@ -36,6 +36,8 @@ public static class GameScene {
 		UiSetup.Configure();
 		PartsSetup.Configure();
 		CombatSetup.Configure();
+		ChatSetup.Configure();
+		StorySetup.Configure();
 	}
 
 	/// <summary>The scene's object of the named type, active or not.</summary>

@@ -3,16 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using PicaVoxel;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The prefabs whose parts the code looks up after Instantiate, with just those parts and blank art: the player
 /// (GameFlowManager.PlayerPrefab) and its character model (voxel body parts joined to their parents, sword, bow and
 /// hammer models, the sword block area, the floor collider, the animators, the construction props); one enemy for each
 /// EnemyType the level tables name, in EnemyFactory, with the AI controller its type uses; one level per prefab name of
-/// the tables, holding a SpawnPoint for each enemy its rows name, returned by Resources.Load("Prefabs/Levels/NAME").
-/// Also the lift, arena camera and arena light parts the round runs through: the lift's tween proxy (an ITweenMover
-/// outside the lift), its start, upgrade-room and arena positions and travel times, its enter trigger, the spawn points
-/// of the start and upgrade rooms, a Camera on the arena camera mover and a Light on the light tweener.
+/// the tables, holding its floor and a SpawnPoint for each enemy its rows name, returned by
+/// Resources.Load("Prefabs/Levels/NAME"). Also the scene's parts the round runs through: the lift's tween proxy (an
+/// ITweenMover outside the lift), its start, upgrade-room and arena stops and travel times, its enter trigger, the spawn
+/// points of the start and upgrade rooms, a Camera on the arena camera mover, a Light on the light tweener, and the rows
+/// of the endless result screen's high-score table.
 /// Call it after SaveDataSetup (it reads the level tables) and before PartsSetup and CombatSetup.
 /// </summary>
 public static class PrefabSetup {
@@ -263,6 +265,7 @@ public static class PrefabSetup {
 		Transform partTransform = child(bone, type.ToString(), localPosition);
 		volumeOn(partTransform, x, y, z, Color.white);
 		MechBodyPart part = partTransform.gameObject.AddComponent<MechBodyPart>();
+		part.PartType = type;
 		part.ParentConnection = new BodyPartConnection();
 		if (parentPart != null) connect(part, parentPart);
 		return part;
@@ -305,10 +308,14 @@ public static class PrefabSetup {
 
 	// ---- levels ----
 
-	/// <summary>A level: one SpawnPoint per enemy, on a circle 10 units around the arena's centre.</summary>
+	/// <summary>A level: its floor (an Environment collider, named ArenaFloor) and one SpawnPoint per enemy, on a circle 10 units around the arena's centre.</summary>
 	private static Transform buildLevel(string name, Dictionary<EnemyType, int> counts) {
 		using (Engine.PrefabScope()) {
 			Transform level = new GameObject(name).transform;
+			Transform floor = child(level, "ArenaFloor", new Vector3(0f, -0.5f, 10f));
+			floor.localScale = new Vector3(40f, 1f, 40f);
+			floor.gameObject.tag = "Environment";
+			floor.gameObject.AddComponent<BoxCollider>();
 			List<EnemyType> slots = counts.SelectMany(c => Enumerable.Repeat(c.Key, c.Value)).ToList();
 			for (int i = 0; i < slots.Count; i++) {
 				float angle = Mathf.PI * 2f * i / slots.Count;
@@ -345,6 +352,20 @@ public static class PrefabSetup {
 		if (cameras.ArenaCameraMover.GetComponent<Camera>() == null) cameras.ArenaCameraMover.gameObject.AddComponent<Camera>();
 		ArenaLightManager lights = Singleton<ArenaLightManager>.Instance;
 		lights.DirectionalLight = lights.DirectionalLightTweener.gameObject.AddComponent<Light>();
+
+		// The endless result screen's high-score table: five rows, and the row for a score below them.
+		EndlessResultScreen results = Singleton<GameUIRoot>.Instance.EndlessResultScreen;
+		results.HighScoreDisplays = Enumerable.Range(1, 5).Select(i => highScoreRow(results.transform, "HighScoreRow" + i)).ToArray();
+		if (results.NotTopDisplay.GetComponent<Animator>() == null) results.NotTopDisplay.gameObject.AddComponent<Animator>();
+	}
+
+	private static EndlessHighScoreDisplay highScoreRow(Transform table, string name) {
+		EndlessHighScoreDisplay row = child(table, name, Vector3.zero).gameObject.AddComponent<EndlessHighScoreDisplay>();
+		row.gameObject.AddComponent<Animator>();
+		row.LevelReachedLabel = child(row.transform, "LevelReachedLabel", Vector3.zero).gameObject.AddComponent<Text>();
+		row.HumanNameLabel = child(row.transform, "HumanNameLabel", Vector3.zero).gameObject.AddComponent<Text>();
+		row.WaitBeforeShowingPlayerName = 1f;
+		return row;
 	}
 
 	// ---- helpers ----

@@ -2,10 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The UI as the scene holds it: the panels that start hidden until their Show (the blank scene makes
-/// every placeholder active); the Animator of the panels that play their intro on it; the options menu's controls wired to its handlers, as the scene wires
-/// them, so moving a slider or a toggle changes the setting; and the debug menu under the canvas,
-/// hidden, so its buttons can be called. Runs before the scene's Awake, so hidden panels wake when
-/// first shown.
+/// every placeholder active); an Animator on the panels that play their intro on one; the options
+/// menu's controls wired to its handlers, as the scene wires them, so moving a slider or a toggle
+/// changes the setting; and the debug menu under the canvas, hidden, so its buttons can be called.
+/// Runs before the scene's Awake, so hidden panels wake when first shown.
 /// </summary>
 public static class UiSetup {
 	public static void Configure() {

@@ -1509,7 +1509,7 @@ public class FirstPersonMover : Character
 		}
 		else
 		{
-            if (!shouldReact)
+            if (shouldReact)
             {
                 playImpactReactAnimation(impactDirection);
             }

@@ -1,86 +1,241 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using PicaVoxel;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// Upgrades, melee, projectiles, enemy AI and arena hazards, run through the game's own code. Where only the physics
+/// engine or an animation would call the game (a trigger touched, a swing's animation event, a blade moved), the test
+/// makes that call.
+/// </summary>
 public class CombatTests : GameTest {
-	private readonly ITestOutputHelper _out;
-	public CombatTests(ITestOutputHelper output) { _out = output; }
-
 	private static MechBodyPart part(Component owner, MechBodyPartType type) => owner.GetComponentsInChildren<MechBodyPart>().First(p => p.PartType == type);
-	private static Collider chunk(MechBodyPart p) => p.GetComponentInChildren<Chunk>().GetComponent<Collider>();
 
-	[Fact]
-	public void Scratch_Melee() {
+	private static Collider chunk(MechBodyPart bodyPart) => bodyPart.GetComponentInChildren<Chunk>().GetComponent<Collider>();
+
+	private static int voxels(MechBodyPart bodyPart) => bodyPart.GetComponent<Volume>().GetCurrentFrame().Voxels.Count(v => v.Active);
+
+	private static Transform child(Transform parent, string name, Vector3 localPosition) {
+		Transform transform = new GameObject(name).transform;
+		transform.SetParent(parent, false);
+		transform.localPosition = localPosition;
+		return transform;
+	}
+
+	/// <summary>An endless game: the player in the start room, the level's swordsman moved to the origin facing +z, its AI off.</summary>
+	private (FirstPersonMover player, FirstPersonMover enemy) startGame() {
 		Boot();
 		Do("call TitleScreenUI.OnPlayEndlessButtonClicked", "wait 2");
-		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
-		var enemy = (FirstPersonMover)Singleton<CharacterTracker>.Instance.GetEnemyCharacters()[0];
+		var enemy = (FirstPersonMover)Singleton<CharacterTracker>.Instance.GetEnemyCharacters().Single();
 		enemy.transform.position = Vector3.zero;
 		enemy.transform.eulerAngles = Vector3.zero;
 		Do("wait 0.1");
-		MechBodyPart head = part(enemy, MechBodyPartType.Head);
-		_out.WriteLine("head at " + head.transform.position);
-		SwordHitArea sword = player.GetComponentInChildren<SwordHitArea>();
-		Transform blade = sword.transform;
-		player.GetCharacterModel().OnSwordSwingStarted();
-		blade.rotation = Quaternion.Euler(0, 0, -90);
-		blade.position = new Vector3(-0.5f, 1.45f, -0.5f);
+		return (Singleton<CharacterTracker>.Instance.GetPlayer(), enemy);
+	}
+
+	/// <summary>A sword swing: its animation event turns damage on, the blade moves in one physics step and touches the part on its way.</summary>
+	private void strike(FirstPersonMover attacker, MechBodyPart target, Quaternion bladeRotation, Vector3 from, Vector3 to) {
+		SwordHitArea sword = attacker.GetComponentInChildren<SwordHitArea>();
+		attacker.GetCharacterModel().OnSwordSwingStarted();
+		sword.transform.rotation = bladeRotation;
+		sword.transform.position = from;
 		Do("wait 0.05");
-		_out.WriteLine("sword e1 " + sword.EdgePoint1.position + " e2 " + sword.EdgePoint2.position + " active " + sword.IsDamageActive());
-		sword.SendMessage("OnTriggerEnter", chunk(head));
-		blade.position = new Vector3(-0.5f, 1.45f, 0.5f);
+		sword.SendMessage("OnTriggerEnter", chunk(target));
+		sword.transform.position = to;
 		Do("wait 0.05");
-		_out.WriteLine("sword e1 " + sword.EdgePoint1.position + " e2 " + sword.EdgePoint2.position);
-		Frame f = head.GetComponent<Volume>().GetCurrentFrame();
-		_out.WriteLine("head active voxels " + f.Voxels.Count(v => v.Active) + " / " + f.Voxels.Length);
-		_out.WriteLine("alive " + enemy.IsAlive() + " killer " + enemy.GetKiller());
-		_out.WriteLine("severed " + UnityEngine.Object.FindObjectsOfType<SeveredBodyPart>().Length);
 	}
 
 	[Fact]
-	public void Scratch_Limb_And_Block() {
-		Boot();
-		Do("call TitleScreenUI.OnPlayEndlessButtonClicked", "wait 2");
-		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
-		var enemy = (FirstPersonMover)Singleton<CharacterTracker>.Instance.GetEnemyCharacters()[0];
-		enemy.transform.position = Vector3.zero;
-		enemy.transform.eulerAngles = Vector3.zero;
-		Do("wait 0.1");
-		MechBodyPart torso = part(enemy, MechBodyPartType.Torso);
-		MechBodyPart arm = part(enemy, MechBodyPartType.LeftArm);
-		_out.WriteLine("torso at " + torso.transform.position + " arm " + arm.transform.position);
-		SwordHitArea sword = player.GetComponentInChildren<SwordHitArea>();
-		Transform blade = sword.transform;
-		player.GetCharacterModel().OnSwordSwingStarted();
-		blade.rotation = Quaternion.identity;
-		blade.position = new Vector3(-0.3f, 0.6f, -0.5f);
-		Do("wait 0.05");
-		_out.WriteLine("sword e1 " + sword.EdgePoint1.position + " e2 " + sword.EdgePoint2.position + " active " + sword.IsDamageActive());
-		sword.SendMessage("OnTriggerEnter", chunk(torso));
-		blade.position = new Vector3(-0.3f, 0.6f, 0.5f);
-		Do("wait 0.05");
-		Frame f = torso.GetComponent<Volume>().GetCurrentFrame();
-		_out.WriteLine("torso active voxels " + f.Voxels.Count(v => v.Active) + " / " + f.Voxels.Length);
-		_out.WriteLine("alive " + enemy.IsAlive() + " armdamaged " + enemy.IsDamaged(MechBodyPartType.LeftArm) + " armparent " + arm.transform.parent.name + " owner " + arm.GetOwner());
-		player.GetCharacterModel().OnSwordCutFinished();
+	public void BuyingAnUpgrade_SpendsThePoint_SavesTheLevel_AndChangesThePlayer() {
+		FirstPersonMover player = startGame().player;
+		var bought = new List<UpgradeDescription>();
+		int closed = 0;
+		Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription>("UpgradeCompleted", bought.Add);
+		Singleton<GlobalEventManager>.Instance.AddEventListener("UpgradeUIClosed", () => closed++);
+		Do("call UpgradeManager.IncreaseSkillPoints", "call UpgradeUI.Show", "call UpgradeUI.OnUpgradeButtonClicked EnergyCapacity",
+			"call UpgradeUI.OnUpgradeButtonClicked BowUnlock", "call UpgradeUI.OnCloseButtonClicked", "wait 0.1");
 
-		// block
-		Singleton<UpgradeManager>.Instance.IncreaseSkillPoints();
-		Singleton<UpgradeManager>.Instance.IncreaseSkillPoints();
-		Singleton<UpgradeManager>.Instance.BuyUpgrade(UpgradeType.BlockSwords);
-		Singleton<UpgradeManager>.Instance.BuyUpgrade(UpgradeType.UnbalanceOpponent);
-		var enemy2 = (FirstPersonMover)Singleton<EnemyFactory>.Instance.SpawnEnemy(EnemyType.Swordsman1, new Vector3(3, 0, 0), Vector3.zero).GetComponent<FirstPersonMover>();
+		Assert.Equal("Energy Capacity", Assert.Single(bought).UpgradeName);
+		Assert.Equal(1, closed);
+		Assert.Equal(0, Singleton<UpgradeManager>.Instance.GetAvailableSkillPoints());
+		Assert.Equal(0, Singleton<UpgradeManager>.Instance.GetPlayerUpgradeLevel(UpgradeType.BowUnlock));
+		Assert.Equal(2, player.GetEnergySource().GetMaxEnergy());
+
+		startGame();
+		Assert.Equal(1, Singleton<UpgradeManager>.Instance.GetPlayerUpgradeLevel(UpgradeType.EnergyCapacity));
+		Assert.Equal(2, Singleton<CharacterTracker>.Instance.GetPlayer().GetEnergySource().GetMaxEnergy());
+	}
+
+	[Fact]
+	public void SwordStrikeThroughTheHead_CutsItsVoxels_ThrowsOffItsTop_AndKillsCreditingTheStriker() {
+		var (player, enemy) = startGame();
+		var killed = new List<Character>();
+		Singleton<GlobalEventManager>.Instance.AddEventListener<Character>("CharacterKilled", killed.Add);
+		MechBodyPart head = part(enemy, MechBodyPartType.Head);
+
+		strike(player, head, Quaternion.Euler(0f, 0f, -90f), new Vector3(-0.5f, 1.5f, -0.5f), new Vector3(-0.5f, 1.5f, 0.5f));
+
+		Assert.Equal(9, voxels(head));
+		SeveredBodyPart debris = Assert.Single(Object.FindObjectsOfType<SeveredBodyPart>());
+		Assert.Equal(9, voxels(debris.RootBodyPart));
+		Assert.False(enemy.IsAlive());
+		Assert.Same(player, enemy.GetKiller());
+		Assert.Equal(new Character[] { enemy }, killed);
+	}
+
+	[Fact]
+	public void CuttingEveryJointVoxel_SeversTheArmAsGarbage_AndItsOwnerLivesOn() {
+		var (player, enemy) = startGame();
+		MechBodyPart torso = part(enemy, MechBodyPartType.Torso);
+		MechBodyPart leftArm = part(enemy, MechBodyPartType.LeftArm);
+
+		// Down through the torso's column beside the left arm.
+		strike(player, torso, Quaternion.identity, new Vector3(-0.3f, 0.6f, -0.5f), new Vector3(-0.3f, 0.6f, 0.5f));
+
+		Assert.Equal(75, voxels(torso));
+		Assert.True(leftArm.ParentConnection.HasBeenSevered());
+		Assert.Null(leftArm.GetOwner());
+		Assert.Equal(GarbageState.ReadyToCollect, leftArm.GetComponentInParent<GarbageTarget>().State);
+		Assert.Same(enemy, part(enemy, MechBodyPartType.RightArm).GetOwner());
+		Assert.True(enemy.IsAlive());
+		Assert.True(enemy.IsDamaged(MechBodyPartType.LeftArm));
+	}
+
+	[Fact]
+	public void BlockArrowsUpgrade_DeflectsAnArrowAtTheNearestEnemy_WhichItCuts_ThenTheArrowGoesBackToItsPool() {
+		var (player, enemy) = startGame();
+		Do("call UpgradeManager.IncreaseSkillPoints", "call UpgradeManager.IncreaseSkillPoints",
+			"call UpgradeUI.OnUpgradeButtonClicked BlockArrows", "call UpgradeUI.OnUpgradeButtonClicked BlockArrows");
+		player.transform.position = new Vector3(0f, 0f, -10f);
+		player.transform.eulerAngles = Vector3.zero;
+		MechBodyPart torso = part(enemy, MechBodyPartType.Torso);
+		ArrowProjectile arrow = Singleton<ProjectileManager>.Instance.CreateInactiveArrow();
+		arrow.StartFlying(new Vector3(4f, 1.2f, -4f), new Vector3(-4f, 0f, -6f).normalized, false, enemy);
 		Do("wait 0.1");
-		enemy2.SetEquippedWeaponType(WeaponType.Sword);
-		_out.WriteLine("enemy2 weapon " + enemy2.GetEquippedWeaponType());
-		enemy2.GetCharacterModel().OnSwordSwingStarted();
-		SwordBlockArea enemyBlock = enemy2.GetComponentInChildren<SwordBlockArea>();
-		SwordBlockArea playerBlock = player.GetComponentInChildren<SwordBlockArea>();
-		enemyBlock.SendMessage("OnTriggerEnter", playerBlock.GetComponent<Collider>());
-		_out.WriteLine("enemy2 swinging " + enemy2.IsSwingingMeleeWeapon() + " bounceUnb " + enemy2.GetCharacterModel().UpperAnimator.GetBool("BounceSwordUnbalanced") + " bounce " + enemy2.GetCharacterModel().UpperAnimator.GetBool("BounceSword") + " recover " + enemy2.GetCharacterModel().UpperAnimator.GetFloat("UnbalancedRecoverSpeed") + " player played " + player.GetCharacterModel().UpperAnimator.PlayedState);
+
+		arrow.SendMessage("OnTriggerEnter", player.GetComponentInChildren<SwordBlockArea>().GetComponent<Collider>());
+
+		Assert.InRange(Vector3.Angle(enemy.GetCenterOfChestPosition() - arrow.transform.position, arrow.transform.forward), 0f, 1f);
+		for (int i = 0; i < 30; i++) {
+			if (Vector3.Distance(arrow.transform.position, torso.transform.position) < 1.5f) arrow.BladeCutArea.SendMessage("OnTriggerEnter", chunk(torso));
+			Do("wait 0.0167");
+		}
+		Assert.InRange(voxels(torso), 1, 89);
+		Do("wait 4");
+		Assert.False(arrow.gameObject.activeSelf);
+		Assert.Same(arrow, Singleton<ProjectileManager>.Instance.CreateInactiveArrow());
+	}
+
+	[Fact]
+	public void SwordsmanAI_DoesNothingBeforeTheRound_ThenAttacksThePlayerInReach() {
+		var (player, enemy) = startGame();
+		player.transform.position = new Vector3(0f, 0f, 2f);
+		Do("wait 3");
+		Assert.NotEqual("ReadyStrike", enemy.GetCharacterModel().UpperAnimator.PlayedState);
+		Assert.Equal(Vector3.zero, enemy.transform.position);
+
+		Do("touch ArenaLiftEnterTrigger", "wait 7", "call TutorialOverlay.OnOKClicked");
+		player.transform.position = enemy.transform.position + enemy.transform.forward * 2f;
+		Do("wait 3");
+		Assert.Equal("ReadyStrike", enemy.GetCharacterModel().UpperAnimator.PlayedState);
+	}
+
+	[Fact]
+	public void FloorSpikePanel_SteppedOn_RaisesASpikeThatCutsTheFoot_AndThrowsTheCharacterUp() {
+		FirstPersonMover enemy = startGame().enemy;
+		MechBodyPart leg = part(enemy, MechBodyPartType.LeftLeg);
+		var panelObject = new GameObject("FloorSpikePanel");
+		panelObject.SetActive(false);
+		FloorSpikePanel panel = panelObject.AddComponent<FloorSpikePanel>();
+		FloorSpike spike = child(panel.transform, "Spike", new Vector3(-0.1f, -1f, 0.05f)).gameObject.AddComponent<FloorSpike>();
+		spike.MinY = -1f;
+		spike.MaxY = 0.5f;
+		spike.UpTime = 0.3f;
+		spike.DownTime = 0.5f;
+		BladeCutArea blade = spike.gameObject.AddComponent<BladeCutArea>();
+		blade.IsEnvironmentBlade = true;
+		blade.EdgePoint1 = child(spike.transform, "EdgePoint1", new Vector3(-0.2f, 0f, 0f));
+		blade.EdgePoint2 = child(spike.transform, "EdgePoint2", new Vector3(0.2f, 0f, 0f));
+		spike.gameObject.SetActive(false);
+		panel.Spikes = new[] { spike };
+		panelObject.SetActive(true);
+		Do("wait 0.05");
+
+		panel.SendMessage("OnTriggerEnter", chunk(leg));
+		for (int i = 0; i < 20; i++) {
+			blade.SendMessage("OnTriggerEnter", chunk(leg));
+			Do("wait 0.0167");
+		}
+
+		Assert.InRange(voxels(leg), 1, 23);
+		Assert.StartsWith("HitReaction", enemy.GetCharacterModel().UpperAnimator.PlayedState);
+		Assert.True(enemy.transform.position.y > 0.3f);
+		Assert.False(blade.IsDamageActive());
+	}
+
+	[Fact]
+	public void SawBlade_StartedPartway_TravelsAtFullSpeed_AndTurnsBackAtTheEnd() {
+		Boot();
+		var sawObject = new GameObject("SawBlade");
+		SawBlade saw = sawObject.AddComponent<SawBlade>();
+		saw.BladeRotator = sawObject.AddComponent<Rotator>();
+		saw.CutAreas = new BladeCutArea[0];
+		saw.SetMoveValues(new Vector3(10f, 0f, 0f), 2f, 0.5f);
+
+		Do("wait 0.5");
+		Assert.InRange(saw.transform.position.x, 7.3f, 7.7f);
+		Do("wait 0.6");
+		Assert.InRange(saw.transform.position.x, 9.3f, 9.7f);
+	}
+
+	[Fact]
+	public void Tracker_TellsPlayerEnemiesAndAlliesByTeamLifeAngleAndDistance_AndReportsAKillOnceTheVictimCountsDead() {
+		var (player, enemy) = startGame();
+		CharacterTracker tracker = Singleton<CharacterTracker>.Instance;
+		player.transform.position = new Vector3(0f, 0f, -10f);
+		player.transform.eulerAngles = Vector3.zero;
+		var bowman = Singleton<EnemyFactory>.Instance.SpawnEnemy(EnemyType.Bowman1, new Vector3(6f, 0f, 0f), Vector3.zero).GetComponent<Character>();
+		var neutral = Singleton<EnemyFactory>.Instance.SpawnEnemy(EnemyType.Swordsman1, new Vector3(0f, 0f, -8f), Vector3.zero).GetComponent<FirstPersonMover>();
+		neutral.IsNeutral = true;
+		Do("wait 0.1");
+		var heard = new List<string>();
+		Singleton<GlobalEventManager>.Instance.AddEventListener<Character>("CharacterKilled", c => heard.Add(c.name + " alive " + c.IsAlive() + " enemies left " + tracker.HasLivingEnemies()));
+
+		Assert.True(tracker.IsPlayerAlive());
+		Assert.Equal(new[] { enemy, bowman }, tracker.GetEnemyCharacters());
+		Assert.Same(enemy, tracker.GetClosestLivingEnemyCharacter(player.transform.position));
+		Assert.Same(bowman, tracker.GetClosestLivingAllyTo(enemy));
+		Assert.Same(neutral, tracker.GetAllLivingCharactersOfType(EnemyType.Swordsman1).Last());
+		Assert.Same(enemy, tracker.GetEnemyAtClosestAngleInDirection(player, player.transform, 40f));
+		Assert.Equal(new[] { player, neutral }, tracker.GetLivingUprightCharactersAround(new Vector3(0f, 0f, -9f), 1.5f));
+		Assert.Equal(9f, tracker.GetDistanceToPlayer(new Vector3(0f, 0f, -1f)));
+
+		enemy.Kill(player);
+		Assert.Same(bowman, tracker.GetEnemyAtClosestAngleInDirection(player, player.transform, 40f));
+		Assert.Null(tracker.GetEnemyAtClosestAngleInDirection(player, player.transform, 30f));
+		bowman.Kill(player);
+		Assert.Equal(new[] { enemy.name + " alive False enemies left True", bowman.name + " alive False enemies left False" }, heard);
+		Assert.Equal(2, tracker.GetEnemyCharacters().Count);
+	}
+
+	[Fact]
+	public void EnergySource_FillsAtItsRateToTheMaximum_AndRefusesWhatItCannotPay() {
+		Boot();
+		var maxima = new List<int>();
+		Singleton<GlobalEventManager>.Instance.AddEventListener<int>("MaxEnergyChanged", maxima.Add);
+		EnergySource energy = new GameObject("Energy").AddComponent<EnergySource>();
+		energy.SetMaxEnergy(2);
+		energy.Consume(1.5f);
+		energy.Consume(1f);
+		Assert.False(energy.CanConsume(1f));
+		Assert.Equal(0.5f, energy.GetCurrentEnergy(), 3);
+
+		energy.SetFillRateMultiplier(2f);
+		Do("wait 0.5");
+		Assert.Equal(1f, energy.GetCurrentEnergy(), 1);
+		Do("wait 2");
+		Assert.Equal(2f, energy.GetCurrentEnergy(), 3);
+		Assert.Equal(new[] { 2 }, maxima);
 	}
 }

@@ -222,10 +222,13 @@ namespace UnityEngine {
 			Input.beginFrame();
 
 			_fixedAccumulator += Time.deltaTime;
+			float frameDeltaTime = Time.deltaTime;
 			while (Time.fixedDeltaTime > 0f && _fixedAccumulator >= Time.fixedDeltaTime) {
 				_fixedAccumulator -= Time.fixedDeltaTime;
+				Time.deltaTime = Time.fixedDeltaTime;
 				foreach (var mb in behaviours()) if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) send(mb, "FixedUpdate");
 			}
+			Time.deltaTime = frameDeltaTime;
 
 			foreach (var mb in behaviours()) {
 				if (mb._started || !mb.isActiveAndEnabled || mb._destroyed || !mb.gameObject._inScene) continue;

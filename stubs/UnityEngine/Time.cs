@@ -3,7 +3,8 @@
 namespace UnityEngine {
 	public static class Time {
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
+		/// <summary>The frame's scaled length; inside FixedUpdate the fixed step's, as in the engine.</summary>
+		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
