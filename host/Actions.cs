@@ -76,10 +76,13 @@ public static class Actions {
 
 	private static float parse(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-	/// <summary>Calls a public method of the scene's object of that type, as a UI button wired to it does.</summary>
+	/// <summary>
+	/// Calls a public method of the scene's object of that type (the player's own, if it has one: an animation event of
+	/// its model), as a UI button wired to it, or the engine's animation, does.
+	/// </summary>
 	public static object call(string typeAndMethod, string[] args) {
 		int dot = typeAndMethod.LastIndexOf('.');
-		Component target = GameScene.Find(typeAndMethod.Substring(0, dot));
+		Component target = findPlayersOwn(typeAndMethod.Substring(0, dot));
 		string methodName = typeAndMethod.Substring(dot + 1);
 		MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
 			.First(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
@@ -102,14 +105,19 @@ public static class Actions {
 	/// </summary>
 	private static void touch(string typeName, string otherName) {
 		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
-		Component target = GameScene.Find(typeName);
-		Component own = player == null ? null : player.GetComponentsInChildren<Component>().FirstOrDefault(c => c.GetType() == target.GetType());
-		target = own ?? target;
+		Component target = findPlayersOwn(typeName);
 		Component other = otherName == null ? player : findTypeOrNamed(otherName);
 		Collider collider = other.GetComponentInChildren<Collider>() ?? other.gameObject.AddComponent<BoxCollider>();
 		BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		bool exitOnly = target.GetType().GetMethod("OnTriggerEnter", any) == null && target.GetType().GetMethod("OnTriggerExit", any) != null;
 		target.SendMessage(exitOnly ? "OnTriggerExit" : "OnTriggerEnter", collider);
+	}
+
+	private static Component findPlayersOwn(string typeName) {
+		Component target = GameScene.Find(typeName);
+		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
+		Component own = player == null ? null : player.GetComponentsInChildren<Component>().FirstOrDefault(c => c.GetType() == target.GetType());
+		return own ?? target;
 	}
 
 	private static Component findTypeOrNamed(string name) {

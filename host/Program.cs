@@ -11,7 +11,11 @@ public static class Program {
 		Actions.RunSeconds(Actions.FrameTime);
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) {
-			Actions.Run(line);
+			try {
+				Actions.Run(line);
+			} catch (Exception e) {
+				Console.WriteLine("[host] cannot run '" + line + "': " + e.Message);
+			}
 		}
 		return 0;
 	}

@@ -1,13 +1,12 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// A walking mortar driven by its AI through the Character input flags: it turns by cursor
 /// movement, walks and strafes at MaxSpeed, and fires one shell per attack key press from FirePoint
 /// along FirePoint.forward at the velocity its AI set. Its Head (carrying FirePoint) turns
-/// relative to the body. It dies when it loses a vital part (head, torso or spine) or both legs.
+/// relative to the body.
 /// </summary>
-public class MortarWalker : Character
+public class MortarWalker : Walker
 {
 	public Transform Head;
 
@@ -89,23 +88,5 @@ public class MortarWalker : Character
 	public Vector3 GetFireDirection()
 	{
 		return FirePoint.forward;
-	}
-
-	public override void OnBodyPartsDamaged(MechBodyPart damagedBodyPart, List<MechBodyPart> disconnectedBodyParts, Vector3 impactDirection, int attackID, bool knockbackOnImpact, Character damageOrigin)
-	{
-		if (!IsAlive())
-		{
-			return;
-		}
-		base.OnBodyPartsDamaged(damagedBodyPart, disconnectedBodyParts, impactDirection, attackID, knockbackOnImpact, damageOrigin);
-		for (int i = 0; i < disconnectedBodyParts.Count; i++)
-		{
-			_damagedBodyParts[disconnectedBodyParts[i].PartType] = true;
-		}
-		if (_damagedBodyParts.ContainsKey(MechBodyPartType.Head) || _damagedBodyParts.ContainsKey(MechBodyPartType.Torso) || _damagedBodyParts.ContainsKey(MechBodyPartType.Spine)
-			|| (_damagedBodyParts.ContainsKey(MechBodyPartType.LeftLeg) && _damagedBodyParts.ContainsKey(MechBodyPartType.RightLeg)))
-		{
-			Kill(damageOrigin);
-		}
 	}
 }
