@@ -96,7 +96,8 @@ public static class Actions {
 	}
 
 	private static object convert(string value, Type type) =>
-		type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+		value == "null" && !type.IsValueType ? null
+			: type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
 	/// <summary>
 	/// The engine's OnTriggerEnter on the scene's object of a type (the player's own, if it has one), with the collider
