@@ -1,10 +1,10 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
+using static PrefabSetup;
 
 /// <summary>
 /// The chat mode's inspector values and prefabs a blank scene lacks: the login screen's link back to its setup screen
-/// (a cycle the blank scene does not close) and its failure message; the setup screen's slider ranges, its sliders and
+/// (a cycle the blank scene does not close) and its failure message; the setup screen's sliders and
 /// toggle wired to their handlers as the scene wires them, and the default coin rates; the coin, spawn and bet
 /// managers' timings, costs and limits; one audience row with one section in the stands, and the pooled audience
 /// section, spawn and cheer animators, name tag and emote sprite; the tweened parts of the bet pools (the interest
@@ -20,8 +20,6 @@ public static class ChatSetup {
 		login.LoginFailedMessage.AddComponent<Text>().text = "Login failed";
 		login.FailedMessageStartScale = 0.5f;
 		login.FailedMessageHash.TimeToTravel = 0.3f;
-		setupScreen.CoinsEarnedPerMinuteSlider.maxValue = 100f;
-		setupScreen.NewViewerStartingCoinsSlider.maxValue = 1000f;
 		setupScreen.CoinsEarnedPerMinuteSlider.onValueChanged.AddListener(_ => setupScreen.OnCoinsEarnedPerMinuteSliding());
 		setupScreen.NewViewerStartingCoinsSlider.onValueChanged.AddListener(_ => setupScreen.OnNewViewerStartingCoinsSliding());
 		setupScreen.SubscribersGuaranteedSelectionSlider.onValueChanged.AddListener(_ => setupScreen.OnSubscribersGuaranteedSelectionChanged());
@@ -44,7 +42,7 @@ public static class ChatSetup {
 		spawns.SecondsBetweenSpawns = 1f;
 		spawns.ReinforcementSpawnArea.transform.position = new Vector3(0f, 0f, 10f);
 		spawns.ReinforcementSpawnArea.transform.localScale = new Vector3(12f, 1f, 12f);
-		EnemyNameTag nameTag = prefab<EnemyNameTag>("EnemyNameTag", true, typeof(FollowWorldTransform));
+		EnemyNameTag nameTag = Prefab<EnemyNameTag>("EnemyNameTag", true, typeof(FollowWorldTransform));
 		emoteSprite(nameTag.EmoteSprite);
 		spawns.TwitchEnemyNameTagPool.Prefab = nameTag.transform;
 
@@ -60,14 +58,14 @@ public static class ChatSetup {
 		emotes.ForwardOffset = 2f;
 		emotes.RightOffset = 3f;
 		emotes.EmoteSpawnOffset = new Vector3(0f, 2f, 0f);
-		emotes.AudienceEmoteSpritePool.Prefab = emoteSprite(prefab<TwitchAudienceEmoteSprite>("AudienceEmoteSprite", false, typeof(SpriteRenderer), typeof(DestroyPooledAfterWait))).transform;
+		emotes.AudienceEmoteSpritePool.Prefab = emoteSprite(Prefab<TwitchAudienceEmoteSprite>("AudienceEmoteSprite", false, typeof(SpriteRenderer), typeof(DestroyPooledAfterWait))).transform;
 
 		configureAudience();
 		configureBetScreens(ui);
 
 		TwitchEnemyVoteUI vote = ui.TwitchEnemyVoteUI;
 		vote.VoteLetters = new[] { "A", "B", "C", "D", "E", "F", "G", "H" };
-		vote.UsernamePrefab = prefab<TwitchUsernameDisplay>("VoteUsername", true, typeof(Text), typeof(ITweenMover));
+		vote.UsernamePrefab = Prefab<TwitchUsernameDisplay>("VoteUsername", true, typeof(Text), typeof(ITweenMover));
 		vote.VoteDisplayPrefab.UsernameMoveHash.TimeToTravel = 0.3f;
 		vote.VoteDisplayPrefab.UsernameSpacing = new Vector2(0f, -20f);
 		ui.TwitchCloneCreatedUI.gameObject.AddComponent<Animator>();
@@ -84,7 +82,7 @@ public static class ChatSetup {
 		row.Sections = new[] { section };
 		audience.AudienceRows = new[] { row };
 
-		AudienceSectionAnimated animatedSection = prefab<AudienceSectionAnimated>("AudienceSectionAnimated", false);
+		AudienceSectionAnimated animatedSection = Prefab<AudienceSectionAnimated>("AudienceSectionAnimated", false);
 		using (Engine.PrefabScope()) {
 			for (int i = 0; i < 6; i++) {
 				var member = new GameObject("AudienceMember" + i).transform;
@@ -95,20 +93,20 @@ public static class ChatSetup {
 		}
 		audience.AudienceAnimatedSectionPool.Prefab = animatedSection.transform;
 
-		AudienceSpawnEnemyAnimator spawnAnimator = prefab<AudienceSpawnEnemyAnimator>("AudienceSpawnEnemyAnimator", false, typeof(ITweenMover), typeof(Animator));
+		AudienceSpawnEnemyAnimator spawnAnimator = Prefab<AudienceSpawnEnemyAnimator>("AudienceSpawnEnemyAnimator", false, typeof(ITweenMover), typeof(Animator));
 		spawnAnimator.MoveToSpawnPositionHash.TimeToTravel = 1f;
 		spawnAnimator.MoveBackHash.TimeToTravel = 1f;
 		spawnAnimator.RotateBackHash.TimeToTravel = 0.5f;
 		spawnAnimator.SpawnInstantiationTime = 0.5f;
 		spawnAnimator.SpawnWaitAfterInstantiateTime = 0.5f;
 		audience.AudienceSpawnEnemyAnimatorPool.Prefab = spawnAnimator.transform;
-		audience.AudienceCheerAnimatorPool.Prefab = prefab<AudienceCheerAnimator>("AudienceCheerAnimator", false, typeof(Animator)).transform;
+		audience.AudienceCheerAnimatorPool.Prefab = Prefab<AudienceCheerAnimator>("AudienceCheerAnimator", false, typeof(Animator)).transform;
 	}
 
 	/// <summary>The bet pools' rows and the bet win screens' name labels: tweened UI prefabs; the win screens' timings.</summary>
 	private static void configureBetScreens(GameUIRoot ui) {
 		foreach (TwitchBetPoolDisplay pool in new TwitchBetPoolDisplay[] { ui.TwitchKillerBetPoolDisplay, ui.TwitchGameOverBetPoolDisplay }) {
-			TwitchBetAlternativeDisplay row = prefab<TwitchBetAlternativeDisplay>("BetAlternative", true, typeof(ITweenMover), typeof(Animator));
+			TwitchBetAlternativeDisplay row = Prefab<TwitchBetAlternativeDisplay>("BetAlternative", true, typeof(ITweenMover), typeof(Animator));
 			row.MoveHash.TimeToTravel = 0.3f;
 			row.NewBetScaleHash.TimeToTravel = 0.3f;
 			pool.BetAlternativePrefab = row;
@@ -119,7 +117,7 @@ public static class ChatSetup {
 			pool.DigitsBeforeScootingToLeft = 4;
 		}
 		foreach (TwitchBetWinUI winScreen in new[] { ui.TwitchKillerBetWinUI, ui.TwitchGameOverBetWinUI }) {
-			TwitchBetWinUsername username = prefab<TwitchBetWinUsername>("BetWinUsername", true, typeof(ITweenMover));
+			TwitchBetWinUsername username = Prefab<TwitchBetWinUsername>("BetWinUsername", true, typeof(ITweenMover));
 			username.ScaleUpHash.TimeToTravel = 0.3f;
 			winScreen.UsernamePrefab = username;
 			winScreen.NoWinnersScaleHash.TimeToTravel = 0.3f;
@@ -139,16 +137,5 @@ public static class ChatSetup {
 		sprite.TimeToScaleUp = 0.3f;
 		sprite.WobbleTime = 0.5f;
 		return sprite;
-	}
-
-	/// <summary>A prefab (outside the scene) holding T and the given parts, its blank fields filled as the scene loader does.</summary>
-	private static T prefab<T>(string name, bool isUi, params Type[] parts) where T : Component {
-		using (Engine.PrefabScope()) {
-			GameObject prefabObject = isUi ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-			foreach (Type part in parts) prefabObject.AddComponent(part);
-			T main = prefabObject.AddComponent<T>();
-			foreach (MonoBehaviour component in prefabObject.GetComponents<MonoBehaviour>()) BlankScene.Fill(component, prefabObject.transform, true, 0);
-			return main;
-		}
 	}
 }

@@ -1,6 +1,6 @@
-using System;
 using PicaVoxel;
 using UnityEngine;
+using static PrefabSetup;
 
 /// <summary>
 /// The combat parts a blank scene lacks: the player prefab is the player's side (IsPlayer) and
@@ -53,10 +53,10 @@ public static class CombatSetup {
 		arrow.DeflectKnockBackVelocity = 4f;
 		arrow.DeflectKnockBackDistance = 0.5f;
 		arrow.RangeToMakeFlyBySound = 3f;
-		arrow.BladeTransform = child(arrowObject.transform, "Blade", new Vector3(0f, 0f, 0.4f));
+		arrow.BladeTransform = Child(arrowObject.transform, "Blade", new Vector3(0f, 0f, 0.4f));
 		arrow.BladeCutArea = arrow.BladeTransform.gameObject.AddComponent<BladeCutArea>();
-		arrow.BladeCutArea.EdgePoint1 = child(arrow.BladeTransform, "EdgePoint1", new Vector3(-0.05f, 0f, 0f));
-		arrow.BladeCutArea.EdgePoint2 = child(arrow.BladeTransform, "EdgePoint2", new Vector3(0.05f, 0f, 0f));
+		arrow.BladeCutArea.EdgePoint1 = Child(arrow.BladeTransform, "EdgePoint1", new Vector3(-0.05f, 0f, 0f));
+		arrow.BladeCutArea.EdgePoint2 = Child(arrow.BladeTransform, "EdgePoint2", new Vector3(0.05f, 0f, 0f));
 		return arrowObject.transform;
 	}
 
@@ -93,7 +93,7 @@ public static class CombatSetup {
 	private static void fillSeveredBodyPart(Transform prefab) {
 		prefab.gameObject.AddComponent<Rigidbody>();
 		prefab.gameObject.AddComponent<PlaySoundOnHitGround>();
-		Transform volume = child(prefab, "Volume", Vector3.zero);
+		Transform volume = Child(prefab, "Volume", Vector3.zero);
 		volume.gameObject.AddComponent<Volume>();
 		MechBodyPart part = volume.gameObject.AddComponent<MechBodyPart>();
 		part.ParentConnection = new BodyPartConnection();
@@ -101,15 +101,8 @@ public static class CombatSetup {
 	}
 
 	private static SwordLineRenderer trailRenderer(Transform parent) {
-		Transform trail = child(parent, "SwordLineRenderer", Vector3.zero);
+		Transform trail = Child(parent, "SwordLineRenderer", Vector3.zero);
 		trail.gameObject.AddComponent<LineRenderer>();
 		return trail.gameObject.AddComponent<SwordLineRenderer>();
-	}
-
-	private static Transform child(Transform parent, string name, Vector3 localPosition) {
-		Transform transform = new GameObject(name).transform;
-		transform.SetParent(parent, false);
-		transform.localPosition = localPosition;
-		return transform;
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static PrefabSetup;
 
 /// <summary>
 /// The garbage parts a blank scene lacks: a GarbageTarget on the player, every enemy and the
@@ -13,7 +14,7 @@ public static class PartsSetup {
 		addGarbageTarget(Singleton<SeveredVolumeGenerator>.Instance.SeveredBodyPartPrefab.Prefab);
 		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) addGarbageTarget(enemy.EnemyPrefab);
 		GarbageManager garbageManager = Singleton<GarbageManager>.Instance;
-		garbageManager.CleanerRobotPrefab = BuildGarbageRobotPrefab("CleanerRobot", typeof(AIGarbageRobotController));
+		garbageManager.CleanerRobotPrefab = buildGarbageRobotPrefab("CleanerRobot", typeof(AIGarbageRobotController));
 		garbageManager.NumCleanerRobots = 2;
 		garbageManager.NumEscapeRobots = 3;
 		garbageManager.EscapeRobotOffset = new Vector3(3f, 2f, 0f);
@@ -24,27 +25,19 @@ public static class PartsSetup {
 	}
 
 	/// <summary>A garbage robot: GarbageRobot with the given controller, speaker, rigidbody and GarbageTarget, its other fields blank.</summary>
-	public static Transform BuildGarbageRobotPrefab(string name, Type controllerType) {
-		using (Engine.PrefabScope()) {
-			var robot = new GameObject(name);
-			robot.AddComponent<Rigidbody>();
-			robot.AddComponent<GarbageTarget>();
-			robot.AddComponent<EnemySpeaker>();
-			robot.AddComponent(controllerType);
-			GarbageRobot garbageRobot = robot.AddComponent<GarbageRobot>();
-			foreach (MonoBehaviour component in robot.GetComponents<MonoBehaviour>()) BlankScene.Fill(component, robot.transform, true, 0);
-			garbageRobot.MaxSpeed = 10f;
-			garbageRobot.MoveStopDistance = 0.5f;
-			garbageRobot.RadiusToPickUpGarbage = 3f;
-			garbageRobot.MaxPiecesToPickUp = 4;
-			garbageRobot.RotationSpeed = 5f;
-			return robot.transform;
-		}
+	private static Transform buildGarbageRobotPrefab(string name, Type controllerType) {
+		GarbageRobot garbageRobot = Prefab<GarbageRobot>(name, false, typeof(Rigidbody), typeof(GarbageTarget), typeof(EnemySpeaker), controllerType);
+		garbageRobot.MaxSpeed = 10f;
+		garbageRobot.MoveStopDistance = 0.5f;
+		garbageRobot.RadiusToPickUpGarbage = 3f;
+		garbageRobot.MaxPiecesToPickUp = 4;
+		garbageRobot.RotationSpeed = 5f;
+		return garbageRobot.transform;
 	}
 
 	/// <summary>The escape robots come from EnemyFactory's EscapeGarbageRobot row; it is added, or its prefab replaced, when it lacks the escape controller.</summary>
 	private static void ensureEscapeRobotRow(EnemyFactory enemyFactory) {
-		Transform prefab = BuildGarbageRobotPrefab("EscapeGarbageRobot", typeof(AIGarbageRobotEscapeController));
+		Transform prefab = buildGarbageRobotPrefab("EscapeGarbageRobot", typeof(AIGarbageRobotEscapeController));
 		prefab.GetComponent<GarbageRobot>().CharacterType = EnemyType.EscapeGarbageRobot;
 		foreach (EnemyConfiguration row in enemyFactory.Enemies) {
 			if (row.EnemyType != EnemyType.EscapeGarbageRobot) continue;

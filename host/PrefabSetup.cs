@@ -59,7 +59,7 @@ public static class PrefabSetup {
 		using (Engine.PrefabScope()) {
 			FirstPersonMover player = newMover("Player", buildCharacterModel(true));
 			player.gameObject.AddComponent<PlayerInputController>();
-			Transform camera = child(player.CameraHolderTransform, "PlayerCamera", Vector3.zero);
+			Transform camera = Child(player.CameraHolderTransform, "PlayerCamera", Vector3.zero);
 			camera.gameObject.tag = "MainCamera";
 			player.PlayerCamera = camera.gameObject.AddComponent<Camera>();
 			PlayerCameraMover cameraMover = camera.gameObject.AddComponent<PlayerCameraMover>();
@@ -126,7 +126,7 @@ public static class PrefabSetup {
 		describe(walker, type);
 		walker.MaxSpeed = 2f;
 		walker.MinionType = EnemyType.Swordsman1;
-		walker.MinionSpawnPoints = new[] { child(walker.transform, "MinionSpawnLeft", new Vector3(-2f, 0f, 1f)), child(walker.transform, "MinionSpawnRight", new Vector3(2f, 0f, 1f)) };
+		walker.MinionSpawnPoints = new[] { Child(walker.transform, "MinionSpawnLeft", new Vector3(-2f, 0f, 1f)), Child(walker.transform, "MinionSpawnRight", new Vector3(2f, 0f, 1f)) };
 		walkerObject.AddComponent<AISummonWalker>().SummonInterval = range(8f, 12f);
 		MechBodyPart torso = bodyPart(walker.transform, MechBodyPartType.Torso, new Vector3(-0.5f, 1f, -0.5f), 10, 5, 10, null);
 		bodyPart(walker.transform, MechBodyPartType.Head, new Vector3(-0.2f, 1.5f, -0.2f), 4, 3, 4, torso);
@@ -147,16 +147,15 @@ public static class PrefabSetup {
 	/// <summary>A FirstPersonMover with its rigidbody, camera holder and movement values, wearing the given model.</summary>
 	private static FirstPersonMover newMover(string name, CharacterModel model) {
 		var moverObject = new GameObject(name);
-		moverObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+		moverObject.AddComponent<Rigidbody>();
 		FirstPersonMover mover = moverObject.AddComponent<FirstPersonMover>();
 		mover.CharacterModelPrefab = model;
-		mover.CameraHolderTransform = child(mover.transform, "CameraHolder", new Vector3(0f, 1.5f, 0f));
+		mover.CameraHolderTransform = Child(mover.transform, "CameraHolder", new Vector3(0f, 1.5f, 0f));
 		mover.NumFramesToSumCursorMovements = 5;
 		mover.MaxLegsRotation = 45f;
 		mover.AttackSpeed = 1f;
 		mover.CursorRotationSpeedHorizontal = 1f;
 		mover.CursorRotationSpeedVertical = 1f;
-		mover.CollisionRadius = 0.5f;
 		mover.VelocityKnockbackOnImpact = 8f;
 		mover.DistanceToKnockback = 1f;
 		mover.ArrowRotationPerScrollWheelDelta = 10f;
@@ -165,7 +164,6 @@ public static class PrefabSetup {
 		mover.JumpVelocity = new Vector3(0f, 8f, 0f);
 		mover.KickVelocityMagnitude = 8f;
 		mover.KickedVelocityMagnitude = 12f;
-		mover.MaxDistanceToKick = 2f;
 		mover.KickedTimeToStayDown = 1.5f;
 		mover.HammerIdleRightFractionPerRotation = 0.01f;
 		mover.HammerIdleRightFractionPerMoveRight = 0.5f;
@@ -180,12 +178,12 @@ public static class PrefabSetup {
 		var modelObject = new GameObject("CharacterModel");
 		CharacterModel model = modelObject.AddComponent<CharacterModel>();
 		model.PatternColor = _patternColor;
-		model.LegsTransform = child(model.transform, "Legs", Vector3.zero);
+		model.LegsTransform = Child(model.transform, "Legs", Vector3.zero);
 		model.LegsAnimator = model.LegsTransform.gameObject.AddComponent<Animator>();
-		model.SpineTransform = child(model.transform, "Spine", Vector3.zero);
-		model.TorsoTransform = child(model.SpineTransform, "Torso", new Vector3(0f, 0.8f, 0f));
+		model.SpineTransform = Child(model.transform, "Spine", Vector3.zero);
+		model.TorsoTransform = Child(model.SpineTransform, "Torso", new Vector3(0f, 0.8f, 0f));
 		model.UpperAnimator = model.TorsoTransform.gameObject.AddComponent<Animator>();
-		model.FloorCollider = child(model.LegsTransform, "FloorCollider", Vector3.zero);
+		model.FloorCollider = Child(model.LegsTransform, "FloorCollider", Vector3.zero);
 		model.FloorCollider.gameObject.AddComponent<BoxCollider>();
 
 		MechBodyPart torso = bodyPart(model.TorsoTransform, MechBodyPartType.Torso, new Vector3(-0.3f, 0f, -0.15f), 6, 5, 3, null);
@@ -193,22 +191,22 @@ public static class PrefabSetup {
 		bodyPart(model.TorsoTransform, MechBodyPartType.Head, new Vector3(-0.15f, 0.5f, -0.15f), 3, 3, 3, torso);
 		MechBodyPart leftArm = bodyPart(model.TorsoTransform, MechBodyPartType.LeftArm, new Vector3(-0.5f, 0f, -0.1f), 2, 5, 2, torso);
 		MechBodyPart rightArm = bodyPart(model.TorsoTransform, MechBodyPartType.RightArm, new Vector3(0.3f, 0f, -0.1f), 2, 5, 2, torso);
-		model.LowerLegLeft = child(bodyPart(model.LegsTransform, MechBodyPartType.LeftLeg, new Vector3(-0.2f, 0f, -0.1f), 2, 6, 2, spine).transform, "LowerLegLeft", new Vector3(0.1f, 0.1f, 0.1f));
-		model.LowerLegRight = child(bodyPart(model.LegsTransform, MechBodyPartType.RightLeg, new Vector3(0f, 0f, -0.1f), 2, 6, 2, spine).transform, "LowerLegRight", new Vector3(0.1f, 0.1f, 0.1f));
+		model.LowerLegLeft = Child(bodyPart(model.LegsTransform, MechBodyPartType.LeftLeg, new Vector3(-0.2f, 0f, -0.1f), 2, 6, 2, spine).transform, "LowerLegLeft", new Vector3(0.1f, 0.1f, 0.1f));
+		model.LowerLegRight = Child(bodyPart(model.LegsTransform, MechBodyPartType.RightLeg, new Vector3(0f, 0f, -0.1f), 2, 6, 2, spine).transform, "LowerLegRight", new Vector3(0.1f, 0.1f, 0.1f));
 		paintPattern(torso);
 
-		Transform rightHand = child(rightArm.transform, "RightHand", new Vector3(0.1f, 0f, 0.2f));
-		Transform leftHand = child(leftArm.transform, "LeftHand", new Vector3(0.1f, 0f, 0.2f));
+		Transform rightHand = Child(rightArm.transform, "RightHand", new Vector3(0.1f, 0f, 0.2f));
+		Transform leftHand = Child(leftArm.transform, "LeftHand", new Vector3(0.1f, 0f, 0.2f));
 		model.WeaponModels = new[] { buildSword(rightHand), buildBow(leftHand), buildHammer(rightHand) };
 		model.WeaponModels[1].gameObject.SetActive(false);
 		model.WeaponModels[2].gameObject.SetActive(false);
-		model.ArrowHolder = child(leftHand, "ArrowHolder", new Vector3(0f, 0f, 0.3f));
+		model.ArrowHolder = Child(leftHand, "ArrowHolder", new Vector3(0f, 0f, 0.3f));
 		model.ArrowHolder.gameObject.SetActive(false);
 
-		model.JetpackVFX = child(model.TorsoTransform, "JetpackVFX", new Vector3(0f, 0.2f, -0.3f)).gameObject.AddComponent<JetpackVFX>();
+		model.JetpackVFX = Child(model.TorsoTransform, "JetpackVFX", new Vector3(0f, 0.2f, -0.3f)).gameObject.AddComponent<JetpackVFX>();
 		model.JetpackVFX.FlameParticleSystems = new ParticleSystem[0];
 		if (withConstructionProps) {
-			model.ConstructionProps = child(model.transform, "ConstructionProps", Vector3.zero).gameObject.AddComponent<ConstructionProps>();
+			model.ConstructionProps = Child(model.transform, "ConstructionProps", Vector3.zero).gameObject.AddComponent<ConstructionProps>();
 			model.ConstructionProps.UpperConstructionController = new RuntimeAnimatorController { name = "UpperConstruction" };
 			model.ConstructionProps.LowerConstructionController = new RuntimeAnimatorController { name = "LowerConstruction" };
 		}
@@ -220,10 +218,10 @@ public static class PrefabSetup {
 		WeaponModel sword = weapon(hand, "Sword", WeaponType.Sword);
 		Transform blade = bladeVolume(sword.transform, 1, 10, 1);
 		SwordHitArea hitArea = blade.gameObject.AddComponent<SwordHitArea>();
-		hitArea.EdgePoint1 = child(blade, "EdgePoint1", new Vector3(0.05f, 0f, 0.05f));
-		hitArea.EdgePoint2 = child(blade, "EdgePoint2", new Vector3(0.05f, 1f, 0.05f));
+		hitArea.EdgePoint1 = Child(blade, "EdgePoint1", new Vector3(0.05f, 0f, 0.05f));
+		hitArea.EdgePoint2 = Child(blade, "EdgePoint2", new Vector3(0.05f, 1f, 0.05f));
 		sword.MeleeImpactArea = hitArea;
-		Transform blockArea = child(blade, "SwordBlockArea", new Vector3(0.05f, 0.5f, 0.05f));
+		Transform blockArea = Child(blade, "SwordBlockArea", new Vector3(0.05f, 0.5f, 0.05f));
 		blockArea.gameObject.AddComponent<BoxCollider>();
 		blockArea.gameObject.AddComponent<SwordBlockArea>().SwordHitArea = hitArea;
 		sword.PartsToDrop = new[] { blade };
@@ -235,7 +233,7 @@ public static class PrefabSetup {
 		Transform head = bladeVolume(hammer.transform, 3, 3, 3);
 		head.localPosition = new Vector3(-0.15f, 0.8f, -0.15f);
 		HammerImpactMeleeArea impactArea = head.gameObject.AddComponent<HammerImpactMeleeArea>();
-		impactArea.ImpactCenterPoint = child(head, "ImpactCenterPoint", new Vector3(0.15f, 0.15f, 0.15f));
+		impactArea.ImpactCenterPoint = Child(head, "ImpactCenterPoint", new Vector3(0.15f, 0.15f, 0.15f));
 		impactArea.NumOfPieces = 3;
 		hammer.MeleeImpactArea = impactArea;
 		hammer.PartsToDrop = new[] { head };
@@ -249,20 +247,20 @@ public static class PrefabSetup {
 	}
 
 	private static WeaponModel weapon(Transform hand, string name, WeaponType type) {
-		WeaponModel weaponModel = child(hand, name, Vector3.zero).gameObject.AddComponent<WeaponModel>();
+		WeaponModel weaponModel = Child(hand, name, Vector3.zero).gameObject.AddComponent<WeaponModel>();
 		weaponModel.WeaponType = type;
 		return weaponModel;
 	}
 
 	/// <summary>A weapon's voxel piece (a trigger volume, not a body part).</summary>
 	private static Transform bladeVolume(Transform parent, int x, int y, int z) {
-		Volume volume = volumeOn(child(parent, "Volume", Vector3.zero), x, y, z, Color.gray);
+		Volume volume = volumeOn(Child(parent, "Volume", Vector3.zero), x, y, z, Color.gray);
 		return volume.transform;
 	}
 
 	/// <summary>A body part: a solid volume of x*y*z voxels at the local position, joined to its parent part where they touch.</summary>
 	private static MechBodyPart bodyPart(Transform bone, MechBodyPartType type, Vector3 localPosition, int x, int y, int z, MechBodyPart parentPart) {
-		Transform partTransform = child(bone, type.ToString(), localPosition);
+		Transform partTransform = Child(bone, type.ToString(), localPosition);
 		volumeOn(partTransform, x, y, z, Color.white);
 		MechBodyPart part = partTransform.gameObject.AddComponent<MechBodyPart>();
 		part.PartType = type;
@@ -312,14 +310,14 @@ public static class PrefabSetup {
 	private static Transform buildLevel(string name, Dictionary<EnemyType, int> counts) {
 		using (Engine.PrefabScope()) {
 			Transform level = new GameObject(name).transform;
-			Transform floor = child(level, "ArenaFloor", new Vector3(0f, -0.5f, 10f));
+			Transform floor = Child(level, "ArenaFloor", new Vector3(0f, -0.5f, 10f));
 			floor.localScale = new Vector3(40f, 1f, 40f);
 			floor.gameObject.tag = "Environment";
 			floor.gameObject.AddComponent<BoxCollider>();
 			List<EnemyType> slots = counts.SelectMany(c => Enumerable.Repeat(c.Key, c.Value)).ToList();
 			for (int i = 0; i < slots.Count; i++) {
 				float angle = Mathf.PI * 2f * i / slots.Count;
-				child(level, "SpawnPoint" + slots[i], new Vector3(Mathf.Sin(angle) * 10f, 0f, 10f + Mathf.Cos(angle) * 10f)).gameObject.AddComponent<SpawnPoint>().EnemyType = slots[i];
+				Child(level, "SpawnPoint" + slots[i], new Vector3(Mathf.Sin(angle) * 10f, 0f, 10f + Mathf.Cos(angle) * 10f)).gameObject.AddComponent<SpawnPoint>().EnemyType = slots[i];
 			}
 			return level;
 		}
@@ -340,7 +338,7 @@ public static class PrefabSetup {
 		lift.TweenProxy.gameObject.AddComponent<ITweenMover>();
 		lift.ExitTrigger.Lift = lift;
 		lift.ExitTrigger.gameObject.AddComponent<BoxCollider>();
-		Transform enterTrigger = child(lift.transform, "ArenaLiftEnterTrigger", Vector3.zero);
+		Transform enterTrigger = Child(lift.transform, "ArenaLiftEnterTrigger", Vector3.zero);
 		enterTrigger.gameObject.AddComponent<BoxCollider>();
 		enterTrigger.gameObject.AddComponent<ArenaLiftEnterTrigger>().Lift = lift;
 
@@ -360,10 +358,10 @@ public static class PrefabSetup {
 	}
 
 	private static EndlessHighScoreDisplay highScoreRow(Transform table, string name) {
-		EndlessHighScoreDisplay row = child(table, name, Vector3.zero).gameObject.AddComponent<EndlessHighScoreDisplay>();
+		EndlessHighScoreDisplay row = Child(table, name, Vector3.zero).gameObject.AddComponent<EndlessHighScoreDisplay>();
 		row.gameObject.AddComponent<Animator>();
-		row.LevelReachedLabel = child(row.transform, "LevelReachedLabel", Vector3.zero).gameObject.AddComponent<Text>();
-		row.HumanNameLabel = child(row.transform, "HumanNameLabel", Vector3.zero).gameObject.AddComponent<Text>();
+		row.LevelReachedLabel = Child(row.transform, "LevelReachedLabel", Vector3.zero).gameObject.AddComponent<Text>();
+		row.HumanNameLabel = Child(row.transform, "HumanNameLabel", Vector3.zero).gameObject.AddComponent<Text>();
 		row.WaitBeforeShowingPlayerName = 1f;
 		return row;
 	}
@@ -372,10 +370,21 @@ public static class PrefabSetup {
 
 	private static MinMaxRange range(float min, float max) => new MinMaxRange { Min = min, Max = max };
 
-	private static Transform child(Transform parent, string name, Vector3 localPosition) {
+	public static Transform Child(Transform parent, string name, Vector3 localPosition) {
 		Transform transform = new GameObject(name).transform;
 		transform.SetParent(parent, false);
 		transform.localPosition = localPosition;
 		return transform;
+	}
+
+	/// <summary>A prefab (outside the scene) holding T and the given parts, its blank fields filled as the scene loader does.</summary>
+	public static T Prefab<T>(string name, bool isUi, params Type[] parts) where T : Component {
+		using (Engine.PrefabScope()) {
+			GameObject prefabObject = isUi ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+			foreach (Type part in parts) prefabObject.AddComponent(part);
+			T main = prefabObject.AddComponent<T>();
+			foreach (MonoBehaviour component in prefabObject.GetComponents<MonoBehaviour>()) BlankScene.Fill(component, prefabObject.transform, true, 0);
+			return main;
+		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Sound and speech values the blank scene lacks: the speech table's resource name; one SpeakerDefinition per

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using static PrefabSetup;
 
 /// <summary>
 /// The story scenes' parts the code looks up and the blank scene lacks: the Animators the cutscenes play (their clips
@@ -34,9 +35,9 @@ public static class StorySetup {
 	private static GarbageBotEscapeScene buildGarbageBotEscapeScene() {
 		using (Engine.PrefabScope()) {
 			GarbageBotEscapeScene scene = blank<GarbageBotEscapeScene>(new GameObject("GarbageBotEscapeScene"));
-			scene.GarbageBotTravelPoints = new[] { child(scene.TravelPointsRoot.transform, "TravelPoint1", new Vector3(0f, 15f, 10f)),
-				child(scene.TravelPointsRoot.transform, "TravelPoint2", new Vector3(0f, 15f, 30f)) };
-			SpeedingBuildingContainer band = blank<SpeedingBuildingContainer>(child(scene.transform, "SpeedingBuildings", Vector3.zero).gameObject);
+			scene.GarbageBotTravelPoints = new[] { Child(scene.TravelPointsRoot.transform, "TravelPoint1", new Vector3(0f, 15f, 10f)),
+				Child(scene.TravelPointsRoot.transform, "TravelPoint2", new Vector3(0f, 15f, 30f)) };
+			SpeedingBuildingContainer band = blank<SpeedingBuildingContainer>(Child(scene.transform, "SpeedingBuildings", Vector3.zero).gameObject);
 			band.BuildingMinZ.localPosition = new Vector3(0f, 0f, 40f);
 			band.BuildingMaxZ.localPosition = new Vector3(0f, 0f, 80f);
 			band.BuildingTravelSpeed = 20f;
@@ -53,8 +54,8 @@ public static class StorySetup {
 	/// <summary>A building 10 long in z; the hideout is one too, with its route down the shaft and its rooms.</summary>
 	private static SpeedingBuilding building(GameObject gameObject) {
 		SpeedingBuilding building = gameObject.AddComponent<SpeedingBuilding>();
-		building.MinZTransform = child(building.transform, "MinZ", new Vector3(0f, 0f, -5f));
-		building.MaxZTransform = child(building.transform, "MaxZ", new Vector3(0f, 0f, 5f));
+		building.MinZTransform = Child(building.transform, "MinZ", new Vector3(0f, 0f, -5f));
+		building.MaxZTransform = Child(building.transform, "MaxZ", new Vector3(0f, 0f, 5f));
 		return building;
 	}
 
@@ -62,8 +63,8 @@ public static class StorySetup {
 		GameObject hideoutObject = new GameObject("HideoutBuilding");
 		building(hideoutObject);
 		HideoutBuilding hideout = blank<HideoutBuilding>(hideoutObject);
-		hideout.GarbageBotTravelPoints = new[] { child(hideout.TravelPointsRoot.transform, "ShaftTop", new Vector3(0f, 15f, 0f)),
-			child(hideout.TravelPointsRoot.transform, "ShaftBottom", new Vector3(0f, 3f, 0f)) };
+		hideout.GarbageBotTravelPoints = new[] { Child(hideout.TravelPointsRoot.transform, "ShaftTop", new Vector3(0f, 15f, 0f)),
+			Child(hideout.TravelPointsRoot.transform, "ShaftBottom", new Vector3(0f, 3f, 0f)) };
 		hideout.PlayerParentMoveTime = 1f;
 		hideout.CameraReparentTime = 1f;
 		hideout.UnderRoomAnimator.gameObject.AddComponent<HideoutAnimationTrigger>();
@@ -76,8 +77,8 @@ public static class StorySetup {
 			GameObject stationObject = new GameObject("CentauriStationScene");
 			stationObject.AddComponent<Animator>();
 			CentauriStationScene scene = blank<CentauriStationScene>(stationObject);
-			scene.JetpackSpawnPoints = new[] { child(scene.transform, "JetpackSpawn1", new Vector3(-5f, 30f, 60f)), child(scene.transform, "JetpackSpawn2", new Vector3(5f, 30f, 60f)) };
-			scene.JetpackDestinationPoints = new[] { child(scene.transform, "JetpackDestination1", new Vector3(-20f, 10f, 20f)), child(scene.transform, "JetpackDestination2", new Vector3(20f, 10f, 20f)) };
+			scene.JetpackSpawnPoints = new[] { Child(scene.transform, "JetpackSpawn1", new Vector3(-5f, 30f, 60f)), Child(scene.transform, "JetpackSpawn2", new Vector3(5f, 30f, 60f)) };
+			scene.JetpackDestinationPoints = new[] { Child(scene.transform, "JetpackDestination1", new Vector3(-20f, 10f, 20f)), Child(scene.transform, "JetpackDestination2", new Vector3(20f, 10f, 20f)) };
 			GameObject bot = new GameObject("CentauriJetpacker");
 			bot.AddComponent<CentauriJetpackMover>().MoveSpeed = 20f;
 			scene.CentauriJetpackerPrefab = new PooledPrefab { Prefab = bot.transform };
@@ -98,7 +99,7 @@ public static class StorySetup {
 	/// <summary>A pillar at the arena's edge that rises 5 over a second, lifting the enemy nearest it.</summary>
 	private static void addPillar(Transform level) {
 		using (Engine.PrefabScope()) {
-			DramaticPillar pillar = blank<DramaticPillar>(child(level, "DramaticPillar", new Vector3(0f, 0f, 20f)).gameObject);
+			DramaticPillar pillar = blank<DramaticPillar>(Child(level, "DramaticPillar", new Vector3(0f, 0f, 20f)).gameObject);
 			pillar.PillarMover.gameObject.AddComponent<ITweenMover>();
 			pillar.PillarMover.EndLocalPosition = new Vector3(0f, 5f, 0f);
 			pillar.PillarMover.MoveHash.TimeToTravel = 1f;
@@ -115,15 +116,8 @@ public static class StorySetup {
 	}
 
 	private static GameObject trigger(Transform parent) {
-		Transform transform = child(parent, "Trigger", Vector3.zero);
+		Transform transform = Child(parent, "Trigger", Vector3.zero);
 		transform.gameObject.AddComponent<BoxCollider>();
 		return transform.gameObject;
-	}
-
-	private static Transform child(Transform parent, string name, Vector3 localPosition) {
-		Transform transform = new GameObject(name).transform;
-		transform.SetParent(parent, false);
-		transform.localPosition = localPosition;
-		return transform;
 	}
 }

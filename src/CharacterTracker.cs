@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -134,43 +135,12 @@ public class CharacterTracker : Singleton<CharacterTracker>
 	/// </summary>
 	public Character GetClosestLivingAllyTo(FirstPersonMover character)
 	{
-		Character closest = null;
-		float closestDistance = float.MaxValue;
-		for (int i = 0; i < _characters.Count; i++)
-		{
-			Character other = _characters[i];
-			if (!isLiving(other) || other == character || !character.IsOnSameTeam(other))
-			{
-				continue;
-			}
-			float distance = Vector3.Distance(other.transform.position, character.transform.position);
-			if (distance < closestDistance)
-			{
-				closestDistance = distance;
-				closest = other;
-			}
-		}
-		return closest;
+		return closestLiving(character.transform.position, other => other != character && character.IsOnSameTeam(other));
 	}
 
 	public Character GetClosestLivingEnemyCharacter(Vector3 position)
 	{
-		Character closest = null;
-		float closestDistance = float.MaxValue;
-		for (int i = 0; i < _characters.Count; i++)
-		{
-			if (!isLiving(_characters[i]) || !isEnemy(_characters[i]))
-			{
-				continue;
-			}
-			float distance = Vector3.Distance(_characters[i].transform.position, position);
-			if (distance < closestDistance)
-			{
-				closestDistance = distance;
-				closest = _characters[i];
-			}
-		}
-		return closest;
+		return closestLiving(position, isEnemy);
 	}
 
 	/// <summary>
@@ -210,6 +180,26 @@ public class CharacterTracker : Singleton<CharacterTracker>
 			}
 		}
 		return result;
+	}
+
+	private Character closestLiving(Vector3 position, Predicate<Character> accept)
+	{
+		Character closest = null;
+		float closestDistance = float.MaxValue;
+		for (int i = 0; i < _characters.Count; i++)
+		{
+			if (!isLiving(_characters[i]) || !accept(_characters[i]))
+			{
+				continue;
+			}
+			float distance = Vector3.Distance(_characters[i].transform.position, position);
+			if (distance < closestDistance)
+			{
+				closestDistance = distance;
+				closest = _characters[i];
+			}
+		}
+		return closest;
 	}
 
 	private static bool isLiving(Character character)

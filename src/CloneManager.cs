@@ -48,9 +48,6 @@ public class CloneManager : Singleton<CloneManager>
 		Singleton<GlobalEventManager>.Instance.Dispatch("CloneDestroyed");
 	}
 
-	/// <summary>
-	/// The player killed a waiting clone.
-	/// </summary>
 	public void OnPlayerKilledClone()
 	{
 		Singleton<GameDataManager>.Instance.IncreaseNumClones(-1);

@@ -54,12 +54,7 @@ public class UpgradeCollection : MonoBehaviour
 
 	public int GetUpgradedInt(UpgradeType upgradeType, int defaultValue)
 	{
-		SingleValueFloatUpgrade upgrade = GetUpgrade<SingleValueFloatUpgrade>(upgradeType);
-		if (upgrade == null)
-		{
-			return defaultValue;
-		}
-		return Mathf.RoundToInt(upgrade.Value);
+		return Mathf.RoundToInt(GetUpgradedFloat(upgradeType, defaultValue));
 	}
 
 	private UpgradeDescription getUpgrade(UpgradeType upgradeType)

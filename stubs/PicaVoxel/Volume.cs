@@ -1,9 +1,9 @@
 // Stand-in for the PicaVoxel library's Volume component (written from the game's calls, not from the library).
-// Does: holds the volume's sizes, voxel size, pivot, material and collision settings; its frame is the first
+// Does: holds the volume's sizes, voxel size, pivot, material and trigger setting; its frame is the first
 //   child object carrying a Frame. GetCurrentFrame makes that child (Volume/Frame/Chunks/Chunk, the Chunk with a
 //   collider so a hit area can touch it) sized XSize*YSize*ZSize with all voxels inactive when there is none.
 //   Fill a fresh volume by setting its sizes and VoxelSize, then GetCurrentFrame().SetVoxelAtArrayPosition(...).
-// Does not: animate frames, build meshes or colliders' shapes; ChangeCollisionMode/CreateChunks only record or do nothing.
+// Does not: animate frames, build meshes or colliders' shapes; ChangeCollisionMode/CreateChunks do nothing.
 using UnityEngine;
 
 namespace PicaVoxel
@@ -19,7 +19,6 @@ namespace PicaVoxel
 		public Vector3 Pivot;
 		public Material Material;
 		public bool CollisionTrigger = true;
-		public CollisionMode CollisionMode;
 
 		public Frame GetCurrentFrame()
 		{
@@ -34,7 +33,6 @@ namespace PicaVoxel
 
 		public void ChangeCollisionMode(CollisionMode mode)
 		{
-			CollisionMode = mode;
 		}
 
 		// Chunks are meshes in the library; here the one chunk object already exists with the frame.

@@ -1,15 +1,9 @@
 // Stand-in for the engine's animation types: Animator, AnimatorStateInfo, RuntimeAnimatorController, StateMachineBehaviour.
-// The Animator keeps what it is told: the state last asked for by Play (stand-in only: PlayedState), parameter values,
-// and its controller. It plays no animation, moves no bones and raises no animation events; the current state is
-// the one last played ("Base Layer.<name>"), never advanced by transitions.
-using System;
-using System.Collections.Generic;
-
+// The Animator keeps the state last asked for by Play (stand-in only: PlayedState) and its controller; parameter
+// values are dropped. It plays no animation, moves no bones and raises no animation events; the current state is the
+// one last played ("Base Layer.<name>"), never advanced by transitions.
 namespace UnityEngine {
 	public class Animator : Behaviour {
-		private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-		private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
 		/// <summary>Stand-in only: the state named in the last Play call, or null.</summary>
@@ -17,10 +11,8 @@ namespace UnityEngine {
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => PlayedState = stateName;
 
-		public void SetBool(string name, bool value) => _bools[name] = value;
-		public bool GetBool(string name) => _bools.TryGetValue(name, out bool v) && v;
-		public void SetFloat(string name, float value) => _floats[name] = value;
-		public float GetFloat(string name) => _floats.TryGetValue(name, out float v) ? v : 0f;
+		public void SetBool(string name, bool value) { }
+		public void SetFloat(string name, float value) { }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
 			new AnimatorStateInfo { fullPathHash = PlayedState == null ? 0 : StringToHash("Base Layer." + PlayedState) };

@@ -5,7 +5,7 @@ using System;
 using System.IO;
 
 namespace UnityEngine {
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Application {
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -20,9 +20,6 @@ namespace UnityEngine {
 				return dir;
 			}
 		}
-
-		public static bool isEditor => false;
-		public static string version => "1.0";
 
 		public static void OpenURL(string url) => Console.WriteLine("[open url] " + url);
 
@@ -41,20 +38,11 @@ namespace UnityEngine {
 		public static void Log(object message) => write("[log] ", message, LogType.Log);
 		public static void LogWarning(object message) => write("[warning] ", message, LogType.Warning);
 		public static void LogError(object message) => write("[error] ", message, LogType.Error);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
 		public static void LogException(Exception exception) {
 			Console.Error.WriteLine("[exception] " + exception);
 			Application.raiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
 		}
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 
 		private static void write(string prefix, object message, LogType type) {
 			Console.WriteLine(prefix + message);

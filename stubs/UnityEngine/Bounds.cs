@@ -8,15 +8,8 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
-		public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
-		public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
-
-		public void SetMinMax(Vector3 min, Vector3 max)
-		{
-			extents = (max - min) * 0.5f;
-			center = min + extents;
-		}
+		public Vector3 min => center - extents;
+		public Vector3 max => center + extents;
 
 		/// <summary>True when the point is inside or on the box.</summary>
 		public bool Contains(Vector3 point)
@@ -24,10 +17,5 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
-
-		/// <summary>Grows the box to include the point.</summary>
-		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-
-		public override string ToString() => "Center: " + center + ", Extents: " + extents;
 	}
 }

@@ -44,7 +44,7 @@ namespace UnityEngine {
 			return !t.IsAbstract && !t.IsInterface && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
-		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation) {
+		internal static Object Clone(Object original) {
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject sourceGo = original is Component c ? c.gameObject : original as GameObject;
 			if (sourceGo == null) return cloneAsset(original);
@@ -54,9 +54,6 @@ namespace UnityEngine {
 				clone = cloneObject(sourceGo, map);
 				clone.name = sourceGo.name + "(Clone)";
 				foreach (var pair in map.ToList()) if (pair.Key is Component from) copyFields(from, pair.Value, map, 0);
-				if (parent != null) clone.transform.SetParent(parent, false);
-				if (position.HasValue) clone.transform.position = position.Value;
-				if (rotation.HasValue) clone.transform.rotation = rotation.Value;
 			}
 			return original is Component ? (Object)map[original] : clone;
 		}
@@ -83,10 +80,6 @@ namespace UnityEngine {
 			go.transform.localPosition = source.transform.localPosition;
 			go.transform.localRotation = source.transform.localRotation;
 			go.transform.localScale = source.transform.localScale;
-			if (source.transform is RectTransform rs) {
-				var rt = (RectTransform)go.transform;
-				rt.sizeDelta = rs.sizeDelta; rt.anchorMin = rs.anchorMin; rt.anchorMax = rs.anchorMax; rt.pivot = rs.pivot;
-			}
 			return go;
 		}
 

@@ -1,54 +1,20 @@
-// Stand-in for the engine's Color: RGBA floats with the engine's named colours and maths; draws nothing.
-using System;
-using System.Globalization;
-
+// Stand-in for the engine's Color: RGBA floats with the engine's named colours; draws nothing.
 namespace UnityEngine
 {
-	public struct Color : IEquatable<Color>
+	public struct Color
 	{
 		public float r;
 		public float g;
 		public float b;
 		public float a;
 
-		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
 		public static Color white => new Color(1f, 1f, 1f);
-		public static Color black => new Color(0f, 0f, 0f);
 		public static Color red => new Color(1f, 0f, 0f);
 		public static Color green => new Color(0f, 1f, 0f);
 		public static Color blue => new Color(0f, 0f, 1f);
 		public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f);
-		public static Color cyan => new Color(0f, 1f, 1f);
-		public static Color magenta => new Color(1f, 0f, 1f);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-		public static Color grey => gray;
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
-
-		public static Color Lerp(Color x, Color y, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-		}
-
-		public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-		public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-		public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-		public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-		public static Color operator *(float d, Color x) => x * d;
-		public static Color operator /(Color x, float d) => new Color(x.r / d, x.g / d, x.b / d, x.a / d);
-		/// <summary>Equal when the channels are within about 1e-5 (as four-vectors), as in the engine.</summary>
-		public static bool operator ==(Color x, Color y)
-		{
-			float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
-			return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
-		}
-		public static bool operator !=(Color x, Color y) => !(x == y);
-
-		public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
-		public override bool Equals(object other) => other is Color c && Equals(c);
-		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for the engine's Component: the link to its GameObject and the component lookups. Nothing native.
-using System;
-
 namespace UnityEngine {
 	public class Component : Object {
 		internal GameObject _gameObject;
@@ -8,21 +6,15 @@ namespace UnityEngine {
 		public GameObject gameObject => _gameObject;
 		public Transform transform => _gameObject.transform;
 		public override string name { get => _gameObject != null ? _gameObject.name : base.name; set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+		public string tag => gameObject.tag;
 
 		public bool CompareTag(string t) => gameObject.CompareTag(t);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
-		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>() => gameObject.GetComponentsInParent<T>();
-		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-		public void BroadcastMessage(string methodName) => gameObject.BroadcastMessage(methodName);
 	}
 
 	public class Behaviour : Component {

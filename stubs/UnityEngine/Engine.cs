@@ -11,9 +11,8 @@ namespace UnityEngine {
 	public static class Engine {
 		internal sealed class PendingInvoke {
 			public readonly string Method;
-			public float Due;
-			public readonly float Repeat;
-			public PendingInvoke(string method, float due, float repeat) { Method = method; Due = due; Repeat = repeat; }
+			public readonly float Due;
+			public PendingInvoke(string method, float due) { Method = method; Due = due; }
 		}
 
 		private static readonly List<GameObject> _objects = new List<GameObject>();
@@ -217,7 +216,7 @@ namespace UnityEngine {
 		// ---- the frame ----
 
 		/// <summary>Stand-in only: runs one frame of the given unscaled length.</summary>
-		public static void RunFrame(float unscaledDeltaTime = 1f / 60f) {
+		public static void RunFrame(float unscaledDeltaTime) {
 			Time.advance(unscaledDeltaTime);
 			Input.beginFrame();
 
@@ -241,8 +240,7 @@ namespace UnityEngine {
 				if (mb._destroyed || !mb.gameObject.activeInHierarchy) continue;
 				foreach (var invoke in mb._invokes.ToList()) {
 					if (invoke.Due > Time.time || mb._destroyed || !mb._invokes.Contains(invoke)) continue;
-					if (invoke.Repeat > 0f) invoke.Due += invoke.Repeat;
-					else mb._invokes.Remove(invoke);
+					mb._invokes.Remove(invoke);
 					CallMessage(mb, invoke.Method, true);
 				}
 			}
@@ -264,7 +262,6 @@ namespace UnityEngine {
 			var due = _toDestroy.Where(d => d.due <= Time.time).ToList();
 			_toDestroy.RemoveAll(d => d.due <= Time.time);
 			foreach (var d in due) DestroyNow(d.obj);
-			Input.endFrame();
 		}
 	}
 }

@@ -31,7 +31,6 @@ namespace UnityEngine {
 		public int layer { get; set; }
 		public bool activeSelf => _activeSelf;
 		public bool activeInHierarchy => _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
-		public bool isStatic { get; set; }
 
 		public bool CompareTag(string t) => tag == t;
 
@@ -87,14 +86,6 @@ namespace UnityEngine {
 			foreach (var c in _components.OfType<MonoBehaviour>().ToArray()) Engine.CallMessage(c, methodName, false, value);
 		}
 
-		public void BroadcastMessage(string methodName) {
-			if (!activeInHierarchy) return;
-			SendMessage(methodName);
-			foreach (Transform child in _transform._children.ToArray()) child.gameObject.BroadcastMessage(methodName);
-		}
-
 		public static GameObject Find(string name) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-		public static GameObject FindWithTag(string t) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == t);
-		public static GameObject[] FindGameObjectsWithTag(string t) => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == t).ToArray();
 	}
 }

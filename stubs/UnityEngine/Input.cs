@@ -10,7 +10,7 @@ namespace UnityEngine {
 		private static HashSet<KeyCode> _previous = new HashSet<KeyCode>();
 		private static Vector2 _pendingMouse, _mouse;
 
-		/// <summary>Stand-in only: holds or releases a key (Mouse0/Mouse1/Mouse2 are the mouse buttons).</summary>
+		/// <summary>Stand-in only: holds or releases a key (Mouse0/Mouse1 are the mouse buttons).</summary>
 		public static void SetKey(KeyCode key, bool down) {
 			if (down) _held.Add(key);
 			else _held.Remove(key);
@@ -26,8 +26,6 @@ namespace UnityEngine {
 			_pendingMouse = Vector2.zero;
 		}
 
-		internal static void endFrame() { }
-
 		internal static void reset() {
 			_held.Clear();
 			_current.Clear();
@@ -41,7 +39,6 @@ namespace UnityEngine {
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static bool anyKeyDown { get { foreach (KeyCode k in _current) if (!_previous.Contains(k)) return true; return false; } }
 
 		public static float GetAxis(string axisName) {
 			switch (axisName) {
@@ -53,18 +50,11 @@ namespace UnityEngine {
 			}
 		}
 
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-
 		private static float axis(KeyCode a, KeyCode b) => GetKey(a) || GetKey(b) ? 1f : 0f;
 	}
 
 	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0 = 323, Mouse1, Mouse2
+		Tab, Return, Escape, Space, Alpha1, Alpha2, Alpha3, A, D, S, W, KeypadEnter,
+		UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, Mouse0, Mouse1
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the engine's MonoBehaviour: coroutines and Invoke, run by the stand-in's frame loop (Engine). The Unity
 // messages (Awake, Start, Update, ...) are found by name and called by Engine. No editor or serialization callbacks.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -11,16 +10,12 @@ namespace UnityEngine {
 		internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		internal readonly List<Engine.PendingInvoke> _invokes = new List<Engine.PendingInvoke>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			var coroutine = new Coroutine(this, routine);
 			_coroutines.Add(coroutine);
 			coroutine.Step();
 			return coroutine;
 		}
-
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Engine.CallMessage(this, methodName, true));
 
 		public void StopCoroutine(Coroutine coroutine) {
 			if (coroutine == null) return;
@@ -37,20 +32,14 @@ namespace UnityEngine {
 			_coroutines.Clear();
 		}
 
-		public void Invoke(string methodName, float time) => _invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time, -1f));
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => _invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time, repeatRate));
-		public void CancelInvoke() => _invokes.Clear();
+		public void Invoke(string methodName, float time) => _invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time));
 		public void CancelInvoke(string methodName) => _invokes.RemoveAll(i => i.Method == methodName);
-		public bool IsInvoking() => _invokes.Count > 0;
-		public bool IsInvoking(string methodName) => _invokes.Exists(i => i.Method == methodName);
 
 		public static void print(object message) => Debug.Log(message);
 	}
 
-	public class YieldInstruction { }
-
 	/// <summary>A running coroutine: a stack of enumerators; what the top one yields decides when it goes on.</summary>
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal readonly MonoBehaviour Owner;
 		internal readonly IEnumerator Root;
 		private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
@@ -66,7 +55,6 @@ namespace UnityEngine {
 		private bool isWaiting() {
 			switch (_waitingOn) {
 				case WaitForSeconds w: return Time.time < w.Until;
-				case WaitForSecondsRealtime w: return Time.realtimeSinceStartup < w.Until;
 				case Coroutine c: return !c.Finished;
 				default: return false;
 			}
@@ -85,7 +73,6 @@ namespace UnityEngine {
 				object yielded = top.Current;
 				switch (yielded) {
 					case WaitForSeconds w: w.Until = Time.time + w.Seconds; _waitingOn = w; return;
-					case WaitForSecondsRealtime w: w.Until = Time.realtimeSinceStartup + w.Seconds; _waitingOn = w; return;
 					case Coroutine c: _waitingOn = c; return;
 					case IEnumerator nested: _stack.Push(nested); continue;
 					default: return;
@@ -96,19 +83,11 @@ namespace UnityEngine {
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float Seconds;
 		internal float Until;
 		public WaitForSeconds(float seconds) { Seconds = seconds; }
 	}
-
-	public sealed class WaitForSecondsRealtime : YieldInstruction {
-		internal readonly float Seconds;
-		internal float Until;
-		public WaitForSecondsRealtime(float seconds) { Seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator {
 		public abstract bool keepWaiting { get; }

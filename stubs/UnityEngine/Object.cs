@@ -1,8 +1,7 @@
-// Stand-in for the engine's Object: names, instance ids, Destroy at the end of the frame, Instantiate (a clone of the
+// Stand-in for the engine's Object: names, Destroy at the end of the frame, Instantiate (a clone of the
 // hierarchy with its components and serialized fields), FindObjectOfType(s) over the active scene, and the engine's
 // `== null` for destroyed objects. It does not load assets or keep native objects.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
@@ -12,8 +11,6 @@ namespace UnityEngine {
 		internal bool _destroyed;
 
 		public virtual string name { get; set; } = "";
-
-		public int GetInstanceID() => _id;
 
 		public override string ToString() => name + " (" + GetType().Name + ")";
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && isNull(this);
@@ -27,7 +24,6 @@ namespace UnityEngine {
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => !isNull(o);
 
 		public static void Destroy(Object obj) => Destroy(obj, 0f);
 		public static void Destroy(Object obj, float t) {
@@ -38,18 +34,11 @@ namespace UnityEngine {
 			if (isNull(obj)) return;
 			Engine.DestroyNow(obj);
 		}
-		public static void DontDestroyOnLoad(Object obj) { }
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, position, rotation);
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => Engine.FindComponents(type).FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindComponents(typeof(T)).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type type) => Engine.FindComponents(type).ToArray();
 	}
 }

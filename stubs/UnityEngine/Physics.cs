@@ -14,7 +14,7 @@ namespace UnityEngine {
 
 	/// <summary>The data the engine passes to OnCollisionEnter; the stand-in never raises that message itself.</summary>
 	public class Collision {
-		public GameObject gameObject { get; set; }
+		public GameObject gameObject { get; }
 	}
 
 	public class Rigidbody : Component {
@@ -35,7 +35,7 @@ namespace UnityEngine {
 	}
 
 	public static class Physics {
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) {
 			hitInfo = default(RaycastHit);

@@ -1,11 +1,10 @@
 // Stand-in for the engine's Quaternion: the real rotation maths (engine conventions: Euler angles in
 // degrees, applied z, then x, then y; eulerAngles reported in 0..360); nothing engine-specific.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Quaternion : IEquatable<Quaternion>
+	public struct Quaternion
 	{
 		public float x;
 		public float y;
@@ -39,7 +38,6 @@ namespace UnityEngine
 				}
 				return new Vector3(wrapDegrees(ex), wrapDegrees(ey), wrapDegrees(ez));
 			}
-			set => this = Euler(value);
 		}
 
 		public Quaternion normalized
@@ -112,75 +110,18 @@ namespace UnityEngine
 
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-		/// <summary>Angle in degrees between two rotations.</summary>
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return dot > 0.999999f ? 0f : (float)(Math.Acos(dot) * 2.0 * (180.0 / Math.PI));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float dot = Dot(a, b);
-			if (dot < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				dot = -dot;
-			}
-			if (dot > 0.9995f)
-			{
-				return lerpRaw(a, b, t);
-			}
-			double theta = Math.Acos(Math.Min(dot, 1f));
-			double sin = Math.Sin(theta);
-			float wa = (float)(Math.Sin((1.0 - t) * theta) / sin);
-			float wb = (float)(Math.Sin(t * theta) / sin);
-			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb).normalized;
-		}
-
-		/// <summary>Normalised linear blend along the shorter way (faster, less even than Slerp).</summary>
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			return lerpRaw(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-		}
-
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
 			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
 			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 
-		/// <summary>Rotates the point by the rotation.</summary>
 		public static Vector3 operator *(Quaternion q, Vector3 v)
 		{
 			Vector3 u = new Vector3(q.x, q.y, q.z);
 			Vector3 t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-
-		/// <summary>Equal when they are (nearly) the same rotation, as in the engine.</summary>
-		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-		public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-		public override bool Equals(object other) => other is Quaternion q && Equals(q);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-
-		private static Quaternion lerpRaw(Quaternion a, Quaternion b, float t) => new Quaternion(
-			a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
 
 		private static float wrapDegrees(double radians)
 		{

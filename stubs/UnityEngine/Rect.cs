@@ -1,13 +1,9 @@
-// Stand-in for the engine's Rect: a 2D rectangle's position and size; nothing engine-specific.
+// Stand-in for the engine's Rect: a 2D rectangle's size (all its callers read); nothing engine-specific.
 namespace UnityEngine
 {
 	public struct Rect
 	{
-		public float x;
-		public float y;
 		public float width;
 		public float height;
-
-		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 	}
 }

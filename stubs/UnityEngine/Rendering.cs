@@ -1,9 +1,6 @@
 // Stand-in for the engine's drawing types: Camera, Light, Renderer (SpriteRenderer, LineRenderer, TrailRenderer),
-// Material, Texture, Texture2D, Sprite. They keep the values set on them and draw nothing; the camera only maps a
-// world point to the screen.
-using System;
-using System.Collections.Generic;
-
+// Material, Texture, Texture2D, Sprite. They keep the values set on them (not line positions or material floats) and
+// draw nothing; the camera only maps a world point to the screen.
 namespace UnityEngine {
 	public class Camera : Behaviour {
 		public float fieldOfView { get; set; } = 60f;
@@ -41,22 +38,14 @@ namespace UnityEngine {
 	public class TrailRenderer : Renderer { }
 
 	public class LineRenderer : Renderer {
-		private readonly List<Vector3> _positions = new List<Vector3>();
-
-		public void SetVertexCount(int count) {
-			while (_positions.Count > count) _positions.RemoveAt(_positions.Count - 1);
-			while (_positions.Count < count) _positions.Add(Vector3.zero);
-		}
-
-		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class Material : Object {
-		private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-
 		public Vector2 mainTextureOffset { get; set; }
 
-		public void SetFloat(string name, float value) => _floats[name] = value;
+		public void SetFloat(string name, float value) { }
 	}
 
 	public class Texture : Object { }

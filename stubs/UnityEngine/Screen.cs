@@ -1,8 +1,6 @@
 // Stand-in for the engine's display settings: Screen, Resolution, QualitySettings, Cursor, CursorLockMode, SystemInfo.
 // They keep what is set; no window, monitor, graphics quality or cursor changes. The desktop is a fixed 1920 x 1080
 // with three listed resolutions, the game window starts full screen at that size, and there are six quality levels.
-using System;
-
 namespace UnityEngine {
 	public struct Resolution {
 		public int width { get; set; }
@@ -38,7 +36,7 @@ namespace UnityEngine {
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => _level = index;
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor {
 		public static bool visible { get; set; } = true;

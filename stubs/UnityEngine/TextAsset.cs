@@ -1,6 +1,4 @@
 // Stand-in for the engine's TextAsset: it holds the text given to it (Resources builds one from a file).
-using System;
-
 namespace UnityEngine {
 	public class TextAsset : Object {
 		public TextAsset() : this("") { }

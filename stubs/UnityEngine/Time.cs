@@ -8,11 +8,9 @@ namespace UnityEngine {
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad => time;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => time;
 
 		internal static void advance(float unscaled) {
 			frameCount++;

@@ -1,14 +1,11 @@
 // Stand-in for the engine's Transform: the hierarchy with local and world position, rotation and scale (scale is
-// treated as axis-aligned: no skew). RectTransform keeps its UI values; anchoredPosition is the local x, y. No layout.
-using System;
-using System.Collections;
+// treated as axis-aligned: no skew). RectTransform: anchoredPosition is the local x, y; every rect has the engine's
+// default size, 100 by 100. No layout.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum Space { World, Self }
-
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform _parent;
 		internal readonly List<Transform> _children = new List<Transform>();
 
@@ -16,11 +13,9 @@ namespace UnityEngine {
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 
-		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public Transform root => _parent == null ? this : _parent.root;
+		public Transform parent => _parent;
 		public int childCount => _children.Count;
 		public Transform GetChild(int index) => _children[index];
-		public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
 		public Vector3 position {
 			get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
@@ -37,8 +32,8 @@ namespace UnityEngine {
 		public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		public Vector3 right => rotation * Vector3.right;
+		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 local = localPosition + localRotation * Vector3.Scale(localScale, p);
@@ -52,12 +47,6 @@ namespace UnityEngine {
 		}
 
 		private static float divide(float a, float b) => b == 0f ? 0f : a / b;
-
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
-		public void SetParent(Transform newParent) => SetParent(newParent, true);
 
 		public void SetParent(Transform newParent, bool worldPositionStays) {
 			if (newParent == _parent) return;
@@ -85,47 +74,18 @@ namespace UnityEngine {
 			return current;
 		}
 
-		public bool IsChildOf(Transform other) {
-			for (Transform t = this; t != null; t = t._parent) if (t == other) return true;
-			return false;
-		}
-
-		public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-		public void SetSiblingIndex(int index) {
-			if (_parent == null) return;
-			_parent._children.Remove(this);
-			_parent._children.Insert(Math.Max(0, Math.Min(index, _parent._children.Count)), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-		public void DetachChildren() {
-			foreach (Transform child in _children.ToArray()) child.SetParent(null, true);
-		}
-
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 dir = worldPosition - position;
 			if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
-		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-		public void Rotate(Vector3 eulers, Space relativeTo) {
-			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.Euler(eulers);
-			else rotation = Quaternion.Euler(eulers) * rotation;
-		}
-		public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+		public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
-
-		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-		public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
 	}
 
 	public sealed class RectTransform : Transform {
@@ -133,10 +93,6 @@ namespace UnityEngine {
 			get => new Vector2(localPosition.x, localPosition.y);
 			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
 		}
-		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+		public Rect rect => new Rect { width = 100f, height = 100f };
 	}
 }

@@ -1,10 +1,9 @@
 // Stand-in for the engine's Vector2: the real maths; nothing engine-specific.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Vector2 : IEquatable<Vector2>
+	public struct Vector2
 	{
 		public float x;
 		public float y;
@@ -12,55 +11,14 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 		public static Vector2 zero => new Vector2(0f, 0f);
-		public static Vector2 one => new Vector2(1f, 1f);
-		public static Vector2 up => new Vector2(0f, 1f);
-		public static Vector2 down => new Vector2(0f, -1f);
-		public static Vector2 left => new Vector2(-1f, 0f);
-		public static Vector2 right => new Vector2(1f, 0f);
 
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
-		public Vector2 normalized
-		{
-			get
-			{
-				float m = magnitude;
-				return m > 1e-5f ? this / m : zero;
-			}
-		}
-
-		public void Normalize() => this = normalized;
-
-		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 diff = target - current;
-			float m = diff.magnitude;
-			return m <= maxDistanceDelta || m == 0f ? target : current + diff / m * maxDistanceDelta;
-		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(float d, Vector2 a) => a * d;
-		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-		/// <summary>Equal when closer than 1e-5, as in the engine.</summary>
-		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
-		/// <summary>Drops z, as the engine does.</summary>
-		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-		/// <summary>z becomes 0.</summary>
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-
-		public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
-		public override bool Equals(object other) => other is Vector2 v && Equals(v);
-		public override int GetHashCode() => HashCode.Combine(x, y);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
 	}
 }

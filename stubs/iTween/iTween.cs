@@ -20,8 +20,6 @@ public static class iTween
 	public enum EaseType
 	{
 		linear,
-		easeInQuad,
-		easeOutQuad,
 		easeInOutQuad
 	}
 

@@ -230,10 +230,6 @@ internal sealed class iTweenRunner : MonoBehaviour
 	{
 		switch (easeType)
 		{
-			case iTween.EaseType.easeInQuad:
-				return t * t;
-			case iTween.EaseType.easeOutQuad:
-				return t * (2f - t);
 			case iTween.EaseType.easeInOutQuad:
 				return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 			default:

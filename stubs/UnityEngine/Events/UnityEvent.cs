@@ -1,32 +1,16 @@
-// Stand-in for the engine's UnityEvent and UnityAction: a list of listeners called in the order added.
+// Stand-in for the engine's UnityEvent<T0> and UnityAction<T0>: a list of listeners called in the order added.
 // Only listeners added in code; no inspector-wired (persistent) calls.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-
-	public class UnityEvent {
-		private readonly List<UnityAction> _listeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call) => _listeners.Add(call);
-		public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-		public void RemoveAllListeners() => _listeners.Clear();
-
-		/// <summary>Calls a copy of the list, so listeners may add or remove listeners.</summary>
-		public void Invoke() {
-			foreach (UnityAction call in _listeners.ToArray()) call();
-		}
-	}
 
 	public class UnityEvent<T0> {
 		private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
-		public void RemoveAllListeners() => _listeners.Clear();
 
+		/// <summary>Calls a copy of the list, so listeners may add or remove listeners.</summary>
 		public void Invoke(T0 arg0) {
 			foreach (UnityAction<T0> call in _listeners.ToArray()) call(arg0);
 		}

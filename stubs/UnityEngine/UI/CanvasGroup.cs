@@ -1,8 +1,6 @@
-// Stand-in for the engine's CanvasGroup: it keeps its alpha and fades nothing.
-using System;
-
+// Stand-in for the engine's CanvasGroup: nothing sets its alpha, which stays 1; it fades nothing.
 namespace UnityEngine {
 	public class CanvasGroup : Behaviour {
-		public float alpha { get; set; } = 1f;
+		public float alpha => 1f;
 	}
 }

@@ -1,15 +1,13 @@
 // Stand-in for the engine's UI graphics: Graphic (a colour), Text (its string) and Image (its sprite).
 // They hold values and draw nothing; no layout, fonts or raycasts.
-using System;
-
 namespace UnityEngine.UI {
 	public class Graphic : Behaviour {
-		public virtual Color color { get; set; } = Color.white;
+		public Color color { get; set; } = Color.white;
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public class Text : Graphic {
-		public virtual string text { get; set; } = "";
+		public string text { get; set; } = "";
 	}
 
 	public class Image : Graphic {

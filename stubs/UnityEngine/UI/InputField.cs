@@ -1,7 +1,5 @@
 // Stand-in for the engine's InputField: it keeps its text and which field has the keyboard focus (the last one
 // activated). It reads no keys itself: the host types into the focused field by setting its text.
-using System;
-
 namespace UnityEngine.UI {
 	public class InputField : Selectable {
 		private static InputField _focused;

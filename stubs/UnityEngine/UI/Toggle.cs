@@ -1,12 +1,11 @@
 // Stand-in for the engine's Toggle: it keeps isOn and raises onValueChanged when it changes. No toggle groups.
-using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI {
 	public class Toggle : Selectable {
 		private bool _isOn;
 
-		public UnityEvent<bool> onValueChanged { get; set; } = new UnityEvent<bool>();
+		public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
 
 		public bool isOn {
 			get => _isOn;
