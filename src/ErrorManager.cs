@@ -38,16 +38,8 @@ public class ErrorManager : Singleton<ErrorManager>
 		_isLoggingWithoutPausing = false;
 	}
 
-	/// <summary>
-	/// A scene thrown away without OnDestroy leaves this handler behind; it then unhooks itself.
-	/// </summary>
 	private void onLogMessageReceived(string condition, string stackTrace, LogType type)
 	{
-		if (this == null)
-		{
-			Application.logMessageReceived -= onLogMessageReceived;
-			return;
-		}
 		if (type != LogType.Exception || _isLoggingWithoutPausing)
 		{
 			return;

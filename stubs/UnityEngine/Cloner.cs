@@ -12,10 +12,8 @@ namespace UnityEngine {
 	internal static class Cloner {
 		private const int MaxDepth = 10;
 		private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
-		private static readonly HashSet<string> _engineFields = new HashSet<string> {
-			"_gameObject", "_destroyed", "_id", "_children", "_parent", "_awoken", "_started", "_coroutines", "_invokes",
-			"_components", "_transform", "_inScene"
-		};
+		// The engine's own state that is not read-only; GameObject and Object fields are never copied field by field.
+		private static readonly HashSet<string> _engineFields = new HashSet<string> { "_gameObject", "_parent", "_awoken", "_started" };
 
 		private static bool isEngineType(Type t) => t.Assembly == typeof(Object).Assembly;
 
@@ -70,16 +68,13 @@ namespace UnityEngine {
 				copy._gameObject = go;
 				go._components.Add(copy);
 				map[component] = copy;
-				if (component is Behaviour b) typeof(Behaviour).GetField("_enabled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, b.enabled);
 			}
+			// Component fields, the transform's local values and enabled among them, are copied by Clone once all is mapped.
 			foreach (Transform child in source.transform._children) {
 				GameObject childCopy = cloneObject(child.gameObject, map);
 				childCopy.transform._parent = go.transform;
 				go.transform._children.Add(childCopy.transform);
 			}
-			go.transform.localPosition = source.transform.localPosition;
-			go.transform.localRotation = source.transform.localRotation;
-			go.transform.localScale = source.transform.localScale;
 			return go;
 		}
 

@@ -47,8 +47,9 @@ namespace UnityEngine {
 			public void Dispose() { _onDispose?.Invoke(); _onDispose = null; }
 		}
 
-		/// <summary>Stand-in only: destroys every scene object without messages and resets time and input.</summary>
+		/// <summary>Stand-in only: unloads the scene (OnDisable and OnDestroy, as the engine does) and resets time and input.</summary>
 		public static void Reset() {
+			foreach (var go in _objects.Where(g => !g._destroyed && g.transform._parent == null).ToList()) DestroyNow(go);
 			foreach (var go in _objects) markDestroyed(go);
 			_objects.Clear();
 			_toDestroy.Clear();
@@ -62,13 +63,12 @@ namespace UnityEngine {
 		}
 
 		internal static void Register(GameObject go) => _objects.Add(go);
-		internal static IEnumerable<GameObject> SceneObjects() => _objects.Where(g => !g._destroyed).ToList();
+		internal static IEnumerable<GameObject> ActiveObjects() => _objects.Where(g => !g._destroyed && g.activeInHierarchy);
 
-		internal static IEnumerable<Object> FindComponents(Type type) =>
-			_objects.Where(g => !g._destroyed && g.activeInHierarchy)
-				.SelectMany(g => g._components.Where(c => !c._destroyed && type.IsInstanceOfType(c)))
-				.Cast<Object>().Concat(type.IsAssignableFrom(typeof(GameObject)) ? _objects.Where(g => !g._destroyed && g.activeInHierarchy) : Enumerable.Empty<Object>())
-				.ToList();
+		internal static IEnumerable<Object> FindComponents(Type type) {
+			IEnumerable<Object> found = ActiveObjects().SelectMany(g => g._components.Where(c => !c._destroyed && type.IsInstanceOfType(c)));
+			return type.IsAssignableFrom(typeof(GameObject)) ? found.Concat(ActiveObjects()) : found;
+		}
 
 		private static List<MonoBehaviour> behaviours() =>
 			_objects.Where(g => !g._destroyed).SelectMany(g => g._components.OfType<MonoBehaviour>()).ToList();
@@ -107,26 +107,24 @@ namespace UnityEngine {
 			if (result is IEnumerator routine && !mb._destroyed) mb.StartCoroutine(routine);
 		}
 
-		private static void awake(MonoBehaviour mb) {
-			if (mb._awoken) return;
-			mb._awoken = true;
-			send(mb, "Awake");
+		/// <summary>Awake once, then OnEnable if the behaviour is (still) active and enabled.</summary>
+		private static void activate(MonoBehaviour mb) {
+			if (!mb._awoken) {
+				mb._awoken = true;
+				send(mb, "Awake");
+			}
+			if (mb.isActiveAndEnabled && !mb._destroyed) send(mb, "OnEnable");
 		}
 
 		internal static void OnComponentAdded(Component c) {
 			if (_suspended > 0 || !(c is MonoBehaviour mb) || !c.gameObject._inScene || !c.gameObject.activeInHierarchy) return;
-			awake(mb);
-			if (mb.enabled && !mb._destroyed && mb.gameObject.activeInHierarchy) send(mb, "OnEnable");
+			activate(mb);
 		}
 
 		private static void activatePending() {
 			foreach (var go in _objects.ToList()) {
 				if (go._destroyed || !go.activeInHierarchy) continue;
-				foreach (var mb in go._components.OfType<MonoBehaviour>().ToList()) {
-					if (mb._awoken) continue;
-					awake(mb);
-					if (mb.enabled && !mb._destroyed && go.activeInHierarchy) send(mb, "OnEnable");
-				}
+				foreach (var mb in go._components.OfType<MonoBehaviour>().ToList()) if (!mb._awoken) activate(mb);
 			}
 		}
 
@@ -143,9 +141,7 @@ namespace UnityEngine {
 				if (now == pair.Value || g._destroyed) continue;
 				foreach (var mb in g._components.OfType<MonoBehaviour>().ToList()) {
 					if (now) {
-						if (_suspended > 0) continue;
-						awake(mb);
-						if (mb.enabled && !mb._destroyed && g.activeInHierarchy) send(mb, "OnEnable");
+						if (_suspended == 0) activate(mb);
 					} else {
 						mb.StopAllCoroutines();
 						if (mb.enabled && mb._awoken) send(mb, "OnDisable");
@@ -215,6 +211,10 @@ namespace UnityEngine {
 
 		// ---- the frame ----
 
+		private static void sendToStarted(List<MonoBehaviour> behaviours, string message) {
+			foreach (var mb in behaviours) if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) send(mb, message);
+		}
+
 		/// <summary>Stand-in only: runs one frame of the given unscaled length.</summary>
 		public static void RunFrame(float unscaledDeltaTime) {
 			Time.advance(unscaledDeltaTime);
@@ -225,16 +225,18 @@ namespace UnityEngine {
 			while (Time.fixedDeltaTime > 0f && _fixedAccumulator >= Time.fixedDeltaTime) {
 				_fixedAccumulator -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				foreach (var mb in behaviours()) if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) send(mb, "FixedUpdate");
+				sendToStarted(behaviours(), "FixedUpdate");
 			}
 			Time.deltaTime = frameDeltaTime;
 
-			foreach (var mb in behaviours()) {
-				if (mb._started || !mb.isActiveAndEnabled || mb._destroyed || !mb.gameObject._inScene) continue;
+			// Only Start marks a behaviour started, so every one that Update and LateUpdate reach is in this list.
+			List<MonoBehaviour> scene = behaviours();
+			foreach (var mb in scene) {
+				if (mb._started || !mb.isActiveAndEnabled || mb._destroyed) continue;
 				mb._started = true;
 				send(mb, "Start");
 			}
-			foreach (var mb in behaviours()) if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) send(mb, "Update");
+			sendToStarted(scene, "Update");
 
 			foreach (var mb in behaviours()) {
 				if (mb._destroyed || !mb.gameObject.activeInHierarchy) continue;
@@ -257,7 +259,7 @@ namespace UnityEngine {
 				}
 			}
 
-			foreach (var mb in behaviours()) if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) send(mb, "LateUpdate");
+			sendToStarted(scene, "LateUpdate");
 
 			var due = _toDestroy.Where(d => d.due <= Time.time).ToList();
 			_toDestroy.RemoveAll(d => d.due <= Time.time);

@@ -59,8 +59,7 @@ namespace UnityEngine {
 		public Component GetComponent(Type type) => _components.FirstOrDefault(c => matches(c, type));
 		public T[] GetComponents<T>() => _components.Where(c => matches(c, typeof(T))).Cast<T>().ToArray();
 
-		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>(false).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
 			var found = new List<T>();
@@ -74,11 +73,12 @@ namespace UnityEngine {
 			foreach (Transform child in go._transform._children.ToArray()) collect(child.gameObject, type, includeInactive, found);
 		}
 
-		public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-		public T[] GetComponentsInParent<T>() {
-			var found = new List<T>();
-			for (Transform t = _transform; t != null; t = t.parent) found.AddRange(t.gameObject._components.Where(c => matches(c, typeof(T))).Cast<T>());
-			return found.ToArray();
+		public T GetComponentInParent<T>() {
+			for (Transform t = _transform; t != null; t = t.parent) {
+				T found = t.gameObject.GetComponent<T>();
+				if (found != null) return found;
+			}
+			return default;
 		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null);
@@ -86,6 +86,6 @@ namespace UnityEngine {
 			foreach (var c in _components.OfType<MonoBehaviour>().ToArray()) Engine.CallMessage(c, methodName, false, value);
 		}
 
-		public static GameObject Find(string name) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+		public static GameObject Find(string name) => Engine.ActiveObjects().FirstOrDefault(g => g.name == name);
 	}
 }

@@ -180,7 +180,7 @@ internal sealed class iTweenRunner : MonoBehaviour
 				}
 				break;
 			case Kind.Scale:
-				transform.localScale = isEnd ? tween.To : lerp(tween.From, tween.To, eased);
+				transform.localScale = isEnd ? tween.To : Vector3.LerpUnclamped(tween.From, tween.To, eased);
 				break;
 			case Kind.Shake:
 				float strength = 1f - percent;
@@ -190,7 +190,7 @@ internal sealed class iTweenRunner : MonoBehaviour
 					tween.To.z * randomSigned() * strength);
 				break;
 			case Kind.Value:
-				Vector3 value = isEnd ? tween.To : lerp(tween.From, tween.To, eased);
+				Vector3 value = isEnd ? tween.To : Vector3.LerpUnclamped(tween.From, tween.To, eased);
 				if (tween.OnUpdate is Action<float>)
 				{
 					((Action<float>)tween.OnUpdate)(value.x);
@@ -219,7 +219,7 @@ internal sealed class iTweenRunner : MonoBehaviour
 			float segmentLength = (points[i] - points[i - 1]).magnitude;
 			if (segmentLength > 0f && distanceLeft <= segmentLength)
 			{
-				return lerp(points[i - 1], points[i], distanceLeft / segmentLength);
+				return Vector3.LerpUnclamped(points[i - 1], points[i], distanceLeft / segmentLength);
 			}
 			distanceLeft -= segmentLength;
 		}
@@ -235,11 +235,6 @@ internal sealed class iTweenRunner : MonoBehaviour
 			default:
 				return t;
 		}
-	}
-
-	private static Vector3 lerp(Vector3 from, Vector3 to, float t)
-	{
-		return from + (to - from) * t;
 	}
 
 	private static Vector3 toVector3(object value)
