@@ -110,14 +110,7 @@ public class AudioManager : Singleton<AudioManager>
 
 	private void onSoundVolumeChanged()
 	{
-		float soundVolume = Singleton<SettingsManager>.Instance.GetSoundVolume();
-		foreach (WorldAudioSource source in _worldAudioSources)
-		{
-			if (source != null && source.gameObject.activeSelf)
-			{
-				source.ApplyVolumeSetting(soundVolume);
-			}
-		}
+		WorldAudioSource.ApplyVolumeSettingToPool(_worldAudioSources, Singleton<SettingsManager>.Instance.GetSoundVolume());
 	}
 
 	private void onMusicVolumeChanged()

@@ -13,17 +13,11 @@ public class CharacterTracker : Singleton<CharacterTracker>
 
 	private FirstPersonMover _player;
 
-	private int _numEnemiesSpawned;
-
 	public void TrackLivingCharacter(Character character)
 	{
 		if (!_characters.Contains(character))
 		{
 			_characters.Add(character);
-		}
-		if (isEnemy(character))
-		{
-			_numEnemiesSpawned++;
 		}
 		Singleton<GlobalEventManager>.Instance.Dispatch<Character>("CharacterAdded", character);
 	}
@@ -42,9 +36,11 @@ public class CharacterTracker : Singleton<CharacterTracker>
 		_characters.Remove(character);
 	}
 
+	/// <summary>
+	/// Nothing in the game reads a count of enemies spawned, so there is none to reset.
+	/// </summary>
 	public void ResetEnemySpawnedCount()
 	{
-		_numEnemiesSpawned = 0;
 	}
 
 	public void SetPlayer(FirstPersonMover player)

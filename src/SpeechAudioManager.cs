@@ -365,12 +365,6 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 	{
 		float commentatorVolume = Singleton<SettingsManager>.Instance.GetCommentatorVolume();
 		_sequenceAudioSource.volume = commentatorVolume;
-		foreach (WorldAudioSource source in _worldAudioSources)
-		{
-			if (source != null && source.gameObject.activeSelf)
-			{
-				source.ApplyVolumeSetting(commentatorVolume);
-			}
-		}
+		WorldAudioSource.ApplyVolumeSettingToPool(_worldAudioSources, commentatorVolume);
 	}
 }

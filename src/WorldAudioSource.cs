@@ -40,6 +40,20 @@ public class WorldAudioSource : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A changed volume setting reaches the pool's sources still playing.
+	/// </summary>
+	public static void ApplyVolumeSettingToPool(List<WorldAudioSource> pool, float volumeSetting)
+	{
+		foreach (WorldAudioSource source in pool)
+		{
+			if (source != null && source.gameObject.activeSelf)
+			{
+				source.ApplyVolumeSetting(volumeSetting);
+			}
+		}
+	}
+
+	/// <summary>
 	/// A null console line prints nothing. A looping sound plays until StopPlaying.
 	/// </summary>
 	public void Play(string consoleLine, AudioClip clip, AudioMixerGroup mixerGroup, float volumeScale, float volumeSetting, float length, bool loop, float delay)
