@@ -80,7 +80,7 @@ public static class Actions {
 	/// Calls a public method of the scene's object of that type (the player's own, if it has one: an animation event of
 	/// its model), as a UI button wired to it, or the engine's animation, does.
 	/// </summary>
-	public static object call(string typeAndMethod, string[] args) {
+	private static void call(string typeAndMethod, string[] args) {
 		int dot = typeAndMethod.LastIndexOf('.');
 		Component target = findPlayersOwn(typeAndMethod.Substring(0, dot));
 		string methodName = typeAndMethod.Substring(dot + 1);
@@ -88,10 +88,9 @@ public static class Actions {
 			.First(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
 		object[] values = method.GetParameters().Select((p, i) => i < args.Length ? convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 		try {
-			return method.Invoke(target, values);
+			method.Invoke(target, values);
 		} catch (TargetInvocationException e) {
 			Debug.LogException(e.InnerException ?? e);
-			return null;
 		}
 	}
 

@@ -74,22 +74,15 @@ public static class ChatSetup {
 	/// <summary>One row of stands with one section 30 units beyond the arena's centre, and the pooled animated parts.</summary>
 	private static void configureAudience() {
 		AudienceRoot audience = Singleton<AudienceRoot>.Instance;
-		var row = new GameObject("AudienceRow").AddComponent<AudienceRow>();
-		row.transform.SetParent(audience.transform, false);
-		var section = new GameObject("AudienceSection").AddComponent<AudienceSectionStatic>();
-		section.transform.SetParent(row.transform, false);
+		AudienceRow row = Child(audience.transform, "AudienceRow", Vector3.zero).gameObject.AddComponent<AudienceRow>();
+		AudienceSectionStatic section = Child(row.transform, "AudienceSection", Vector3.zero).gameObject.AddComponent<AudienceSectionStatic>();
 		section.transform.position = new Vector3(0f, 10f, 40f);
 		row.Sections = new[] { section };
 		audience.AudienceRows = new[] { row };
 
 		AudienceSectionAnimated animatedSection = Prefab<AudienceSectionAnimated>("AudienceSectionAnimated", false);
 		using (Engine.PrefabScope()) {
-			for (int i = 0; i < 6; i++) {
-				var member = new GameObject("AudienceMember" + i).transform;
-				member.SetParent(animatedSection.transform, false);
-				member.localPosition = new Vector3(i - 2.5f, 0f, 0f);
-				animatedSection.AudienceMembers.Add(member);
-			}
+			for (int i = 0; i < 6; i++) animatedSection.AudienceMembers.Add(Child(animatedSection.transform, "AudienceMember" + i, new Vector3(i - 2.5f, 0f, 0f)));
 		}
 		audience.AudienceAnimatedSectionPool.Prefab = animatedSection.transform;
 

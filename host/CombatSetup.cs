@@ -4,8 +4,7 @@ using static PrefabSetup;
 
 /// <summary>
 /// The combat parts a blank scene lacks: the player prefab is the player's side (IsPlayer) and
-/// carries its UpgradeCollection and EnergySource; every other FirstPersonMover prefab of
-/// EnemyFactory carries an UpgradeCollection (levels from its EnemyUpgrades list, empty unless set);
+/// carries its UpgradeCollection and EnergySource (the enemy prefabs carry theirs from PrefabSetup);
 /// an arrow costs one unit of energy. The pooled
 /// prefabs the code fills with its own parts: the arrow (its blade cuts), its ground-impact effect,
 /// the mortar shell, its explosion and shrapnel, and the severed body part; two sword trails. Call it after the
@@ -15,14 +14,8 @@ public static class CombatSetup {
 	public static void Configure() {
 		FirstPersonMover player = Singleton<GameFlowManager>.Instance.PlayerPrefab;
 		player.IsPlayer = true;
-		addIfMissing<UpgradeCollection>(player.gameObject);
-		addIfMissing<EnergySource>(player.gameObject);
-
-		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) {
-			if (enemy.EnemyPrefab != null && enemy.EnemyPrefab.GetComponent<FirstPersonMover>() != null) {
-				addIfMissing<UpgradeCollection>(enemy.EnemyPrefab.gameObject);
-			}
-		}
+		player.gameObject.AddComponent<UpgradeCollection>();
+		player.gameObject.AddComponent<EnergySource>();
 
 		ProjectileManager projectiles = Singleton<ProjectileManager>.Instance;
 		projectiles.ArrowEnergyCost = 1f;
@@ -39,25 +32,17 @@ public static class CombatSetup {
 		trails.Renderers = new[] { trailRenderer(trails.transform), trailRenderer(trails.transform) };
 	}
 
-	private static void addIfMissing<T>(GameObject prefab) where T : Component {
-		if (prefab.GetComponent<T>() == null) prefab.AddComponent<T>();
-	}
-
 	/// <summary>An arrow 40 units a second, 4 s to live, its blade edge across its tip.</summary>
 	private static Transform buildArrow() {
-		var arrowObject = new GameObject("Arrow");
-		ArrowProjectile arrow = arrowObject.AddComponent<ArrowProjectile>();
-		arrow.MainCollider = arrowObject.AddComponent<BoxCollider>();
-		arrow.VelocityMagnitude = 40f;
-		arrow.TimeToLive = 4f;
+		ArrowProjectile arrow = projectile<ArrowProjectile>("Arrow", 40f, 4f);
 		arrow.DeflectKnockBackVelocity = 4f;
 		arrow.DeflectKnockBackDistance = 0.5f;
 		arrow.RangeToMakeFlyBySound = 3f;
-		arrow.BladeTransform = Child(arrowObject.transform, "Blade", new Vector3(0f, 0f, 0.4f));
+		arrow.BladeTransform = Child(arrow.transform, "Blade", new Vector3(0f, 0f, 0.4f));
 		arrow.BladeCutArea = arrow.BladeTransform.gameObject.AddComponent<BladeCutArea>();
 		arrow.BladeCutArea.EdgePoint1 = Child(arrow.BladeTransform, "EdgePoint1", new Vector3(-0.05f, 0f, 0f));
 		arrow.BladeCutArea.EdgePoint2 = Child(arrow.BladeTransform, "EdgePoint2", new Vector3(0.05f, 0f, 0f));
-		return arrowObject.transform;
+		return arrow.transform;
 	}
 
 	/// <summary>A mortar shell: a rigidbody the engine would throw; it explodes 1 s after landing into 6 pieces, knocking down within 3 units.</summary>
@@ -73,13 +58,18 @@ public static class CombatSetup {
 	}
 
 	private static Transform buildShrapnel() {
-		var shrapnelObject = new GameObject("MortarShrapnel");
-		BulletProjectile bullet = shrapnelObject.AddComponent<BulletProjectile>();
-		bullet.MainCollider = shrapnelObject.AddComponent<BoxCollider>();
-		bullet.VelocityMagnitude = 20f;
-		bullet.TimeToLive = 1f;
+		BulletProjectile bullet = projectile<BulletProjectile>("MortarShrapnel", 20f, 1f);
 		bullet.VoxelDestructionRadius = 1;
-		return shrapnelObject.transform;
+		return bullet.transform;
+	}
+
+	private static T projectile<T>(string name, float velocity, float timeToLive) where T : Projectile {
+		var projectileObject = new GameObject(name);
+		T projectile = projectileObject.AddComponent<T>();
+		projectile.MainCollider = projectileObject.AddComponent<BoxCollider>();
+		projectile.VelocityMagnitude = velocity;
+		projectile.TimeToLive = timeToLive;
+		return projectile;
 	}
 
 	private static Transform buildEffect(string name) {

@@ -10,9 +10,9 @@ using static PrefabSetup;
 /// </summary>
 public static class PartsSetup {
 	public static void Configure() {
-		addGarbageTarget(Singleton<GameFlowManager>.Instance.PlayerPrefab.transform);
-		addGarbageTarget(Singleton<SeveredVolumeGenerator>.Instance.SeveredBodyPartPrefab.Prefab);
-		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) addGarbageTarget(enemy.EnemyPrefab);
+		Singleton<GameFlowManager>.Instance.PlayerPrefab.gameObject.AddComponent<GarbageTarget>();
+		Singleton<SeveredVolumeGenerator>.Instance.SeveredBodyPartPrefab.Prefab.gameObject.AddComponent<GarbageTarget>();
+		foreach (EnemyConfiguration enemy in Singleton<EnemyFactory>.Instance.Enemies) enemy.EnemyPrefab.gameObject.AddComponent<GarbageTarget>();
 		GarbageManager garbageManager = Singleton<GarbageManager>.Instance;
 		garbageManager.CleanerRobotPrefab = buildGarbageRobotPrefab("CleanerRobot", typeof(AIGarbageRobotController));
 		garbageManager.NumCleanerRobots = 2;
@@ -21,7 +21,7 @@ public static class PartsSetup {
 		garbageManager.RobotSpawnPoints = new[] { garbageManager.FlyBackTarget };
 		garbageManager.DelayBeforeGarbageCollection = 2f;
 		garbageManager.GarbageRoomDropRadius = 2f;
-		ensureEscapeRobotRow(Singleton<EnemyFactory>.Instance);
+		addEscapeRobotRow(Singleton<EnemyFactory>.Instance);
 	}
 
 	/// <summary>A garbage robot: GarbageRobot with the given controller, speaker, rigidbody and GarbageTarget, its other fields blank.</summary>
@@ -35,20 +35,11 @@ public static class PartsSetup {
 		return garbageRobot.transform;
 	}
 
-	/// <summary>The escape robots come from EnemyFactory's EscapeGarbageRobot row; it is added, or its prefab replaced, when it lacks the escape controller.</summary>
-	private static void ensureEscapeRobotRow(EnemyFactory enemyFactory) {
+	/// <summary>The escape robots come from EnemyFactory's EscapeGarbageRobot row (no level table names that type).</summary>
+	private static void addEscapeRobotRow(EnemyFactory enemyFactory) {
 		Transform prefab = buildGarbageRobotPrefab("EscapeGarbageRobot", typeof(AIGarbageRobotEscapeController));
 		prefab.GetComponent<GarbageRobot>().CharacterType = EnemyType.EscapeGarbageRobot;
-		foreach (EnemyConfiguration row in enemyFactory.Enemies) {
-			if (row.EnemyType != EnemyType.EscapeGarbageRobot) continue;
-			if (row.EnemyPrefab == null || row.EnemyPrefab.GetComponent<AIGarbageRobotEscapeController>() == null) row.EnemyPrefab = prefab;
-			return;
-		}
 		Array.Resize(ref enemyFactory.Enemies, enemyFactory.Enemies.Length + 1);
 		enemyFactory.Enemies[enemyFactory.Enemies.Length - 1] = new EnemyConfiguration { EnemyType = EnemyType.EscapeGarbageRobot, EnemyPrefab = prefab };
-	}
-
-	private static void addGarbageTarget(Transform prefab) {
-		if (prefab != null && prefab.GetComponent<GarbageTarget>() == null) prefab.gameObject.AddComponent<GarbageTarget>();
 	}
 }

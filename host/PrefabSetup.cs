@@ -27,8 +27,7 @@ public static class PrefabSetup {
 
 		EnemyFactory enemyFactory = Singleton<EnemyFactory>.Instance;
 		List<EnemyType> types = levels.Values.SelectMany(l => l.Keys).Append(EnemyType.Swordsman1).Distinct().ToList();
-		enemyFactory.Enemies = types.Select(t => new EnemyConfiguration { EnemyType = t, EnemyPrefab = buildEnemy(t) })
-			.Concat(enemyFactory.Enemies.Where(e => !types.Contains(e.EnemyType))).ToArray();
+		enemyFactory.Enemies = types.Select(t => new EnemyConfiguration { EnemyType = t, EnemyPrefab = buildEnemy(t) }).ToArray();
 		foreach (KeyValuePair<string, Dictionary<EnemyType, int>> level in levels) Resources.Register("Prefabs/Levels/" + level.Key, buildLevel(level.Key, level.Value));
 
 		configureArena();
@@ -347,14 +346,14 @@ public static class PrefabSetup {
 		gameFlow.UpgradeRoomSpawnPoint.position = lift.UpgradeRoomPosition.position + new Vector3(0f, 0f, -3f);
 
 		ArenaCameraManager cameras = Singleton<ArenaCameraManager>.Instance;
-		if (cameras.ArenaCameraMover.GetComponent<Camera>() == null) cameras.ArenaCameraMover.gameObject.AddComponent<Camera>();
+		cameras.ArenaCameraMover.gameObject.AddComponent<Camera>();
 		ArenaLightManager lights = Singleton<ArenaLightManager>.Instance;
 		lights.DirectionalLight = lights.DirectionalLightTweener.gameObject.AddComponent<Light>();
 
 		// The endless result screen's high-score table: five rows, and the row for a score below them.
 		EndlessResultScreen results = Singleton<GameUIRoot>.Instance.EndlessResultScreen;
 		results.HighScoreDisplays = Enumerable.Range(1, 5).Select(i => highScoreRow(results.transform, "HighScoreRow" + i)).ToArray();
-		if (results.NotTopDisplay.GetComponent<Animator>() == null) results.NotTopDisplay.gameObject.AddComponent<Animator>();
+		results.NotTopDisplay.gameObject.AddComponent<Animator>();
 	}
 
 	private static EndlessHighScoreDisplay highScoreRow(Transform table, string name) {

@@ -23,9 +23,8 @@ public static class SaveDataSetup {
 			new HumanFavouriteColor { ColorName = "Yellow", ColorValue = Color.yellow },
 		};
 
-		GameObject factsPanel = new GameObject("HumanFactsUI");
-		factsPanel.transform.SetParent(Singleton<GameUIRoot>.Instance.transform, false);
-		BlankScene.Fill(factsPanel.AddComponent<HumanFactsUI>(), factsPanel.transform, false, 1);
+		Transform factsPanel = PrefabSetup.Child(Singleton<GameUIRoot>.Instance.transform, "HumanFactsUI", Vector3.zero);
+		BlankScene.Fill(factsPanel.gameObject.AddComponent<HumanFactsUI>(), factsPanel, false, 1);
 
 		SettingsManager settings = Singleton<SettingsManager>.Instance;
 		settings.MinMouseSensitivity = 0.5f;

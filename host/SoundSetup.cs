@@ -36,9 +36,7 @@ public static class SoundSetup
 
 	private static SpeakerDefinition newSpeaker(SpeakerNames name, Transform parent)
 	{
-		GameObject animatorObject = new GameObject(name + "SpeechAnimator");
-		animatorObject.transform.SetParent(parent, false);
-		ISpeechAnimator animator = animatorObject.AddComponent<BlankSpeechAnimator>();
+		ISpeechAnimator animator = PrefabSetup.Child(parent, name + "SpeechAnimator", Vector3.zero).gameObject.AddComponent<BlankSpeechAnimator>();
 		animator.enabled = false;
 		return new SpeakerDefinition { SpeakerName = name, SpeechAnimator = animator };
 	}

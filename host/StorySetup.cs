@@ -22,7 +22,6 @@ public static class StorySetup {
 		cutScenes.GhostWinCutscene.gameObject.AddComponent<Animator>();
 		trigger(cutScenes.CityEscapeArea.transform).AddComponent<GarbageEscapeCutsceneTrigger>().CutScene = escape;
 		trigger(cutScenes.transform).AddComponent<GarbageShuteEnterTrigger>();
-		Singleton<GameUIRoot>.Instance.GhostWinUI.ContinuePanel.AddComponent<Animator>();
 		cutScenes.GarbageBotEscapeScenePrefab = buildGarbageBotEscapeScene();
 
 		CentauriStationCinematicManager station = Singleton<CentauriStationCinematicManager>.Instance;

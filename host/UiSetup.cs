@@ -17,9 +17,7 @@ public static class UiSetup {
 			ui.TwitchEnemyVoteUI, ui.TwitchModeSidebar, Singleton<ErrorManager>.Instance.ErrorWindow,
 		};
 		foreach (Component panel in hiddenAtStart) panel.gameObject.SetActive(false);
-		foreach (GameObject animated in new[] { ui.DifficultyShiftUI.gameObject, ui.EndlessResultScreen.gameObject, ui.GhostWinUI.ContinuePanel }) {
-			if (animated.GetComponent<Animator>() == null) animated.AddComponent<Animator>();
-		}
+		foreach (GameObject animated in new[] { ui.DifficultyShiftUI.gameObject, ui.EndlessResultScreen.gameObject, ui.GhostWinUI.ContinuePanel }) animated.AddComponent<Animator>();
 
 		SettingsMenu menu = ui.SettingsMenu;
 		menu.InvertMouseToggle.onValueChanged.AddListener(_ => menu.OnInvertMouseValueChanged());
@@ -34,8 +32,7 @@ public static class UiSetup {
 		TwitchEnemySettingsMenu enemyLimits = ui.TwitchEnemySettingsMenu;
 		enemyLimits.MaxEnemiesPerPlayerSlider.onValueChanged.AddListener(_ => enemyLimits.OnSliderValueChanged());
 
-		GameObject debugMenu = new GameObject("DebugMenu");
-		debugMenu.transform.SetParent(ui.transform, false);
+		GameObject debugMenu = PrefabSetup.Child(ui.transform, "DebugMenu", Vector3.zero).gameObject;
 		debugMenu.AddComponent<DebugMenu>();
 		debugMenu.SetActive(false);
 	}

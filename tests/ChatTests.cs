@@ -1,8 +1,5 @@
-using System;
-using System.IO;
 using System.Linq;
 using TwitchChatter;
-using UnityEngine;
 using Xunit;
 
 /// <summary>Chat mode (jobs 18-22): login and setup, coins, spawns, bets, help, emotes and cheers.</summary>
@@ -29,13 +26,8 @@ public class ChatTests : GameTest {
 	private static void authoredSwordsmanID() => Singleton<EnemyFactory>.Instance.GetEnemyPrefab(EnemyType.Swordsman1).SpawnID = "Swordsman1";
 
 	/// <summary>Runs action lines and returns the chat lines the game sent meanwhile.</summary>
-	private string said(params string[] lines) {
-		TextWriter console = Console.Out;
-		var output = new StringWriter();
-		Console.SetOut(output);
-		try { Do(lines); } finally { Console.SetOut(console); }
-		return string.Join("\n", output.ToString().Split('\n').Where(l => l.StartsWith("[chat] #streamer: ")));
-	}
+	private string said(params string[] lines) =>
+		string.Join("\n", Printed(lines).Split('\n').Where(l => l.StartsWith("[chat] #streamer: ")));
 
 	private static int pool(string betName) =>
 		Singleton<TwitchBettingManager>.Instance.GetKillerBetAmounts().Concat(Singleton<TwitchBettingManager>.Instance.GetGameOverBetAmounts()).Single(b => b.BetName == betName).BetAmount;

@@ -16,13 +16,6 @@ public class CombatTests : GameTest {
 
 	private static int voxels(MechBodyPart bodyPart) => bodyPart.GetComponent<Volume>().GetCurrentFrame().Voxels.Count(v => v.Active);
 
-	private static Transform child(Transform parent, string name, Vector3 localPosition) {
-		Transform transform = new GameObject(name).transform;
-		transform.SetParent(parent, false);
-		transform.localPosition = localPosition;
-		return transform;
-	}
-
 	/// <summary>An endless game: the player in the start room, the level's swordsman moved to the origin facing +z, its AI off.</summary>
 	private (FirstPersonMover player, FirstPersonMover enemy) startGame() {
 		Boot();
@@ -148,15 +141,15 @@ public class CombatTests : GameTest {
 		var panelObject = new GameObject("FloorSpikePanel");
 		panelObject.SetActive(false);
 		FloorSpikePanel panel = panelObject.AddComponent<FloorSpikePanel>();
-		FloorSpike spike = child(panel.transform, "Spike", new Vector3(-0.1f, -1f, 0.05f)).gameObject.AddComponent<FloorSpike>();
+		FloorSpike spike = PrefabSetup.Child(panel.transform, "Spike", new Vector3(-0.1f, -1f, 0.05f)).gameObject.AddComponent<FloorSpike>();
 		spike.MinY = -1f;
 		spike.MaxY = 0.5f;
 		spike.UpTime = 0.3f;
 		spike.DownTime = 0.5f;
 		BladeCutArea blade = spike.gameObject.AddComponent<BladeCutArea>();
 		blade.IsEnvironmentBlade = true;
-		blade.EdgePoint1 = child(spike.transform, "EdgePoint1", new Vector3(-0.2f, 0f, 0f));
-		blade.EdgePoint2 = child(spike.transform, "EdgePoint2", new Vector3(0.2f, 0f, 0f));
+		blade.EdgePoint1 = PrefabSetup.Child(spike.transform, "EdgePoint1", new Vector3(-0.2f, 0f, 0f));
+		blade.EdgePoint2 = PrefabSetup.Child(spike.transform, "EdgePoint2", new Vector3(0.2f, 0f, 0f));
 		spike.gameObject.SetActive(false);
 		panel.Spikes = new[] { spike };
 		panelObject.SetActive(true);

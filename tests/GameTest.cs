@@ -28,6 +28,24 @@ public abstract class GameTest : IDisposable {
 		foreach (string line in lines) Assert.True(Actions.Run(line), "unreadable action: " + line);
 	}
 
+	/// <summary>Runs action lines and returns what they printed to the console.</summary>
+	protected string Printed(params string[] lines) {
+		TextWriter console = Console.Out;
+		var output = new StringWriter();
+		Console.SetOut(output);
+		try { Do(lines); } finally { Console.SetOut(console); }
+		return output.ToString();
+	}
+
+	/// <summary>Plays from the title to the first round's start: the human is made, rides up, and reads the tutorial.</summary>
+	protected void PlayToRound(string playButton, params string[] beforeLift) {
+		Boot();
+		Do("call TitleScreenUI." + playButton, "wait 12");
+		Do(beforeLift);
+		Do("touch ArenaLiftEnterTrigger", "wait 7", "call TutorialOverlay.OnOKClicked", "wait 1");
+		Assert.True(Singleton<GameFlowManager>.Instance.IsInCombat());
+	}
+
 	protected static T The<T>() where T : Component => (T)GameScene.Find(typeof(T).Name);
 
 	public void Dispose() {

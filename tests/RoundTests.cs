@@ -14,12 +14,6 @@ public class RoundTests : GameTest {
 	private static List<EnemyType> livingEnemies() =>
 		Singleton<CharacterTracker>.Instance.GetEnemyCharacters().Where(e => e.IsAlive()).Select(e => e.CharacterType).OrderBy(t => t).ToList();
 
-	/// <summary>From the title to the first round's start: the human is made, rides up, and reads the tutorial.</summary>
-	private void startFirstRound(string playButton) {
-		Boot();
-		Do("call TitleScreenUI." + playButton, "wait 12", "touch ArenaLiftEnterTrigger", "wait 7", "call TutorialOverlay.OnOKClicked", "wait 1");
-	}
-
 	/// <summary>All enemies die, the player steps out of the lift and back in, and rides down to the next level.</summary>
 	private void winRoundAndRideDown() =>
 		Do("call DebugMenu.OnKillAllEnemiesClicked", "wait 5", "touch ArenaLiftExitTrigger", "touch ArenaLiftEnterTrigger", "wait 6");
@@ -57,7 +51,7 @@ public class RoundTests : GameTest {
 
 	[Fact]
 	public void EndlessRunToDefeatSavesTheHighScoreAndListsIt() {
-		startFirstRound("OnPlayEndlessButtonClicked");
+		PlayToRound("OnPlayEndlessButtonClicked");
 		Assert.StartsWith("Bronze", data.GetCurrentLevelID());
 		DifficultyShiftUI banner = Singleton<GameUIRoot>.Instance.DifficultyShiftUI;
 		Assert.True(banner.gameObject.activeSelf);
@@ -91,7 +85,7 @@ public class RoundTests : GameTest {
 
 	[Fact]
 	public void PlayerKilledWithNoCloneLosesTheRunAndItsDataIsReset() {
-		startFirstRound("OnPlayStoryButtonClicked");
+		PlayToRound("OnPlayStoryButtonClicked");
 		winRoundAndRideDown();
 		rideUp();
 		Assert.Equal(0, Singleton<CloneManager>.Instance.GetNumClones());
@@ -112,7 +106,7 @@ public class RoundTests : GameTest {
 
 	[Fact]
 	public void HeldKeysMoveThePlayerAndTwoSwitchesToTheBowOnceUnlocked() {
-		startFirstRound("OnPlayStoryButtonClicked");
+		PlayToRound("OnPlayStoryButtonClicked");
 		Vector3 start = player.transform.position;
 		Do("key W 1");
 		Assert.InRange(player.transform.position.z - start.z, 5.5f, 6.5f);
@@ -131,7 +125,7 @@ public class RoundTests : GameTest {
 
 	[Fact]
 	public void MouseLooksWithTheSensitivityAndInvertSettingsAndTheTiltStaysInRange() {
-		startFirstRound("OnPlayStoryButtonClicked");
+		PlayToRound("OnPlayStoryButtonClicked");
 		SettingsManager settings = Singleton<SettingsManager>.Instance;
 		settings.SetMouseSensitivity(2f);
 		Do("mouse 10 3", "wait 0.1");
@@ -168,7 +162,7 @@ public class RoundTests : GameTest {
 
 	[Fact]
 	public void TheJetpackFliesWithItsUpgradeWhileEnergyLasts() {
-		startFirstRound("OnPlayStoryButtonClicked");
+		PlayToRound("OnPlayStoryButtonClicked");
 		Do("key LeftShift 0.3");
 		Assert.False(player.IsJetpackEngaged());
 

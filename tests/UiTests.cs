@@ -9,15 +9,6 @@ using Xunit;
 public class UiTests : GameTest {
 	private static GameUIRoot Ui => Singleton<GameUIRoot>.Instance;
 
-	/// <summary>Runs the action lines and returns what they printed to the console.</summary>
-	private string printed(params string[] lines) {
-		TextWriter console = Console.Out;
-		var output = new StringWriter();
-		Console.SetOut(output);
-		try { Do(lines); } finally { Console.SetOut(console); }
-		return output.ToString();
-	}
-
 	[Fact]
 	public void Boot_InitialisesManagers_ShowsTitleScreen_AndNamesACorruptSaveWithNoBackup() {
 		Directory.CreateDirectory(DataDir);
@@ -88,9 +79,9 @@ public class UiTests : GameTest {
 	[Fact]
 	public void AnalyticsEvent_IsSentWithItsContext_OnlyWhenEnabled() {
 		Boot();
-		Assert.DoesNotContain("Analytics:", printed("call AnalyticsManager.OnExitGame"));
+		Assert.DoesNotContain("Analytics:", Printed("call AnalyticsManager.OnExitGame"));
 		Singleton<AnalyticsManager>.Instance.SendDataToUnityAnalytics = true;
-		Assert.Contains("Analytics: ExitGame {PlayerIsAlive=False, Version=0.5.0, Level=, LiftTarget=StartArea}", printed("call AnalyticsManager.OnExitGame"));
+		Assert.Contains("Analytics: ExitGame {PlayerIsAlive=False, Version=0.5.0, Level=, LiftTarget=StartArea}", Printed("call AnalyticsManager.OnExitGame"));
 	}
 
 	private static void setRemoteVersion(string version) =>
@@ -151,16 +142,8 @@ public class UiTests : GameTest {
 		Do("wait 0.2");
 		Assert.Equal(1f, Time.timeScale);
 	}
-	private const string PlayEndless = "call TitleScreenUI.OnPlayEndlessButtonClicked";
 
-	/// <summary>Plays endless mode up to the round: built in the start room, lift up, round started.</summary>
-	private void playToRound(params string[] beforeLift) {
-		Boot();
-		Do(PlayEndless, "wait 14");
-		Do(beforeLift);
-		Do("touch ArenaLiftEnterTrigger", "wait 8", "call TutorialOverlay.OnOKClicked");
-		Assert.True(Singleton<GameFlowManager>.Instance.IsInCombat());
-	}
+	private const string PlayEndless = "call TitleScreenUI.OnPlayEndlessButtonClicked";
 
 	[Fact]
 	public void Esc_PausesTheGame_AndResumeRestoresTime() {
@@ -210,7 +193,7 @@ public class UiTests : GameTest {
 
 	[Fact]
 	public void KilledPlayerWithACloneLeft_IsReplacedByTheNextCloneAfterAWait() {
-		playToRound("call CloneManager.CreateClone true", "wait 2");
+		PlayToRound("OnPlayEndlessButtonClicked", "call CloneManager.CreateClone true", "wait 2");
 		Assert.Equal(1, Singleton<CloneManager>.Instance.GetNumClones());
 		Assert.Equal(1, Ui.CloneUI.transform.childCount);
 		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
@@ -230,7 +213,7 @@ public class UiTests : GameTest {
 
 	[Fact]
 	public void KillingOnesOwnClone_TakesItFromTheCount_SoTheNextDeathLosesTheRound() {
-		playToRound("call CloneManager.CreateClone true", "wait 2");
+		PlayToRound("OnPlayEndlessButtonClicked", "call CloneManager.CreateClone true", "wait 2");
 		FirstPersonMover waitingClone = UnityEngine.Object.FindObjectsOfType<FirstPersonMover>().Single(m => m.IsNeutral);
 		waitingClone.Kill(Singleton<CharacterTracker>.Instance.GetPlayer());
 		Do("wait 0.1");
@@ -242,7 +225,7 @@ public class UiTests : GameTest {
 
 	[Fact]
 	public void DebugKillAllEnemies_WinsTheRound() {
-		playToRound();
+		PlayToRound("OnPlayEndlessButtonClicked");
 		Do("call DebugMenu.OnKillAllEnemiesClicked");
 		Assert.All(Singleton<CharacterTracker>.Instance.GetEnemyCharacters(), enemy => Assert.False(enemy.IsAlive()));
 		Assert.True(Singleton<GameFlowManager>.Instance.HasWonRound());
@@ -252,7 +235,7 @@ public class UiTests : GameTest {
 
 	[Fact]
 	public void DebugMenu_DisablesEnemyAi_AddsASkillPoint_AndResetsTheRun() {
-		playToRound();
+		PlayToRound("OnPlayEndlessButtonClicked");
 		Do("call DebugMenu.OnDisableAllEnemiesClicked", "call DebugMenu.OnIncreaseSkillPointsClicked");
 		Assert.All(Singleton<CharacterTracker>.Instance.GetEnemyCharacters(), enemy => Assert.False(enemy.GetComponent<AIController>().enabled));
 		Assert.Equal(1, Singleton<UpgradeManager>.Instance.GetAvailableSkillPoints());
