@@ -78,11 +78,11 @@ public static class Actions {
 
 	/// <summary>
 	/// Calls a public method of the scene's object of that type (the player's own, if it has one: an animation event of
-	/// its model), as a UI button wired to it, or the engine's animation, does.
+	/// its model), or of the part a path OBJECT/PART names, as a UI button wired to it, or the engine's animation, does.
 	/// </summary>
 	private static void call(string typeAndMethod, string[] args) {
 		int dot = typeAndMethod.LastIndexOf('.');
-		Component target = findPlayersOwn(typeAndMethod.Substring(0, dot));
+		Component target = findPathOr(typeAndMethod.Substring(0, dot), findPlayersOwn);
 		string methodName = typeAndMethod.Substring(dot + 1);
 		MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
 			.First(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
@@ -100,17 +100,35 @@ public static class Actions {
 
 	/// <summary>
 	/// The engine's OnTriggerEnter on the scene's object of a type (the player's own, if it has one), with the collider
-	/// of another: an object of type OTHER, else the active object named OTHER (e.g. ArenaFloor), default the player.
-	/// On a trigger that reacts only to leaving it (ArenaLiftExitTrigger), its OnTriggerExit.
+	/// of another: an object of type OTHER, else the active object named OTHER (e.g. ArenaFloor), default the player;
+	/// either may be a path OBJECT/PART. On a trigger that reacts only to leaving it (ArenaLiftExitTrigger), its
+	/// OnTriggerExit; on a body that only collides (MortarProjectile), its OnCollisionEnter with the other object.
 	/// </summary>
 	private static void touch(string typeName, string otherName) {
 		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
-		Component target = findPlayersOwn(typeName);
-		Component other = otherName == null ? player : findTypeOrNamed(otherName);
+		Component target = findPathOr(typeName, findPlayersOwn);
+		Component other = otherName == null ? player : findPathOr(otherName, findTypeOrNamed);
 		Collider collider = other.GetComponentInChildren<Collider>() ?? other.gameObject.AddComponent<BoxCollider>();
 		BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		bool exitOnly = target.GetType().GetMethod("OnTriggerEnter", any) == null && target.GetType().GetMethod("OnTriggerExit", any) != null;
-		target.SendMessage(exitOnly ? "OnTriggerExit" : "OnTriggerEnter", collider);
+		Func<string, bool> has = message => target.GetType().GetMethod(message, any) != null;
+		if (!has("OnTriggerEnter") && has("OnCollisionEnter")) target.SendMessage("OnCollisionEnter", new Collision(other.gameObject));
+		else target.SendMessage(!has("OnTriggerEnter") && has("OnTriggerExit") ? "OnTriggerExit" : "OnTriggerEnter", collider);
+	}
+
+	/// <summary>
+	/// For a path OBJECT/PART, in the first active object named OBJECT (else of type OBJECT) and its children, the
+	/// component of type PART, else the child named PART; for a plain name, what the given lookup finds.
+	/// </summary>
+	private static Component findPathOr(string target, Func<string, Component> plain) {
+		int slash = target.IndexOf('/');
+		if (slash < 0) return plain(target);
+		string objectName = target.Substring(0, slash), part = target.Substring(slash + 1);
+		GameObject root = GameObject.Find(objectName) ?? (GameScene.TypeNamed(objectName) == null ? null : GameScene.Find(objectName)?.gameObject);
+		if (root == null) throw new ArgumentException("No object " + objectName);
+		Type type = GameScene.TypeNamed(part);
+		Component[] parts = root.GetComponentsInChildren<Component>(true).OrderBy(c => !c.gameObject.activeInHierarchy).ToArray();
+		Component found = parts.FirstOrDefault(c => type != null && type.IsInstanceOfType(c)) ?? parts.OfType<Transform>().FirstOrDefault(t => t.name == part);
+		return found ?? throw new ArgumentException("No " + part + " in " + objectName);
 	}
 
 	private static Component findPlayersOwn(string typeName) {

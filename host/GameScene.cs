@@ -40,10 +40,13 @@ public static class GameScene {
 		StorySetup.Configure();
 	}
 
+	/// <summary>The game's or the engine's type of that name, or null.</summary>
+	public static Type TypeNamed(string typeName) =>
+		GameAssembly.GetType(typeName) ?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName) ?? Type.GetType(typeName);
+
 	/// <summary>The scene's object of the named type, active or not.</summary>
 	public static Component Find(string typeName) {
-		Type type = GameAssembly.GetType(typeName) ?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName) ?? Type.GetType(typeName);
-		if (type == null) throw new ArgumentException("No type " + typeName);
+		Type type = TypeNamed(typeName) ?? throw new ArgumentException("No type " + typeName);
 		var active = UnityEngine.Object.FindObjectOfType(type) as Component;
 		if (active != null) return active;
 		foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>()) {

@@ -12,8 +12,11 @@ namespace UnityEngine {
 
 	public class BoxCollider : Collider { }
 
-	/// <summary>The data the engine passes to OnCollisionEnter; the stand-in never raises that message itself.</summary>
+	/// <summary>The data the engine passes to OnCollisionEnter: the other object. The stand-in never raises that message itself.</summary>
 	public class Collision {
+		/// <summary>Stand-in only: the host makes one when it sends OnCollisionEnter.</summary>
+		public Collision(GameObject gameObject) => this.gameObject = gameObject;
+
 		public GameObject gameObject { get; }
 	}
 
