@@ -1,5 +1,4 @@
 using System.Linq;
-using TwitchChatter;
 using Xunit;
 
 /// <summary>Chat mode (jobs 18-22): login and setup, coins, spawns, bets, help, emotes and cheers.</summary>
@@ -243,21 +242,18 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
-	public void CheersMakeTheAudienceCheerAndEmotesShowOverTheViewersEnemies() {
+	public void CheersMakeTheAudienceCheerAndEmotesShowOverTheAudienceOrTheViewersEnemies() {
 		login();
 		start();
-		Do("chat bob cheer100 go");
+		Do("chat bob cheer100 go Kappa");
 		AudienceCheerAnimator cheer = UnityEngine.Object.FindObjectOfType<AudienceCheerAnimator>();
 		Assert.Equal(("100", "cheer100 go"), (cheer.BitsLabel.text, cheer.MessageLabel.text));
-		Do("wait 2.5");
-		Assert.False(cheer.gameObject.activeSelf);
-
-		var kappa = new TwitchChatMessage.EmoteData { id = 25, name = "Kappa" };
-		Singleton<TwitchAudienceEmoteManager>.Instance.StartEmoteForUser(kappa, "bob");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TwitchAudienceEmoteSprite>());
+		Do("wait 3.5");
+		Assert.False(cheer.gameObject.activeSelf);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TwitchAudienceEmoteSprite>());
 
-		Do("chat Alice !spawn swordsman1");
-		Singleton<TwitchEnemySpawnManager>.Instance.TrySetEmoteForLaterSpawn("Alice", kappa);
+		Do("chat Alice !spawn swordsman1", "chat Alice BibleThump");
 		toArena();
 		Do("wait 3");
 		Assert.True(UnityEngine.Object.FindObjectsOfType<EnemyNameTag>().Single().EmoteSprite.gameObject.activeSelf);

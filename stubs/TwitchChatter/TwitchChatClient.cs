@@ -2,15 +2,21 @@
 // Does: JoinChannel answers its server listeners at once: connected when userName and oAuthPassword are set,
 //   failed otherwise; SendMessage prints "[chat] #channel: text"; ReceiveViewerMessage (stand-in only) hands a
 //   viewer's line to the chat listeners, after telling the user-joined listeners the first time that viewer speaks.
-// Does not: connect to any server, parse emotes (emoteData is empty) or know viewers who never speak.
+//   As the service's message tags do, each word of its emote set (Kappa, BibleThump; case counts) becomes an entry of
+//   emoteData, in the order of the line, and is left out of chatMessageMinusEmotes.
+// Does not: connect to any server, know other emotes, or know viewers who never speak.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using TwitchChatter;
 
 public class TwitchChatClient : MonoBehaviour
 {
 	public static TwitchChatClient singleton;
+
+	// The service's ids of the emotes this stand-in knows.
+	private static readonly Dictionary<string, int> EmoteIds = new Dictionary<string, int> { { "Kappa", 25 }, { "BibleThump", 86 } };
 
 	public string userName;
 	public string oAuthPassword;
@@ -67,14 +73,15 @@ public class TwitchChatClient : MonoBehaviour
 			foreach (UserJoinedChannelNotificationDelegate listener in _userJoinedListeners.ToArray())
 				listener(viewerName, channel);
 		}
+		string[] words = text.Split(' ');
 		TwitchChatMessage message = new TwitchChatMessage
 		{
 			userName = viewerName,
 			userNameColor = "#FFFFFF",
 			chatMessagePlainText = text,
-			chatMessageMinusEmotes = text,
+			chatMessageMinusEmotes = string.Join(" ", words.Where(word => !EmoteIds.ContainsKey(word))),
 			rawText = text,
-			emoteData = new TwitchChatMessage.EmoteData[0]
+			emoteData = words.Where(EmoteIds.ContainsKey).Select(word => new TwitchChatMessage.EmoteData { id = EmoteIds[word], name = word }).ToArray()
 		};
 		foreach (ChatMessageNotificationDelegate listener in _chatListeners.ToArray())
 			listener(ref message);
