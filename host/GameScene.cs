@@ -38,6 +38,8 @@ public static class GameScene {
 		CombatSetup.Configure();
 		ChatSetup.Configure();
 		StorySetup.Configure();
+		// The analytics send flag is an inspector value, off unless GAME_ANALYTICS=1.
+		Singleton<AnalyticsManager>.Instance.SendDataToUnityAnalytics = Environment.GetEnvironmentVariable("GAME_ANALYTICS") == "1";
 	}
 
 	/// <summary>The scene's object of the named type, active or not.</summary>

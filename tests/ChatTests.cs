@@ -102,6 +102,16 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
+	public void ViewersOnTheChattersListEarnCoinsWithoutTyping() {
+		OnTheWeb("tmi.twitch.tv/group/user/streamer/chatters",
+			"{\"_links\": {}, \"chatter_count\": 2, \"chatters\": {\"moderators\": [\"Mod\"], \"viewers\": [\"lurker\"]}}");
+		login();
+		start(30);
+		Do("wait 20");
+		Assert.InRange(coins("lurker"), 109, 111);
+	}
+
+	[Fact]
 	public void BalancesAreSetMatchedInAnyCaseStartFromTheSetupAndAreSaved() {
 		login();
 		setup.NewViewerStartingCoinsSlider.value = 20f;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -11,9 +12,14 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable {
 	protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	private readonly string _webDir = Path.Combine(Path.GetTempPath(), "game-web-" + Guid.NewGuid().ToString("N"));
+	private readonly Dictionary<string, string> _envBefore = new Dictionary<string, string>();
 
 	protected GameTest() {
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+		// Its own web folder, empty until OnTheWeb writes to it, and analytics off unless the test sets GAME_ANALYTICS.
+		SetEnv("GAME_WEB_DIR", _webDir);
+		SetEnv("GAME_ANALYTICS", null);
 		UnityEngine.Random.InitState(1234);
 	}
 
@@ -46,10 +52,26 @@ public abstract class GameTest : IDisposable {
 		Assert.True(Singleton<GameFlowManager>.Instance.IsInCombat());
 	}
 
+	/// <summary>Sets an environment variable for this test only; Dispose gives it back its value.</summary>
+	protected void SetEnv(string name, string value) {
+		if (!_envBefore.ContainsKey(name)) _envBefore[name] = Environment.GetEnvironmentVariable(name);
+		Environment.SetEnvironmentVariable(name, value);
+	}
+
+	/// <summary>Serves TEXT at http://HOST/PATH for this test, from a web folder in a temporary directory (null: no file).</summary>
+	protected void OnTheWeb(string hostAndPath, string text) {
+		string file = Path.Combine(_webDir, hostAndPath);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		if (text == null) File.Delete(file); else File.WriteAllText(file, text);
+	}
+
 	protected static T The<T>() where T : Component => (T)GameScene.Find(typeof(T).Name);
 
 	public void Dispose() {
 		Engine.Reset();
-		try { Directory.Delete(DataDir, true); } catch (IOException) { }
+		foreach (KeyValuePair<string, string> env in _envBefore) Environment.SetEnvironmentVariable(env.Key, env.Value);
+		foreach (string dir in new[] { DataDir, _webDir }) {
+			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -80,30 +79,28 @@ public class UiTests : GameTest {
 	public void AnalyticsEvent_IsSentWithItsContext_OnlyWhenEnabled() {
 		Boot();
 		Assert.DoesNotContain("Analytics:", Printed("call AnalyticsManager.OnExitGame"));
-		Singleton<AnalyticsManager>.Instance.SendDataToUnityAnalytics = true;
+		SetEnv("GAME_ANALYTICS", "1");
+		Boot();
 		Assert.Contains("Analytics: ExitGame {PlayerIsAlive=False, Version=0.5.0, Level=, LiftTarget=StartArea}", Printed("call AnalyticsManager.OnExitGame"));
 	}
 
-	private static void setRemoteVersion(string version) =>
-		typeof(VersionNumberManager).GetField("_remoteVersion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Singleton<VersionNumberManager>.Instance, version);
-
 	[Fact]
-	public void NewVersionPanel_ShowsOnlyForANewerMajorOrMinorVersion_MajorTextFirst() {
+	public void NewVersionPanel_ShowsOnlyForANewerMajorOrMinorVersionOnTheWeb_MajorTextFirst() {
 		Boot();
 		NewVersionPanel panel = Ui.TitleScreenUI.NewVersionPanel;
 		panel.MajorVersionText = "Major|||update";
 		panel.MinorVersionText = "Minor update";
-		foreach (string older in new[] { "0.5.9", "0.4.7", "" }) {
-			setRemoteVersion(older);
+		foreach (string older in new[] { null, "0.5.9", "0.4.7" }) {
+			OnTheWeb("game.example/version.txt", older);
 			Do("call GameFlowManager.ShowTitleScreen", "wait 0.1");
 			Assert.False(panel.gameObject.activeSelf, older);
 		}
-		setRemoteVersion("0.6.0");
+		OnTheWeb("game.example/version.txt", "0.6.0\n");
 		Do("call GameFlowManager.ShowTitleScreen", "wait 0.1");
 		Assert.True(panel.gameObject.activeSelf);
-		Assert.Equal("0.6.0", panel.RemoteVersionLabel.text);
+		Assert.Equal(("0.5.0", "0.6.0"), (panel.LocalVersionLabel.text, panel.RemoteVersionLabel.text));
 		Assert.Equal("Minor update", panel.NewVersionBody.text);
-		setRemoteVersion("1.0");
+		OnTheWeb("game.example/version.txt", "1.0");
 		Do("call GameFlowManager.ShowTitleScreen", "wait 0.1");
 		Assert.Equal("Major" + Environment.NewLine + "update", panel.NewVersionBody.text);
 	}
