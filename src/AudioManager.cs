@@ -35,7 +35,7 @@ public class AudioManager : Singleton<AudioManager>
 		_musicSource.outputAudioMixerGroup = clip.MixerGroup;
 		_musicSource.volume = Singleton<SettingsManager>.Instance.GetMusicVolume();
 		_musicSource.Play();
-		Console.WriteLine("[music] " + clip.Clip.name + " " + formatVolume(_musicSource.volume));
+		Console.WriteLine("[music] " + clip.Clip.name + " " + FormatVolume(_musicSource.volume));
 	}
 
 	public void PlayMusicClip(AudioClipDefinition[] clips)
@@ -93,7 +93,7 @@ public class AudioManager : Singleton<AudioManager>
 		WorldAudioSource source = WorldAudioSource.TakeFromPool(_worldAudioSources, transform);
 		source.transform.position = position;
 		float soundVolume = Singleton<SettingsManager>.Instance.GetSoundVolume();
-		string consoleLine = "[sound] " + clip.Clip.name + " " + formatVolume(volume * soundVolume);
+		string consoleLine = "[sound] " + clip.Clip.name + " " + FormatVolume(volume * soundVolume);
 		source.Play(consoleLine, clip.Clip, clip.MixerGroup, volume, soundVolume, clip.Clip.length, loop, delay);
 		return source;
 	}
@@ -103,7 +103,10 @@ public class AudioManager : Singleton<AudioManager>
 		return clips[UnityEngine.Random.Range(0, clips.Length)];
 	}
 
-	private static string formatVolume(float volume)
+	/// <summary>
+	/// Volumes print with two decimals, as "0.80".
+	/// </summary>
+	public static string FormatVolume(float volume)
 	{
 		return volume.ToString("0.00", CultureInfo.InvariantCulture);
 	}

@@ -12,7 +12,8 @@ using UnityEngine.UI;
 /// A sentence lasts as long as its words take at the speaker's WordsPerMinute (a fallback when not set), in real time;
 /// only an unpausable sequence goes on while the game is paused. Delays are in game time. A speaker named in the table
 /// after a SpeakerNames value uses that SpeakerDefinition (animator, mixer group, subtitle colour); others use plain
-/// values. The engine plays no sound, so each line spoken prints "[speech] Speaker: text".
+/// values. The engine plays no sound, so each line spoken prints "[speech] Speaker 0.80: text" with its volume, as
+/// "[sound]" lines do.
 /// </summary>
 public class SpeechAudioManager : Singleton<SpeechAudioManager>
 {
@@ -29,6 +30,10 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 	}
 
 	private const float FallbackWordsPerMinute = 150f;
+	/// <summary>
+	/// The engine's default max distance of an audio source; a clip at a transform multiplies it.
+	/// </summary>
+	private const float DefaultMaxDistance = 500f;
 
 	public string SpeechTablePathUnderAssets;
 	public SpeakerDefinition[] SpeakerDefinitions;
@@ -196,7 +201,8 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 	}
 
 	/// <summary>
-	/// Never null: an unknown name gives a silent source that finishes at once.
+	/// Never null: an unknown name gives a silent source that finishes at once. It is heard up to maxDistanceMultiplier
+	/// times the default max distance.
 	/// </summary>
 	public WorldAudioSource PlayClipAtTransform(string speechName, Transform target, float delay, float maxDistanceMultiplier)
 	{
@@ -204,6 +210,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 		WorldAudioSource source = WorldAudioSource.TakeFromPool(_worldAudioSources, transform);
 		source.transform.position = target.position;
 		playOnSource(source, sentence, sentence != null ? parseSpeakerName(sentence.Speaker) : null, delay);
+		source.GetComponent<AudioSource>().maxDistance = DefaultMaxDistance * maxDistanceMultiplier;
 		return source;
 	}
 
@@ -215,6 +222,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 		}
 		WorldAudioSource source = WorldAudioSource.TakeFromPool(_worldAudioSources, transform);
 		float length = playOnSource(source, sentence, speakerName, delay);
+		source.GetComponent<AudioSource>().maxDistance = DefaultMaxDistance;
 		_numOneOffClipsPlaying++;
 		source.SetDoneCallback(() => _numOneOffClipsPlaying--);
 		return length;
@@ -224,8 +232,9 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 	{
 		SpeakerDefinition speaker = speakerName.HasValue ? GetSpeakerDefinition(speakerName.Value) : null;
 		float length = sentence != null ? getSpeakingTime(sentence.Text, speaker) : 0f;
-		string consoleLine = sentence != null ? "[speech] " + sentence.Speaker + ": " + sentence.Text : null;
-		source.Play(consoleLine, null, speaker != null ? speaker.MixerGroup : null, 1f, Singleton<SettingsManager>.Instance.GetCommentatorVolume(), length, false, delay);
+		float volume = Singleton<SettingsManager>.Instance.GetCommentatorVolume();
+		string consoleLine = sentence != null ? "[speech] " + sentence.Speaker + " " + AudioManager.FormatVolume(volume) + ": " + sentence.Text : null;
+		source.Play(consoleLine, null, speaker != null ? speaker.MixerGroup : null, 1f, volume, length, false, delay);
 		return length;
 	}
 
@@ -324,7 +333,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 		_sequenceAudioSource.outputAudioMixerGroup = speaker != null ? speaker.MixerGroup : null;
 		_sequenceAudioSource.volume = Singleton<SettingsManager>.Instance.GetCommentatorVolume();
 		_sequenceAudioSource.Play();
-		Console.WriteLine("[speech] " + sentence.Speaker + ": " + sentence.Text);
+		Console.WriteLine("[speech] " + sentence.Speaker + " " + AudioManager.FormatVolume(_sequenceAudioSource.volume) + ": " + sentence.Text);
 
 		if (Singleton<SettingsManager>.Instance.ShouldShowSubtitles())
 		{
