@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The prefabs whose parts the code looks up after Instantiate, with just those parts and blank art: the player
 /// (GameFlowManager.PlayerPrefab) and its character model (voxel body parts joined to their parents, sword, bow and
-/// hammer models, the sword block area, the floor collider, the animators, the construction props); one enemy for each
+/// hammer models, the sword block area, the floor collider, the animators and their event receivers, the construction props); one enemy for each
 /// EnemyType the level tables name, in EnemyFactory, with the AI controller its type uses; one level per prefab name of
 /// the tables, holding its floor and a SpawnPoint for each enemy its rows name, returned by
 /// Resources.Load("Prefabs/Levels/NAME"). Also the scene's parts the round runs through: the lift's tween proxy (an
@@ -66,6 +66,8 @@ public static class PrefabSetup {
 			cameraMover.CameraRoot = player.CameraHolderTransform;
 			player.CameraHolderAnimator = player.CameraHolderTransform.gameObject.AddComponent<Animator>();
 			player.MaxSpeed = 6f;
+			// In the engine a positive x tilt looks down, so the mouse moving up (invert off) tilts by -1.
+			player.CursorRotationSpeedVertical = -1f;
 			return player;
 		}
 	}
@@ -182,6 +184,9 @@ public static class PrefabSetup {
 		model.SpineTransform = Child(model.transform, "Spine", Vector3.zero);
 		model.TorsoTransform = Child(model.SpineTransform, "Torso", new Vector3(0f, 0.8f, 0f));
 		model.UpperAnimator = model.TorsoTransform.gameObject.AddComponent<Animator>();
+		// The receivers of the legs' and the upper body's animation events, beside their animators.
+		model.LegsTransform.gameObject.AddComponent<MechLegsAnimator>().OwnerModel = model;
+		model.TorsoTransform.gameObject.AddComponent<UpperBodyAnimator>().OwnerModel = model;
 		model.FloorCollider = Child(model.LegsTransform, "FloorCollider", Vector3.zero);
 		model.FloorCollider.gameObject.AddComponent<BoxCollider>();
 

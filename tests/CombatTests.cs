@@ -96,6 +96,17 @@ public class CombatTests : GameTest {
 	}
 
 	[Fact]
+	public void KickWithKickPower_LandsThroughTheLegsProbe_AndKnocksTheEnemyDownHarder() {
+		var (player, enemy) = startGame();
+		Do("call UpgradeManager.IncreaseSkillPoints", "call UpgradeManager.IncreaseSkillPoints", "call UpgradeUI.OnUpgradeButtonClicked KickUnlock",
+			"call UpgradeUI.OnUpgradeButtonClicked KickPower", "key Mouse1", "touch KickTriggerProbe AISwordsmanController");
+		Assert.False(enemy.IsOnFloorFromKick());
+		Do("call MechLegsAnimator.EnableRightLegKickProbe", "touch KickTriggerProbe AISwordsmanController");
+		Assert.True(enemy.IsOnFloorFromKick());
+		Assert.Equal(1.5f * enemy.KickedVelocityMagnitude, enemy.GetComponent<Rigidbody>().velocity.magnitude, 3);
+	}
+
+	[Fact]
 	public void BlockArrowsUpgrade_DeflectsAnArrowAtTheNearestEnemy_WhichItCuts_ThenTheArrowGoesBackToItsPool() {
 		var (player, enemy) = startGame();
 		Do("call UpgradeManager.IncreaseSkillPoints", "call UpgradeManager.IncreaseSkillPoints",

@@ -130,13 +130,13 @@ public class RoundTests : GameTest {
 		settings.SetMouseSensitivity(2f);
 		Do("mouse 10 3", "wait 0.1");
 		Assert.Equal(20f, player.transform.eulerAngles.y, 2);
-		Assert.Equal(6f, tilt(), 2);
+		Assert.Equal(-6f, tilt(), 2);
 
 		settings.SetInvertMouse(true);
 		Do("mouse 0 3", "wait 0.1");
 		Assert.Equal(0f, tilt(), 2);
 		Do("mouse 0 500", "wait 0.1");
-		Assert.Equal(player.MinCameraTilt, tilt(), 2);
+		Assert.Equal(player.MaxCameraTilt, tilt(), 2);
 	}
 
 	[Fact]
