@@ -8,13 +8,13 @@ using UnityEngine.UI;
 /// <summary>
 /// The prefabs whose parts the code looks up after Instantiate, with just those parts and blank art: the player
 /// (GameFlowManager.PlayerPrefab) and its character model (voxel body parts joined to their parents, sword, bow and
-/// hammer models, the sword block area, the floor collider, the animators and their event receivers, the construction props); one enemy for each
+/// hammer models, the sword block area, the floor collider, the animators, the construction props); one enemy for each
 /// EnemyType the level tables name, in EnemyFactory, with the AI controller its type uses; one level per prefab name of
 /// the tables, holding its floor and a SpawnPoint for each enemy its rows name, returned by
 /// Resources.Load("Prefabs/Levels/NAME"). Also the scene's parts the round runs through: the lift's tween proxy (an
 /// ITweenMover outside the lift), its start, upgrade-room and arena stops and travel times, its enter trigger, the spawn
-/// points of the start and upgrade rooms, a Camera on the arena camera mover, a Light on the light tweener, and the rows
-/// of the endless result screen's high-score table.
+/// points of the start and upgrade rooms, a Camera on the arena camera mover, a Light on the light tweener, the floor
+/// arrows with their blinkers, and the rows of the endless result screen's high-score table.
 /// Call it after SaveDataSetup (it reads the level tables) and before PartsSetup and CombatSetup.
 /// </summary>
 public static class PrefabSetup {
@@ -355,10 +355,36 @@ public static class PrefabSetup {
 		ArenaLightManager lights = Singleton<ArenaLightManager>.Instance;
 		lights.DirectionalLight = lights.DirectionalLightTweener.gameObject.AddComponent<Light>();
 
+		// The floor arrows ArenaArrowManager shows: to the lift in the start room and the arena, to the arena or the
+		// upgrades in the upgrade room; each row blinks.
+		ArenaArrowManager arrows = Singleton<ArenaArrowManager>.Instance;
+		arrows.TopGotoArenaArrows = new[] { arrowRow(arrows.transform, "TopGotoArenaArrows", gameFlow.StartRoomSpawnPoint.position) };
+		arrows.TopGotoElevatorArrows = new[] { arrowRow(arrows.transform, "TopGotoElevatorArrows", new Vector3(0f, 0f, 3f)) };
+		arrows.UpgradeRoomGoToArenaArrows = new[] { arrowRow(arrows.transform, "UpgradeRoomGoToArenaArrows", gameFlow.UpgradeRoomSpawnPoint.position) };
+		arrows.UpgradeRoomGoToUpgradeArrows = new[] { arrowRow(arrows.transform, "UpgradeRoomGoToUpgradeArrows", gameFlow.UpgradeRoomSpawnPoint.position + new Vector3(-3f, 0f, 0f)) };
+
 		// The endless result screen's high-score table: five rows, and the row for a score below them.
 		EndlessResultScreen results = Singleton<GameUIRoot>.Instance.EndlessResultScreen;
 		results.HighScoreDisplays = Enumerable.Range(1, 5).Select(i => highScoreRow(results.transform, "HighScoreRow" + i)).ToArray();
 		results.NotTopDisplay.gameObject.AddComponent<Animator>();
+	}
+
+	/// <summary>Three ground arrows in a row, of which ArrowBlinker lights every third, moving on every 0.3 s.</summary>
+	private static GameObject arrowRow(Transform parent, string name, Vector3 position) {
+		ArrowBlinker blinker = Child(parent, name, Vector3.zero).gameObject.AddComponent<ArrowBlinker>();
+		blinker.transform.position = position;
+		blinker.NumNotActiveBetweenActives = 3;
+		blinker.TimeToGlowChange = 0.3f;
+		blinker.Arrows = new List<GroundArrow>();
+		Material lit = new Material { name = "ArrowLit" }, dark = new Material { name = "ArrowDark" };
+		for (int i = 0; i < 3; i++) {
+			GroundArrow arrow = Child(blinker.transform, "GroundArrow" + i, new Vector3(0f, 0f, i)).gameObject.AddComponent<GroundArrow>();
+			arrow.gameObject.AddComponent<Renderer>();
+			arrow.ActiveMaterial = lit;
+			arrow.InactiveMaterial = dark;
+			blinker.Arrows.Add(arrow);
+		}
+		return blinker.gameObject;
 	}
 
 	private static EndlessHighScoreDisplay highScoreRow(Transform table, string name) {

@@ -9,6 +9,7 @@ using static PrefabSetup;
 /// scene prefab (travel points, one speeding-building band with its building pool, the hideout building with its
 /// route, containers, trigger and under-room animator); the station scene prefab (jetpack spawn and destination points,
 /// a jetpack bot pool) and the harvest rates; and a dramatic pillar in the level of the station arrival row.
+/// Also the emperor's section with its animation-event receiver and holder, and the ghost's moving face.
 /// Call it after PrefabSetup (it adds to a level prefab).
 /// </summary>
 public static class StorySetup {
@@ -29,6 +30,35 @@ public static class StorySetup {
 		station.JetpackBotSpawnTime = 2f;
 		station.HarvestRates = new[] { new HumanHarvestRate { HumansPerSecond = 2f, TransitionRateAfter = 20 }, new HumanHarvestRate { HumansPerSecond = 10f } };
 		addPillar(stationLevelPrefab());
+		placeEmperorSection(Singleton<EmperorArrivalManager>.Instance);
+		placeGhostFace(cutScenes.GhostLowerForcefieldPrefab);
+	}
+
+	/// <summary>
+	/// The emperor's section holds its animator, whose object takes the clip's events, and under it the holder that
+	/// keeps the emperor's model at its height while the model's legs move.
+	/// </summary>
+	private static void placeEmperorSection(EmperorArrivalManager emperor) {
+		Transform animator = emperor.EmperorSectionAnimator.transform;
+		animator.SetParent(emperor.EmperorSectionGO.transform, false);
+		animator.gameObject.AddComponent<EmperorSectionAnimationCallbacks>();
+		EmperorHolder holder = Child(animator, "EmperorHolder", Vector3.zero).gameObject.AddComponent<EmperorHolder>();
+		holder.ChildTransform = emperor.EmperorCharacterModel.transform;
+		holder.ChildTransform.SetParent(holder.transform, false);
+		holder.LegsCollider = emperor.EmperorCharacterModel.FloorCollider;
+	}
+
+	/// <summary>The ghost's face: two face points and two hair points that drift and turn.</summary>
+	private static void placeGhostFace(GhostLowerForcefieldCutscene ghost) {
+		using (Engine.PrefabScope()) {
+			GhostFace face = ghost.GhostFaceMover.gameObject.AddComponent<GhostFace>();
+			face.FacePoints = new[] { Child(face.transform, "FacePoint1", new Vector3(-0.3f, 0f, 0f)), Child(face.transform, "FacePoint2", new Vector3(0.3f, 0f, 0f)) };
+			face.HairPoints = new[] { Child(face.transform, "HairPoint1", new Vector3(-0.3f, 0.6f, 0f)), Child(face.transform, "HairPoint2", new Vector3(0.3f, 0.6f, 0f)) };
+			face.FaceRotationSpeed = new Vector3(0f, 30f, 0f);
+			face.HairRotationSpeed = new Vector3(0f, -60f, 0f);
+			face.FaceMoveRange = new MinMaxRange { Min = -0.2f, Max = 0.2f };
+			face.HairMoveRange = new MinMaxRange { Min = -0.5f, Max = 0.5f };
+		}
 	}
 
 	private static GarbageBotEscapeScene buildGarbageBotEscapeScene() {

@@ -1,10 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The UI as the scene holds it: the panels that start hidden until their Show (the blank scene makes
 /// every placeholder active); an Animator on the panels that play their intro on one; the options
 /// menu's controls wired to its handlers, as the scene wires them, so moving a slider or a toggle
-/// changes the setting; and the debug menu under the canvas, hidden, so its buttons can be called.
+/// changes the setting; the debug menu under the canvas, hidden, so its buttons can be called; and the HUD parts
+/// and title logo that no manager refers to.
 /// Runs before the scene's Awake, so hidden panels wake when first shown.
 /// </summary>
 public static class UiSetup {
@@ -35,5 +37,31 @@ public static class UiSetup {
 		GameObject debugMenu = PrefabSetup.Child(ui.transform, "DebugMenu", Vector3.zero).gameObject;
 		debugMenu.AddComponent<DebugMenu>();
 		debugMenu.SetActive(false);
+		configureHud(ui);
 	}
+
+	/// <summary>
+	/// The parts that no manager refers to: beside the energy bar, in the game's HUD that the title screen hides (so
+	/// they start once a game is on), the round number with the endless tier, the note of upgrades to spend and the
+	/// bow's crosshairs; and the title screen's logo that its animation shakes.
+	/// </summary>
+	private static void configureHud(GameUIRoot ui) {
+		Transform hud = ui.EnergyUI.transform;
+		RoundInfoDisplay roundInfo = PrefabSetup.Child(hud, "RoundInfoDisplay", Vector3.zero).gameObject.AddComponent<RoundInfoDisplay>();
+		roundInfo.RoundNumberLabel = label(roundInfo.transform, "RoundNumberLabel", new Vector3(-40f, 0f, 0f));
+		roundInfo.DifficultyLabel = label(roundInfo.transform, "DifficultyLabel", new Vector3(40f, 0f, 0f));
+		UpgradeAvailableText upgrades = PrefabSetup.Child(hud, "UpgradeAvailableText", Vector3.zero).gameObject.AddComponent<UpgradeAvailableText>();
+		upgrades.Label = label(upgrades.transform, "UpgradeAvailableLabel", Vector3.zero);
+		GameObject crosshairs = PrefabSetup.Child(hud, "Crosshairs", Vector3.zero).gameObject;
+		crosshairs.AddComponent<Image>();
+		crosshairs.AddComponent<CrosshairsUI>();
+
+		TitleScreenLogoAnimator logo = PrefabSetup.Child(ui.TitleScreenUI.transform, "TitleLogo", Vector3.zero).gameObject.AddComponent<TitleScreenLogoAnimator>();
+		logo.InnerLogo = PrefabSetup.Child(logo.transform, "InnerLogo", Vector3.zero).gameObject;
+		logo.VibrateAmount = 5f;
+		logo.VibrateDuration = 0.3f;
+	}
+
+	private static Text label(Transform parent, string name, Vector3 localPosition) =>
+		PrefabSetup.Child(parent, name, localPosition).gameObject.AddComponent<Text>();
 }
