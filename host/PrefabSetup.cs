@@ -13,8 +13,9 @@ using UnityEngine.UI;
 /// the tables, holding its floor and a SpawnPoint for each enemy its rows name, returned by
 /// Resources.Load("Prefabs/Levels/NAME"). Also the scene's parts the round runs through: the lift's tween proxy (an
 /// ITweenMover outside the lift), its start, upgrade-room and arena stops and travel times, its enter trigger, the spawn
-/// points of the start and upgrade rooms, a Camera on the arena camera mover, a Light on the light tweener, the floor
-/// arrows with their blinkers, and the rows of the endless result screen's high-score table.
+/// points of the start and upgrade rooms, the clone room beside the upgrade room, a Camera on the arena camera mover, a
+/// Light on the light tweener, the floor arrows with their blinkers, and the rows of the endless result screen's
+/// high-score table.
 /// Call it after SaveDataSetup (it reads the level tables) and before PartsSetup and CombatSetup.
 /// </summary>
 public static class PrefabSetup {
@@ -349,6 +350,12 @@ public static class PrefabSetup {
 		GameFlowManager gameFlow = Singleton<GameFlowManager>.Instance;
 		gameFlow.StartRoomSpawnPoint.position = lift.StartPosition.position + new Vector3(0f, 0f, -3f);
 		gameFlow.UpgradeRoomSpawnPoint.position = lift.UpgradeRoomPosition.position + new Vector3(0f, 0f, -3f);
+		// The clone room beside the upgrade room: clones come out of its door and line up along it, facing the lift.
+		CloneArea cloneRoom = Singleton<CloneManager>.Instance.CloneArea;
+		cloneRoom.transform.position = lift.UpgradeRoomPosition.position + new Vector3(8f, 0f, -3f);
+		cloneRoom.PlayerEndPoint.localPosition = new Vector3(-3f, 0f, 2f);
+		cloneRoom.DistanceBetweenClones = new Vector3(0f, 0f, -1.5f);
+		cloneRoom.CloneRotation = new Vector3(0f, -90f, 0f);
 
 		ArenaCameraManager cameras = Singleton<ArenaCameraManager>.Instance;
 		cameras.ArenaCameraMover.gameObject.AddComponent<Camera>();

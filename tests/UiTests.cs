@@ -215,6 +215,7 @@ public class UiTests : GameTest {
 	public void KillingOnesOwnClone_TakesItFromTheCount_SoTheNextDeathLosesTheRound() {
 		PlayToRound("OnPlayEndlessButtonClicked", "call CloneManager.CreateClone true", "wait 2");
 		FirstPersonMover waitingClone = UnityEngine.Object.FindObjectsOfType<FirstPersonMover>().Single(m => m.IsNeutral);
+		Assert.True(Vector3.Distance(Singleton<CloneManager>.Instance.CloneArea.PlayerEndPoint.position, waitingClone.transform.position) < 0.01f);
 		waitingClone.Kill(Singleton<CharacterTracker>.Instance.GetPlayer());
 		Do("wait 0.1");
 		Assert.Equal(0, Singleton<CloneManager>.Instance.GetNumClones());
