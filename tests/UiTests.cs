@@ -10,10 +10,11 @@ public class UiTests : GameTest {
 	private static GameUIRoot Ui => Singleton<GameUIRoot>.Instance;
 
 	[Fact]
-	public void Boot_InitialisesManagers_ShowsTitleScreen_AndNamesACorruptSaveWithNoBackup() {
+	public void Boot_AfterTheSplash_InitialisesManagers_ShowsTitleScreen_AndNamesACorruptSaveWithNoBackup() {
 		Directory.CreateDirectory(DataDir);
 		File.WriteAllText(Path.Combine(DataDir, "SettingsData.json"), "{ not json");
-		Boot();
+		SplashScene.Load();
+		Assert.Matches("(?s)PlayWhooshSound.*PlayBarkSound.*PlayZapSound.*GoToNextScene.*loading Gameplay", Printed("wait 3.1"));
 		TitleScreenUI title = Ui.TitleScreenUI;
 		Assert.True(title.gameObject.activeSelf);
 		Assert.Equal("Version: 0.5.0", title.VersionLabel.text);
