@@ -5,8 +5,9 @@ using UnityEngine.UI;
 /// The UI as the scene holds it: the panels that start hidden until their Show (the blank scene makes
 /// every placeholder active); an Animator on the panels that play their intro on one; the options
 /// menu's controls wired to its handlers, as the scene wires them, so moving a slider or a toggle
-/// changes the setting; the debug menu under the canvas, hidden, so its buttons can be called; and the HUD parts
-/// and title logo that no manager refers to.
+/// changes the setting, and the slider of the chat enemy-limit row prefab to its row, as the prefab wires it (a
+/// persistent call, which each row's copy keeps); the debug menu under the canvas, hidden, so its buttons can be
+/// called; and the HUD parts and title logo that no manager refers to.
 /// Runs before the scene's Awake, so hidden panels wake when first shown.
 /// </summary>
 public static class UiSetup {
@@ -33,6 +34,8 @@ public static class UiSetup {
 		menu.SubtitlesToggle.onValueChanged.AddListener(_ => menu.OnSubtitleValueChanged());
 		TwitchEnemySettingsMenu enemyLimits = ui.TwitchEnemySettingsMenu;
 		enemyLimits.MaxEnemiesPerPlayerSlider.onValueChanged.AddListener(_ => enemyLimits.OnSliderValueChanged());
+		TwitchEnemySettingDiplay row = enemyLimits.TwitchEnemyDisplayPrefab;
+		row.MaxEnemiesSlider.onValueChanged.AddPersistentListener(row, "OnSliderValueChanged");
 
 		GameObject debugMenu = PrefabSetup.Child(ui.transform, "DebugMenu", Vector3.zero).gameObject;
 		debugMenu.AddComponent<DebugMenu>();

@@ -72,7 +72,6 @@ public class ChatTests : GameTest {
 		Do("call TwitchSetupScreen.OnEnemyConfigButtonClicked");
 		TwitchEnemySettingDiplay row = ui.TwitchEnemySettingsMenu.GridContainer.GetComponentsInChildren<TwitchEnemySettingDiplay>().Single(r => r.EnemyLabel.text == "Swordsman1");
 		row.MaxEnemiesSlider.value = 1f;
-		row.OnSliderValueChanged();
 		ui.TwitchEnemySettingsMenu.MaxEnemiesPerPlayerSlider.value = 4f;
 		Do("call TwitchSetupScreen.OnStartGameClicked", "wait 1");
 		Assert.Equal(GameMode.Twitch, Singleton<GameFlowManager>.Instance.GetCurrentGameMode());

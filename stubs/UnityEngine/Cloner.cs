@@ -39,7 +39,7 @@ namespace UnityEngine {
 			if (typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0]);
-			return !t.IsAbstract && !t.IsInterface && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false);
+			return !t.IsAbstract && !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		internal static Object Clone(Object original) {

@@ -1,5 +1,6 @@
 // Stand-in for the engine's Slider: it keeps value, minValue and maxValue and raises onValueChanged when value is set
 // to a different number. Unlike the engine it does not clamp or round the value (the blank scene sets no range).
+// Instantiate copies onValueChanged with its persistent calls.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI {
@@ -8,7 +9,7 @@ namespace UnityEngine.UI {
 
 		public float minValue { get; set; }
 		public float maxValue { get; set; } = 1f;
-		public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
+		public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
 
 		public float value {
 			get => _value;
