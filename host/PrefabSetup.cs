@@ -13,8 +13,9 @@ using UnityEngine.UI;
 /// the tables, holding its floor and a SpawnPoint for each enemy its rows name, returned by
 /// Resources.Load("Prefabs/Levels/NAME"). Also the scene's parts the round runs through: the lift's tween proxy (an
 /// ITweenMover outside the lift), its start, upgrade-room and arena stops and travel times, its enter trigger, the spawn
-/// points of the start and upgrade rooms, a Camera on the arena camera mover, a Light on the light tweener, and the rows
-/// of the endless result screen's high-score table.
+/// points of the start and upgrade rooms, the clone room beside the upgrade room, a Camera on the arena camera mover, a
+/// Light on the light tweener, the floor arrows with their blinkers, and the rows of the endless result screen's
+/// high-score table.
 /// Call it after SaveDataSetup (it reads the level tables) and before PartsSetup and CombatSetup.
 /// </summary>
 public static class PrefabSetup {
@@ -66,6 +67,8 @@ public static class PrefabSetup {
 			cameraMover.CameraRoot = player.CameraHolderTransform;
 			player.CameraHolderAnimator = player.CameraHolderTransform.gameObject.AddComponent<Animator>();
 			player.MaxSpeed = 6f;
+			// In the engine a positive x tilt looks down, so the mouse moving up (invert off) tilts by -1.
+			player.CursorRotationSpeedVertical = -1f;
 			return player;
 		}
 	}
@@ -182,6 +185,9 @@ public static class PrefabSetup {
 		model.SpineTransform = Child(model.transform, "Spine", Vector3.zero);
 		model.TorsoTransform = Child(model.SpineTransform, "Torso", new Vector3(0f, 0.8f, 0f));
 		model.UpperAnimator = model.TorsoTransform.gameObject.AddComponent<Animator>();
+		// The receivers of the legs' and the upper body's animation events, beside their animators.
+		model.LegsTransform.gameObject.AddComponent<MechLegsAnimator>().OwnerModel = model;
+		model.TorsoTransform.gameObject.AddComponent<UpperBodyAnimator>().OwnerModel = model;
 		model.FloorCollider = Child(model.LegsTransform, "FloorCollider", Vector3.zero);
 		model.FloorCollider.gameObject.AddComponent<BoxCollider>();
 
@@ -344,16 +350,48 @@ public static class PrefabSetup {
 		GameFlowManager gameFlow = Singleton<GameFlowManager>.Instance;
 		gameFlow.StartRoomSpawnPoint.position = lift.StartPosition.position + new Vector3(0f, 0f, -3f);
 		gameFlow.UpgradeRoomSpawnPoint.position = lift.UpgradeRoomPosition.position + new Vector3(0f, 0f, -3f);
+		// The clone room beside the upgrade room: clones come out of its door and line up along it, facing the lift.
+		CloneArea cloneRoom = Singleton<CloneManager>.Instance.CloneArea;
+		cloneRoom.transform.position = lift.UpgradeRoomPosition.position + new Vector3(8f, 0f, -3f);
+		cloneRoom.PlayerEndPoint.localPosition = new Vector3(-3f, 0f, 2f);
+		cloneRoom.DistanceBetweenClones = new Vector3(0f, 0f, -1.5f);
+		cloneRoom.CloneRotation = new Vector3(0f, -90f, 0f);
 
 		ArenaCameraManager cameras = Singleton<ArenaCameraManager>.Instance;
 		cameras.ArenaCameraMover.gameObject.AddComponent<Camera>();
 		ArenaLightManager lights = Singleton<ArenaLightManager>.Instance;
 		lights.DirectionalLight = lights.DirectionalLightTweener.gameObject.AddComponent<Light>();
 
+		// The floor arrows ArenaArrowManager shows: to the lift in the start room and the arena, to the arena or the
+		// upgrades in the upgrade room; each row blinks.
+		ArenaArrowManager arrows = Singleton<ArenaArrowManager>.Instance;
+		arrows.TopGotoArenaArrows = new[] { arrowRow(arrows.transform, "TopGotoArenaArrows", gameFlow.StartRoomSpawnPoint.position) };
+		arrows.TopGotoElevatorArrows = new[] { arrowRow(arrows.transform, "TopGotoElevatorArrows", new Vector3(0f, 0f, 3f)) };
+		arrows.UpgradeRoomGoToArenaArrows = new[] { arrowRow(arrows.transform, "UpgradeRoomGoToArenaArrows", gameFlow.UpgradeRoomSpawnPoint.position) };
+		arrows.UpgradeRoomGoToUpgradeArrows = new[] { arrowRow(arrows.transform, "UpgradeRoomGoToUpgradeArrows", gameFlow.UpgradeRoomSpawnPoint.position + new Vector3(-3f, 0f, 0f)) };
+
 		// The endless result screen's high-score table: five rows, and the row for a score below them.
 		EndlessResultScreen results = Singleton<GameUIRoot>.Instance.EndlessResultScreen;
 		results.HighScoreDisplays = Enumerable.Range(1, 5).Select(i => highScoreRow(results.transform, "HighScoreRow" + i)).ToArray();
 		results.NotTopDisplay.gameObject.AddComponent<Animator>();
+	}
+
+	/// <summary>Three ground arrows in a row, of which ArrowBlinker lights every third, moving on every 0.3 s.</summary>
+	private static GameObject arrowRow(Transform parent, string name, Vector3 position) {
+		ArrowBlinker blinker = Child(parent, name, Vector3.zero).gameObject.AddComponent<ArrowBlinker>();
+		blinker.transform.position = position;
+		blinker.NumNotActiveBetweenActives = 3;
+		blinker.TimeToGlowChange = 0.3f;
+		blinker.Arrows = new List<GroundArrow>();
+		Material lit = new Material { name = "ArrowLit" }, dark = new Material { name = "ArrowDark" };
+		for (int i = 0; i < 3; i++) {
+			GroundArrow arrow = Child(blinker.transform, "GroundArrow" + i, new Vector3(0f, 0f, i)).gameObject.AddComponent<GroundArrow>();
+			arrow.gameObject.AddComponent<Renderer>();
+			arrow.ActiveMaterial = lit;
+			arrow.InactiveMaterial = dark;
+			blinker.Arrows.Add(arrow);
+		}
+		return blinker.gameObject;
 	}
 
 	private static EndlessHighScoreDisplay highScoreRow(Transform table, string name) {

@@ -9,10 +9,11 @@ public class UiTests : GameTest {
 	private static GameUIRoot Ui => Singleton<GameUIRoot>.Instance;
 
 	[Fact]
-	public void Boot_InitialisesManagers_ShowsTitleScreen_AndNamesACorruptSaveWithNoBackup() {
+	public void Boot_AfterTheSplash_InitialisesManagers_ShowsTitleScreen_AndNamesACorruptSaveWithNoBackup() {
 		Directory.CreateDirectory(DataDir);
 		File.WriteAllText(Path.Combine(DataDir, "SettingsData.json"), "{ not json");
-		Boot();
+		SplashScene.Load();
+		Assert.Matches("(?s)PlayWhooshSound.*PlayBarkSound.*PlayZapSound.*GoToNextScene.*loading Gameplay", Printed("wait 3.1"));
 		TitleScreenUI title = Ui.TitleScreenUI;
 		Assert.True(title.gameObject.activeSelf);
 		Assert.Equal("Version: 0.5.0", title.VersionLabel.text);
@@ -212,6 +213,7 @@ public class UiTests : GameTest {
 	public void KillingOnesOwnClone_TakesItFromTheCount_SoTheNextDeathLosesTheRound() {
 		PlayToRound("OnPlayEndlessButtonClicked", "call CloneManager.CreateClone true", "wait 2");
 		FirstPersonMover waitingClone = UnityEngine.Object.FindObjectsOfType<FirstPersonMover>().Single(m => m.IsNeutral);
+		Assert.True(Vector3.Distance(Singleton<CloneManager>.Instance.CloneArea.PlayerEndPoint.position, waitingClone.transform.position) < 0.01f);
 		waitingClone.Kill(Singleton<CharacterTracker>.Instance.GetPlayer());
 		Do("wait 0.1");
 		Assert.Equal(0, Singleton<CloneManager>.Instance.GetNumClones());
