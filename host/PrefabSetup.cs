@@ -72,7 +72,8 @@ public static class PrefabSetup {
 
 	private static Transform buildEnemy(EnemyType type) {
 		using (Engine.PrefabScope()) {
-			if (type == EnemyType.Spidertron5000 || type == EnemyType.Spidertron6000 || type == EnemyType.SummonWalker) return buildSummonWalker(type);
+			if (type == EnemyType.Spidertron6000) return buildMortarWalker(type);
+			if (type == EnemyType.Spidertron5000 || type == EnemyType.SummonWalker) return buildSummonWalker(type);
 			FirstPersonMover enemy = newMover(type.ToString(), buildCharacterModel(false));
 			bool bowman = type.ToString().Contains("Bowman");
 			bool hammer = type.ToString().StartsWith("Hammer");
@@ -127,11 +128,44 @@ public static class PrefabSetup {
 		walker.MinionType = EnemyType.Swordsman1;
 		walker.MinionSpawnPoints = new[] { Child(walker.transform, "MinionSpawnLeft", new Vector3(-2f, 0f, 1f)), Child(walker.transform, "MinionSpawnRight", new Vector3(2f, 0f, 1f)) };
 		walkerObject.AddComponent<AISummonWalker>().SummonInterval = range(8f, 12f);
-		MechBodyPart torso = bodyPart(walker.transform, MechBodyPartType.Torso, new Vector3(-0.5f, 1f, -0.5f), 10, 5, 10, null);
-		bodyPart(walker.transform, MechBodyPartType.Head, new Vector3(-0.2f, 1.5f, -0.2f), 4, 3, 4, torso);
-		bodyPart(walker.transform, MechBodyPartType.LeftLeg, new Vector3(-0.5f, 0f, -0.1f), 2, 10, 2, torso);
-		bodyPart(walker.transform, MechBodyPartType.RightLeg, new Vector3(0.3f, 0f, -0.1f), 2, 10, 2, torso);
+		walkerBody(walker.transform, walker.transform);
 		return walkerObject.transform;
+	}
+
+	/// <summary>The mortar walker: the walker's body, its head on a pivot that turns, the fire point on it looking 45 degrees up.</summary>
+	private static Transform buildMortarWalker(EnemyType type) {
+		var walkerObject = new GameObject(type.ToString());
+		walkerObject.AddComponent<Rigidbody>();
+		MortarWalker walker = walkerObject.AddComponent<MortarWalker>();
+		describe(walker, type);
+		walker.MaxSpeed = 2f;
+		walker.Head = Child(walker.transform, "HeadPivot", new Vector3(0f, 1.5f, 0f));
+		walkerBody(walker.transform, walker.Head);
+		walker.FirePoint = Child(walker.Head, "FirePoint", new Vector3(0f, 0.4f, 0.3f));
+		walker.FirePoint.localEulerAngles = new Vector3(-45f, 0f, 0f);
+		AIMortarWalkerController ai = walkerObject.AddComponent<AIMortarWalkerController>();
+		ai.HorzinotalCursorMovementPerRelativeRotation = 0.05f;
+		ai.WaitBetweenAttacks = range(3f, 5f);
+		ai.AimTimeBeforeAttack = range(1f, 2f);
+		ai.RandomAimError = new Vector3(1f, 0f, 1f);
+		ai.WaitBetweenAimMeasurements = 0.5f;
+		ai.StrafeDuration = range(1f, 2f);
+		ai.WaitbetweenStrafes = range(4f, 8f);
+		ai.AllowStrafing = true;
+		ai.AllowMovingTowardsPlayer = true;
+		ai.TargetDistanceToPlayer = range(10f, 16f);
+		ai.TimeToStayAtTargetDistance = range(3f, 6f);
+		return walkerObject.transform;
+	}
+
+	/// <summary>A walker's torso and legs, and its head under the given bone; environment blades cannot cut them.</summary>
+	private static void walkerBody(Transform root, Transform headBone) {
+		MechBodyPart torso = bodyPart(root, MechBodyPartType.Torso, new Vector3(-0.5f, 1f, -0.5f), 10, 5, 10, null);
+		// The head stands in the same place under either bone (the root stands at the origin).
+		bodyPart(headBone, MechBodyPartType.Head, new Vector3(-0.2f, 1.5f, -0.2f) - headBone.localPosition, 4, 3, 4, torso);
+		bodyPart(root, MechBodyPartType.LeftLeg, new Vector3(-0.5f, 0f, -0.1f), 2, 10, 2, torso);
+		bodyPart(root, MechBodyPartType.RightLeg, new Vector3(0.3f, 0f, -0.1f), 2, 10, 2, torso);
+		foreach (MechBodyPart part in root.GetComponentsInChildren<MechBodyPart>()) part.CanBeDamagedByEnvironment = false;
 	}
 
 	private static void describe(Character character, EnemyType type) {

@@ -8,7 +8,7 @@ using static PrefabSetup;
 /// scene being the cut-scene manager's one, and its trigger (with the chute's) in the scene; the garbage-bot escape
 /// scene prefab (travel points, one speeding-building band with its building pool, the hideout building with its
 /// route, containers, trigger and under-room animator); the station scene prefab (jetpack spawn and destination points,
-/// a jetpack bot pool) and the harvest rates; and a dramatic pillar in the level of the station arrival row.
+/// a jetpack bot pool) and the harvest rates; and a dramatic pillar for each enemy in the level of the station arrival row.
 /// Call it after PrefabSetup (it adds to a level prefab).
 /// </summary>
 public static class StorySetup {
@@ -28,7 +28,7 @@ public static class StorySetup {
 		station.ScenePrefab = buildStationScene();
 		station.JetpackBotSpawnTime = 2f;
 		station.HarvestRates = new[] { new HumanHarvestRate { HumansPerSecond = 2f, TransitionRateAfter = 20 }, new HumanHarvestRate { HumansPerSecond = 10f } };
-		addPillar(stationLevelPrefab());
+		addPillars();
 	}
 
 	private static GarbageBotEscapeScene buildGarbageBotEscapeScene() {
@@ -88,17 +88,20 @@ public static class StorySetup {
 		}
 	}
 
-	private static Transform stationLevelPrefab() {
+	/// <summary>One pillar for each enemy of the station arrival row, at a spawn point of its type, so that each lifts its own enemy.</summary>
+	private static void addPillars() {
 		LevelManager levels = Singleton<LevelManager>.Instance;
-		string row = ((TextAsset)Resources.Load(levels.PathUnderAssets)).text.Split('\n')
-			.First(line => line.Contains("\t" + MetagameProgress.P3_ReachedAlphaCentauri + "\t"));
-		return Resources.Load<Transform>("Prefabs/Levels/" + row.Split('\t')[2].Trim());
+		string[] row = ((TextAsset)Resources.Load(levels.PathUnderAssets)).text.Split('\n')
+			.First(line => line.Contains("\t" + MetagameProgress.P3_ReachedAlphaCentauri + "\t")).Split('\t');
+		Transform level = Resources.Load<Transform>("Prefabs/Levels/" + row[2].Trim());
+		foreach (SpawnPoint spawnPoint in level.GetComponentsInChildren<SpawnPoint>().Where(p => p.EnemyType.ToString() == row[3].Trim()).Take(int.Parse(row[4])))
+			addPillar(level, spawnPoint.transform.localPosition);
 	}
 
-	/// <summary>A pillar at the arena's edge that rises 5 over a second, lifting the enemy nearest it.</summary>
-	private static void addPillar(Transform level) {
+	/// <summary>A pillar that rises 5 over a second, lifting the enemy nearest it.</summary>
+	private static void addPillar(Transform level, Vector3 localPosition) {
 		using (Engine.PrefabScope()) {
-			DramaticPillar pillar = blank<DramaticPillar>(Child(level, "DramaticPillar", new Vector3(0f, 0f, 20f)).gameObject);
+			DramaticPillar pillar = blank<DramaticPillar>(Child(level, "DramaticPillar", localPosition).gameObject);
 			pillar.PillarMover.gameObject.AddComponent<ITweenMover>();
 			pillar.PillarMover.EndLocalPosition = new Vector3(0f, 5f, 0f);
 			pillar.PillarMover.MoveHash.TimeToTravel = 1f;

@@ -138,24 +138,12 @@ public class CombatTests : GameTest {
 	public void FloorSpikePanel_SteppedOn_RaisesASpikeThatCutsTheFoot_AndThrowsTheCharacterUp() {
 		FirstPersonMover enemy = startGame().enemy;
 		MechBodyPart leg = part(enemy, MechBodyPartType.LeftLeg);
-		var panelObject = new GameObject("FloorSpikePanel");
-		panelObject.SetActive(false);
-		FloorSpikePanel panel = panelObject.AddComponent<FloorSpikePanel>();
-		FloorSpike spike = PrefabSetup.Child(panel.transform, "Spike", new Vector3(-0.1f, -1f, 0.05f)).gameObject.AddComponent<FloorSpike>();
-		spike.MinY = -1f;
-		spike.MaxY = 0.5f;
-		spike.UpTime = 0.3f;
-		spike.DownTime = 0.5f;
-		BladeCutArea blade = spike.gameObject.AddComponent<BladeCutArea>();
-		blade.IsEnvironmentBlade = true;
-		blade.EdgePoint1 = PrefabSetup.Child(spike.transform, "EdgePoint1", new Vector3(-0.2f, 0f, 0f));
-		blade.EdgePoint2 = PrefabSetup.Child(spike.transform, "EdgePoint2", new Vector3(0.2f, 0f, 0f));
-		spike.gameObject.SetActive(false);
-		panel.Spikes = new[] { spike };
-		panelObject.SetActive(true);
-		Do("wait 0.05");
+		// The level's panel, moved so that its first spike rises through the enemy's left foot.
+		FloorSpikePanel panel = The<FloorSpikePanel>();
+		panel.transform.position = new Vector3(0f, 0f, 0.05f - panel.Spikes[0].transform.localPosition.z);
+		BladeCutArea blade = panel.Spikes[0].GetComponent<BladeCutArea>();
 
-		panel.SendMessage("OnTriggerEnter", chunk(leg));
+		Do("touch FloorSpikePanel AISwordsmanController");
 		for (int i = 0; i < 20; i++) {
 			blade.SendMessage("OnTriggerEnter", chunk(leg));
 			Do("wait 0.0167");
@@ -165,6 +153,48 @@ public class CombatTests : GameTest {
 		Assert.StartsWith("HitReaction", enemy.GetCharacterModel().UpperAnimator.PlayedState);
 		Assert.True(enemy.transform.position.y > 0.3f);
 		Assert.False(blade.IsDamageActive());
+	}
+
+	[Fact]
+	public void MortarWalkersShell_LandsAndExplodes_IntoShrapnelThatCuts() {
+		PlayToRound("OnPlayEndlessButtonClicked", "call GameDataManager.SetCurrentLevelID Titanium2", "call LevelManager.CleanUpLevel", "call LevelManager.SpawnCurrentLevel");
+		Assert.Contains("MortarFire", Printed("wait 6"));
+		MortarProjectile shell = The<MortarProjectile>();
+
+		string landed = Printed("touch MortarProjectile ArenaFloor", "wait 1.1");
+		Assert.Contains("MortarProjectileLand", landed);
+		Assert.Contains("MortarExplosion", landed);
+		Assert.False(shell.gameObject.activeSelf);
+		Assert.Equal(6, Object.FindObjectsOfType<BulletProjectile>().Length);
+
+		// The player stands where a piece flies.
+		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
+		MechBodyPart torso = part(player, MechBodyPartType.Torso);
+		Frame frame = torso.GetComponent<Volume>().GetCurrentFrame();
+		player.transform.position += The<BulletProjectile>().transform.position - frame.GetVoxelWorldPosition(3, 2, 1);
+		Do("touch BulletProjectile Player(Clone)/Torso", "wait 0.05");
+		Assert.InRange(voxels(torso), 1, 89);
+	}
+
+	[Fact]
+	public void FalloutCatcher_PutsFallenCharactersBack_AndTheGarbageRoomsBelt_CarriesWhatLiesOnIt() {
+		PlayToRound("OnPlayEndlessButtonClicked");
+		FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
+		Character enemy = Singleton<CharacterTracker>.Instance.GetEnemyCharacters().Single();
+		player.transform.position = enemy.transform.position = new Vector3(3f, -30f, 3f);
+		player.GetComponent<Rigidbody>().velocity = Vector3.down * 20f;
+
+		Do("touch FalloutCatcher", "touch FalloutCatcher AISwordsmanController");
+		Assert.Equal(0f, Vector3.Distance(Singleton<GameFlowManager>.Instance.ArenaPlayerRestorePosition.position, player.transform.position), 3);
+		Assert.Equal(Vector3.zero, player.GetComponent<Rigidbody>().velocity);
+		Assert.InRange(Vector3.Distance(enemy.GetSpawnPosition(), enemy.transform.position), 0f, 0.2f);
+
+		Vector3 dropPoint = Singleton<GarbageManager>.Instance.GarbageRoomDropPoint.position;
+		player.transform.position = dropPoint;
+		Do("touch ConveyorMoveArea", "wait 1");
+		Assert.InRange(player.transform.position.x - dropPoint.x, 1.9f, 2.1f);
+		Do("call GarbageManager.SetGarbageConveyorBeltSpeedMultiplier 3", "wait 1");
+		Assert.InRange(player.transform.position.x - dropPoint.x, 7.8f, 8.2f);
 	}
 
 	[Fact]
