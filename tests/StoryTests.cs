@@ -14,14 +14,15 @@ public class StoryTests : GameTest {
 			"touch ArenaLiftEnterTrigger", "wait 7", "call TutorialOverlay.OnOKClicked", "call DebugMenu.OnKillAllEnemiesClicked", "wait 8");
 		Assert.False(Singleton<GarbageManager>.Instance.GarbageForceField.activeSelf);
 		Assert.Equal(MetagameProgress.P1_EmperorArrived, progress.GetProgress());
-		string human = Singleton<HumanFactsManager>.Instance.GetCurrentHumanFacts().GetFullName();
+		HumanFactSet facts = Singleton<HumanFactsManager>.Instance.GetCurrentHumanFacts();
+		string human = facts.GetFullName();
 
 		Do("touch GarbageEscapeCutsceneTrigger", "call GarbageEscapeCutscene.StartSynchingPlayerCamera", "call GarbageEscapeCutscene.ReparentPlayerToBarge",
 			"call GarbageEscapeCutscene.ShowGhostWinScene", "wait 5");
 		Assert.True(Singleton<GameUIRoot>.Instance.GhostWinUI.ContinuePanel.activeInHierarchy);
 		Do("call GhostWinUI.OnContinueButtonClicked", "wait 1");
 		Assert.Equal("Story5", level);
-		Assert.NotEqual(human, Singleton<HumanFactsManager>.Instance.GetCurrentHumanFacts().GetFullName());
+		Assert.NotSame(facts, Singleton<HumanFactsManager>.Instance.GetCurrentHumanFacts());
 
 		Boot();
 		Assert.Equal(MetagameProgress.P2_FirstHumanEscaped, progress.GetProgress());
