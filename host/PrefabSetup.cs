@@ -123,10 +123,8 @@ public static class PrefabSetup {
 
 	/// <summary>The summoning walker: head, torso and two legs, two minion spawn points beside it.</summary>
 	private static Transform buildSummonWalker(EnemyType type) {
-		var walkerObject = new GameObject(type.ToString());
-		walkerObject.AddComponent<Rigidbody>();
-		SummonWalker walker = walkerObject.AddComponent<SummonWalker>();
-		describe(walker, type);
+		SummonWalker walker = newWalker<SummonWalker>(type);
+		GameObject walkerObject = walker.gameObject;
 		walker.MaxSpeed = 2f;
 		walker.MinionType = EnemyType.Swordsman1;
 		walker.MinionSpawnPoints = new[] { Child(walker.transform, "MinionSpawnLeft", new Vector3(-2f, 0f, 1f)), Child(walker.transform, "MinionSpawnRight", new Vector3(2f, 0f, 1f)) };
@@ -137,10 +135,8 @@ public static class PrefabSetup {
 
 	/// <summary>The mortar walker: the walker's body, its head on a pivot that turns, the fire point on it looking 45 degrees up.</summary>
 	private static Transform buildMortarWalker(EnemyType type) {
-		var walkerObject = new GameObject(type.ToString());
-		walkerObject.AddComponent<Rigidbody>();
-		MortarWalker walker = walkerObject.AddComponent<MortarWalker>();
-		describe(walker, type);
+		MortarWalker walker = newWalker<MortarWalker>(type);
+		GameObject walkerObject = walker.gameObject;
 		walker.MaxSpeed = 2f;
 		walker.Head = Child(walker.transform, "HeadPivot", new Vector3(0f, 1.5f, 0f));
 		walkerBody(walker.transform, walker.Head);
@@ -159,6 +155,15 @@ public static class PrefabSetup {
 		ai.TargetDistanceToPlayer = range(10f, 16f);
 		ai.TimeToStayAtTargetDistance = range(3f, 6f);
 		return walkerObject.transform;
+	}
+
+	/// <summary>A walker of that type on its own object, with its rigidbody.</summary>
+	private static T newWalker<T>(EnemyType type) where T : Character {
+		var walkerObject = new GameObject(type.ToString());
+		walkerObject.AddComponent<Rigidbody>();
+		T walker = walkerObject.AddComponent<T>();
+		describe(walker, type);
+		return walker;
 	}
 
 	/// <summary>A walker's torso and legs, and its head under the given bone; environment blades cannot cut them.</summary>
