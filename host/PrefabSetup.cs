@@ -124,25 +124,23 @@ public static class PrefabSetup {
 	/// <summary>The summoning walker: head, torso and two legs, two minion spawn points beside it.</summary>
 	private static Transform buildSummonWalker(EnemyType type) {
 		SummonWalker walker = newWalker<SummonWalker>(type);
-		GameObject walkerObject = walker.gameObject;
 		walker.MaxSpeed = 2f;
 		walker.MinionType = EnemyType.Swordsman1;
 		walker.MinionSpawnPoints = new[] { Child(walker.transform, "MinionSpawnLeft", new Vector3(-2f, 0f, 1f)), Child(walker.transform, "MinionSpawnRight", new Vector3(2f, 0f, 1f)) };
-		walkerObject.AddComponent<AISummonWalker>().SummonInterval = range(8f, 12f);
+		walker.gameObject.AddComponent<AISummonWalker>().SummonInterval = range(8f, 12f);
 		walkerBody(walker.transform, walker.transform);
-		return walkerObject.transform;
+		return walker.transform;
 	}
 
 	/// <summary>The mortar walker: the walker's body, its head on a pivot that turns, the fire point on it looking 45 degrees up.</summary>
 	private static Transform buildMortarWalker(EnemyType type) {
 		MortarWalker walker = newWalker<MortarWalker>(type);
-		GameObject walkerObject = walker.gameObject;
 		walker.MaxSpeed = 2f;
 		walker.Head = Child(walker.transform, "HeadPivot", new Vector3(0f, 1.5f, 0f));
 		walkerBody(walker.transform, walker.Head);
 		walker.FirePoint = Child(walker.Head, "FirePoint", new Vector3(0f, 0.4f, 0.3f));
 		walker.FirePoint.localEulerAngles = new Vector3(-45f, 0f, 0f);
-		AIMortarWalkerController ai = walkerObject.AddComponent<AIMortarWalkerController>();
+		AIMortarWalkerController ai = walker.gameObject.AddComponent<AIMortarWalkerController>();
 		ai.HorzinotalCursorMovementPerRelativeRotation = 0.05f;
 		ai.WaitBetweenAttacks = range(3f, 5f);
 		ai.AimTimeBeforeAttack = range(1f, 2f);
@@ -154,7 +152,7 @@ public static class PrefabSetup {
 		ai.AllowMovingTowardsPlayer = true;
 		ai.TargetDistanceToPlayer = range(10f, 16f);
 		ai.TimeToStayAtTargetDistance = range(3f, 6f);
-		return walkerObject.transform;
+		return walker.transform;
 	}
 
 	/// <summary>A walker of that type on its own object, with its rigidbody.</summary>

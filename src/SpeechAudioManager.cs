@@ -209,8 +209,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 		SpeechSentence sentence = takeClipSentence(speechName);
 		WorldAudioSource source = WorldAudioSource.TakeFromPool(_worldAudioSources, transform);
 		source.transform.position = target.position;
-		playOnSource(source, sentence, sentence != null ? parseSpeakerName(sentence.Speaker) : null, delay);
-		source.GetComponent<AudioSource>().maxDistance = DefaultMaxDistance * maxDistanceMultiplier;
+		playOnSource(source, sentence, sentence != null ? parseSpeakerName(sentence.Speaker) : null, delay, maxDistanceMultiplier);
 		return source;
 	}
 
@@ -221,19 +220,19 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 			Debug.LogWarning("No speech clip named " + clipName);
 		}
 		WorldAudioSource source = WorldAudioSource.TakeFromPool(_worldAudioSources, transform);
-		float length = playOnSource(source, sentence, speakerName, delay);
-		source.GetComponent<AudioSource>().maxDistance = DefaultMaxDistance;
+		float length = playOnSource(source, sentence, speakerName, delay, 1f);
 		_numOneOffClipsPlaying++;
 		source.SetDoneCallback(() => _numOneOffClipsPlaying--);
 		return length;
 	}
 
-	private float playOnSource(WorldAudioSource source, SpeechSentence sentence, SpeakerNames? speakerName, float delay)
+	private float playOnSource(WorldAudioSource source, SpeechSentence sentence, SpeakerNames? speakerName, float delay, float maxDistanceMultiplier)
 	{
 		SpeakerDefinition speaker = speakerName.HasValue ? GetSpeakerDefinition(speakerName.Value) : null;
 		float length = sentence != null ? getSpeakingTime(sentence.Text, speaker) : 0f;
 		float volume = Singleton<SettingsManager>.Instance.GetCommentatorVolume();
 		string consoleLine = sentence != null ? "[speech] " + sentence.Speaker + " " + AudioManager.FormatVolume(volume) + ": " + sentence.Text : null;
+		source.GetComponent<AudioSource>().maxDistance = DefaultMaxDistance * maxDistanceMultiplier;
 		source.Play(consoleLine, null, speaker != null ? speaker.MixerGroup : null, 1f, volume, length, false, delay);
 		return length;
 	}
