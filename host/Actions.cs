@@ -116,15 +116,21 @@ public static class Actions {
 	}
 
 	/// <summary>
-	/// For a path OBJECT/PART, in the first active object named OBJECT (else of type OBJECT) and its children, the
-	/// component of type PART, else the child named PART; for a plain name, what the given lookup finds.
+	/// For a path OBJECT/PART, in the first active object named OBJECT (else of type OBJECT), or with OBJECT#N the Nth
+	/// one, and its children, the component of type PART, else the child named PART; for a plain name, what the given
+	/// lookup finds.
 	/// </summary>
 	private static Component findPathOr(string target, Func<string, Component> plain) {
 		int slash = target.IndexOf('/');
 		if (slash < 0) return plain(target);
-		string objectName = target.Substring(0, slash), part = target.Substring(slash + 1);
-		GameObject root = GameObject.Find(objectName) ?? (GameScene.TypeNamed(objectName) == null ? null : GameScene.Find(objectName)?.gameObject);
-		if (root == null) throw new ArgumentException("No object " + objectName);
+		string[] objectAndNth = target.Substring(0, slash).Split('#');
+		string objectName = objectAndNth[0], part = target.Substring(slash + 1);
+		int nth = objectAndNth.Length > 1 ? int.Parse(objectAndNth[1]) : 1;
+		Type rootType = GameScene.TypeNamed(objectName);
+		GameObject root = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == objectName).ElementAtOrDefault(nth - 1)
+			?? (rootType == null ? null : nth == 1 ? GameScene.Find(objectName)?.gameObject
+				: UnityEngine.Object.FindObjectsOfType<Component>().Where(rootType.IsInstanceOfType).Select(c => c.gameObject).Distinct().ElementAtOrDefault(nth - 1));
+		if (root == null) throw new ArgumentException("No object " + target.Substring(0, slash));
 		Type type = GameScene.TypeNamed(part);
 		Component[] parts = root.GetComponentsInChildren<Component>(true).OrderBy(c => !c.gameObject.activeInHierarchy).ToArray();
 		Component found = parts.FirstOrDefault(c => type != null && type.IsInstanceOfType(c)) ?? parts.OfType<Transform>().FirstOrDefault(t => t.name == part);

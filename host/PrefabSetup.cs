@@ -85,6 +85,11 @@ public static class PrefabSetup {
 			var upgrades = enemy.gameObject.AddComponent<UpgradeCollection>();
 			if (bowman) upgrades.EnemyUpgrades.Add(new UpgradeCollection.UpgradeLevel { UpgradeType = UpgradeType.BowUnlock, Level = 1 });
 			if (hammer) upgrades.EnemyUpgrades.Add(new UpgradeCollection.UpgradeLevel { UpgradeType = UpgradeType.Hammer, Level = 1 });
+			// The higher swordsman tier blocks swords, and its block knocks a sword aside hard and its strike overpowers a block.
+			if (type == EnemyType.Swordsman2) {
+				upgrades.EnemyUpgrades.Add(new UpgradeCollection.UpgradeLevel { UpgradeType = UpgradeType.BlockSwords, Level = 1 });
+				upgrades.EnemyUpgrades.Add(new UpgradeCollection.UpgradeLevel { UpgradeType = UpgradeType.UnbalanceOpponent, Level = 2 });
+			}
 			if (bowman) {
 				AIBowmanController ai = enemy.gameObject.AddComponent<AIBowmanController>();
 				ai.MaxRangeToAttack = 30f;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// menu's controls wired to its handlers, as the scene wires them, so moving a slider or a toggle
 /// changes the setting, and the slider of the chat enemy-limit row prefab to its row, as the prefab wires it (a
 /// persistent call, which each row's copy keeps); the debug menu under the canvas, hidden, so its buttons can be
-/// called; and the HUD parts and title logo that no manager refers to.
+/// called; the new-version panel's texts; and the HUD parts and title logo that no manager refers to.
 /// Runs before the scene's Awake, so hidden panels wake when first shown.
 /// </summary>
 public static class UiSetup {
@@ -36,6 +36,11 @@ public static class UiSetup {
 		enemyLimits.MaxEnemiesPerPlayerSlider.onValueChanged.AddListener(_ => enemyLimits.OnSliderValueChanged());
 		TwitchEnemySettingDiplay row = enemyLimits.TwitchEnemyDisplayPrefab;
 		row.MaxEnemiesSlider.onValueChanged.AddPersistentListener(row, "OnSliderValueChanged");
+
+		// The new-version panel's texts, inspector strings; "|||" breaks a line.
+		NewVersionPanel newVersion = ui.TitleScreenUI.NewVersionPanel;
+		newVersion.MajorVersionText = "A new major version is out, with new levels and enemies.|||Download it from the website.";
+		newVersion.MinorVersionText = "A new version is out, with fixes and improvements. Download it from the website.";
 
 		GameObject debugMenu = PrefabSetup.Child(ui.transform, "DebugMenu", Vector3.zero).gameObject;
 		debugMenu.AddComponent<DebugMenu>();

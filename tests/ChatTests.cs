@@ -61,16 +61,14 @@ public class ChatTests : GameTest {
 	[Fact]
 	public void SetupSavesCoinRatesVotesAndEnemyLimitsAndStartsTheChatGame() {
 		login();
-		authoredSwordsmanID();
 		Do("wait 0.2");
 		setup.CoinsEarnedPerMinuteSlider.value = 30f;
 		setup.NewViewerStartingCoinsSlider.value = 250f;
 		setup.AudienceVotesOnUpgradesToggle.isOn = true;
 		setup.SubscribersGuaranteedSelectionSlider.value = 0.25f;
 		Assert.Equal("25%", setup.SubscribersGuaranteedPercentageLabel.text);
-		Do("call TwitchSetupScreen.OnEnemyConfigButtonClicked");
-		TwitchEnemySettingDiplay row = ui.TwitchEnemySettingsMenu.GridContainer.GetComponentsInChildren<TwitchEnemySettingDiplay>().Single(r => r.EnemyLabel.text == "Swordsman1");
-		row.MaxEnemiesSlider.value = 1f;
+		Do("call TwitchSetupScreen.OnEnemyConfigButtonClicked", "call TwitchEnemyDisplayPrefab(Clone)#3/Slider.set_value 1");
+		string[] rows = ui.TwitchEnemySettingsMenu.GridContainer.GetComponentsInChildren<TwitchEnemySettingDiplay>().Select(r => r.EnemyLabel.text.ToLower()).ToArray();
 		ui.TwitchEnemySettingsMenu.MaxEnemiesPerPlayerSlider.value = 4f;
 		Do("call TwitchSetupScreen.OnStartGameClicked", "wait 1");
 		Assert.Equal(GameMode.Twitch, Singleton<GameFlowManager>.Instance.GetCurrentGameMode());
@@ -79,7 +77,7 @@ public class ChatTests : GameTest {
 		TwitchManager twitch = Singleton<TwitchManager>.Instance;
 		Assert.Equal((30, 250, true), (twitch.GetCoinsEarnedPerMinute(), twitch.GetNewViewerStartingCoins(), twitch.GetAudienceVotesOnUpgrades()));
 		Assert.Equal(0.25f, twitch.GetSubscribersGuaranteedSelection());
-		Assert.Equal(1, Singleton<SettingsManager>.Instance.GetMaxNumTwitchEnemiesPerRound("swordsman1"));
+		Assert.Equal((3, 1), (Singleton<SettingsManager>.Instance.GetMaxNumTwitchEnemiesPerRound(rows[0]), Singleton<SettingsManager>.Instance.GetMaxNumTwitchEnemiesPerRound(rows[2])));
 		Assert.Equal(4, Singleton<SettingsManager>.Instance.GetMaxTwitchEnemiesPerPlayerPerRound());
 	}
 

@@ -78,6 +78,28 @@ public class CombatTests : GameTest {
 	}
 
 	[Fact]
+	public void SwordClash_OnlyABlockerBlocks_Swordsman2sBlockKnocksTheStrikerAside_AndItsStrikeOverpowersABlock() {
+		var (player, _) = startGame();
+		Assert.DoesNotContain("SwordBlocks", Printed("call CharacterModel.OnSwordSwingStarted", "touch SwordBlockArea Swordsman1(Clone)/SwordBlockArea"));
+		Assert.True(player.IsSwingingMeleeWeapon());
+
+		Do("call GameDataManager.SetCurrentLevelID Gold1", "call LevelManager.CleanUpLevel", "call LevelManager.SpawnCurrentLevel", "wait 0.1");
+		var swordsman2 = GameObject.Find("Swordsman2(Clone)").GetComponent<FirstPersonMover>();
+		Assert.Contains("[sound] SwordBlocks", Printed("touch SwordBlockArea Swordsman2(Clone)/SwordBlockArea"));
+		Assert.False(player.IsSwingingMeleeWeapon());
+		Do("call FirstPersonMover.SetAttackKeyDown true", "wait 0.1");
+		Assert.NotEqual("ReadyStrike", player.GetCharacterModel().UpperAnimator.PlayedState);
+		Do("call CharacterModel.PlayUpper Idle.Idle_Sword", "wait 0.1");
+		Assert.Equal("ReadyStrike", player.GetCharacterModel().UpperAnimator.PlayedState);
+
+		Do("call CharacterModel.PlayUpper Idle.Idle_Sword", "call FirstPersonMover.SetAttackKeyDown false", "wait 0.1",
+			"call UpgradeManager.IncreaseSkillPoints", "call UpgradeManager.BuyUpgrade BlockSwords",
+			"call Swordsman2(Clone)/CharacterModel.OnSwordSwingStarted", "touch Swordsman2(Clone)/SwordBlockArea Player(Clone)/SwordBlockArea");
+		Assert.True(swordsman2.IsSwingingMeleeWeapon());
+		Assert.StartsWith("KnockAwaySword", player.GetCharacterModel().UpperAnimator.PlayedState);
+	}
+
+	[Fact]
 	public void CuttingEveryJointVoxel_SeversTheArmAsGarbage_AndItsOwnerLivesOn() {
 		var (player, enemy) = startGame();
 		MechBodyPart torso = part(enemy, MechBodyPartType.Torso);

@@ -89,8 +89,6 @@ public class UiTests : GameTest {
 	public void NewVersionPanel_ShowsOnlyForANewerMajorOrMinorVersionOnTheWeb_MajorTextFirst() {
 		Boot();
 		NewVersionPanel panel = Ui.TitleScreenUI.NewVersionPanel;
-		panel.MajorVersionText = "Major|||update";
-		panel.MinorVersionText = "Minor update";
 		foreach (string older in new[] { null, "0.5.9", "0.4.7" }) {
 			OnTheWeb("game.example/version.txt", older);
 			Do("call GameFlowManager.ShowTitleScreen", "wait 0.1");
@@ -100,10 +98,12 @@ public class UiTests : GameTest {
 		Do("call GameFlowManager.ShowTitleScreen", "wait 0.1");
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.Equal(("0.5.0", "0.6.0"), (panel.LocalVersionLabel.text, panel.RemoteVersionLabel.text));
-		Assert.Equal("Minor update", panel.NewVersionBody.text);
+		Assert.Equal(panel.MinorVersionText, panel.NewVersionBody.text);
+		Assert.NotEmpty(panel.NewVersionBody.text);
 		OnTheWeb("game.example/version.txt", "1.0");
 		Do("call GameFlowManager.ShowTitleScreen", "wait 0.1");
-		Assert.Equal("Major" + Environment.NewLine + "update", panel.NewVersionBody.text);
+		Assert.Equal(panel.MajorVersionText.Replace("|||", Environment.NewLine), panel.NewVersionBody.text);
+		Assert.Equal(2, panel.NewVersionBody.text.Split(Environment.NewLine).Length);
 	}
 
 	[Fact]
