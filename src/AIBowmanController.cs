@@ -70,6 +70,10 @@ public class AIBowmanController : AIController {
         _aimOffset.y = AimHeightRange.GetRandomValue();
 		_estimatedPlayerVelocity = Vector3.zero;
 		_lastAimTime = Time.time;
+		Transform playerTransform = Singleton<CharacterTracker>.Instance.GetPlayerTransform();
+		if (playerTransform != null) {
+			_lastPlayerPosition = playerTransform.position;
+		}
 		// One random error vector per shot, kept until the next attack; each axis is drawn from
 		// -RandomAimError to +RandomAimError.
 		_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(-RandomAimError.x, RandomAimError.x), Random.Range(-RandomAimError.y, RandomAimError.y), Random.Range(-RandomAimError.z, RandomAimError.z));
@@ -95,10 +99,6 @@ public class AIBowmanController : AIController {
 		if (_playerTransform == null) {
 			return;
 		}
-
-		// This overwrites the stored position every frame, so the predictive block below measures
-		// movement only since this line, not over the whole measurement window.
-		_lastPlayerPosition = _playerTransform.position;
 
 		// While fallen, one random direction key is pressed and all aiming, attacking and jumping
 		// are skipped for this frame.

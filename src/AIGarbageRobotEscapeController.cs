@@ -45,6 +45,7 @@ public class AIGarbageRobotEscapeController : AIController {
 	public void OnDestroy() {
         Singleton<GlobalEventManager>.Instance.RemoveEventListener("EscapeBotPickedUpPlayer", onAnyonePickedUpPlayer);
         Singleton<GlobalEventManager>.Instance.RemoveEventListener("PlayerEnteredHideoutShaft", onPlayerEnteredHideoutShaft);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener<HideoutBuilding>("HideoutBuildingSpawned", onHideoutBuildingSpawned);
     }
 	
 	void MakePrimaryChaser() {
@@ -101,11 +102,11 @@ public class AIGarbageRobotEscapeController : AIController {
 	
 	public override void OnDeath() {
 		base.OnDeath();
-		if (!_isPrimaryPlayerChaser) {
+		if (_isPrimaryPlayerChaser) {
 			List<Character> garbageBots = Singleton<CharacterTracker>.Instance.GetAllLivingCharactersOfType(EnemyType.EscapeGarbageRobot);
 			if (garbageBots.Count > 0) {
-				// When a follower dies, leadership passes to the first living escape robot from
-				// the tracker list; if none is alive, no one is promoted.
+				// When the primary chaser dies, leadership passes to the first living escape robot
+				// from the tracker list; if none is alive, no one is promoted.
 				garbageBots[0].GetComponent<AIGarbageRobotEscapeController>().MakePrimaryChaser();
 			}
 		}

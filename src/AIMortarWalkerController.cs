@@ -73,6 +73,11 @@ public class AIMortarWalkerController : AIController
 		_aimOffset = Vector3.zero;
 		_estimatedPlayerVelocity = Vector3.zero;
 		_lastAimTime = Time.time;
+		Transform playerTransform = Singleton<CharacterTracker>.Instance.GetPlayerTransform();
+		if (playerTransform != null)
+		{
+			_lastPlayerPosition = playerTransform.position;
+		}
 		// One random error per shot, each axis in plus or minus RandomAimError, so a whole aim
 		// window misses by the same offset instead of jittering.
 		_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(0f - RandomAimError.x, RandomAimError.x), Random.Range(0f - RandomAimError.y, RandomAimError.y), Random.Range(0f - RandomAimError.z, RandomAimError.z));
@@ -100,9 +105,6 @@ public class AIMortarWalkerController : AIController
 			_character.SetAttackKeyDown(false);
 			return;
 		}
-		// This write comes before the predictive block, so the measured displacement there is only
-		// the stored random error over the elapsed time, never real player motion.
-		_lastPlayerPosition = _playerTransform.position;
 		Vector3 vector = _playerTransform.position + _aimOffset - base.transform.position;
 		float num = vector.magnitude;
 		float rotationYFromDirection = WorldQueries.GetRotationYFromDirection(vector);

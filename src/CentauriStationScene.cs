@@ -41,9 +41,8 @@ public class CentauriStationScene : MonoBehaviour {
     /// </summary>
     public void BeginSpawningJetpackBots () {
         _nextJetpackSpawnTime = Time.time;
-        // Compared against Time.time, so this value is an absolute time rather than a delay from
-        // now.
-        _timeToTransitionToSlowSpawning = TimeToTransitionToSlowerSpawns;
+        // Compared against Time.time, so the set delay is counted from now.
+        _timeToTransitionToSlowSpawning = Time.time + TimeToTransitionToSlowerSpawns;
         spawnJetpackBot();
         spawnJetpackBot();
     }

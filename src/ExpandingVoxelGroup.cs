@@ -159,8 +159,11 @@ public class ExpandingVoxelGroup
 		int x = closestPoint.X + xOffset;
 		int y = closestPoint.Y + yOffset;
 		int z = closestPoint.Z + zOffset;
-		// The index is computed before any bounds check; out-of-range neighbours are only filtered
-		// by the voxel lookup further down.
+		// A neighbour outside the frame has no voxel, and its index would alias another row's.
+		if (_currentFrame.GetVoxelAtArrayPosition(x, y, z) == null)
+		{
+			return;
+		}
 		int arrayIndex = _currentFrame.GetArrayIndex(x, y, z);
 		if (HasPositionToExpandTo(arrayIndex))
 		{

@@ -486,7 +486,7 @@ public class FirstPersonMover : Character
 		// GetHorizontalCursorMovementSum adds them up.
 		_horizontalCursorMovements[_horizontalMeasurementIndex] = _horizontalCursorMovement;
 		_horizontalMeasurementIndex++;
-		if (_horizontalMeasurementIndex >= _horizontalCursorMovements.Count - 1)
+		if (_horizontalMeasurementIndex >= _horizontalCursorMovements.Count)
 			_horizontalMeasurementIndex = 0;
 
         if (_jumpKeyDown && !_isOnFloorFromKick && !_isFalling && !_isGrabbedByGarbageBot && !_isJumping)

@@ -225,9 +225,11 @@ public class GarbageRobot : Character
 				_isMoving = false;
 				if (_moveArrivedCallback != null)
 				{
-					_moveArrivedCallback();
-					// The callback is cleared after one call, so arriving fires it only once.
+					// The callback is cleared before its call, so arriving fires it only once and a
+					// new target it sets keeps its own callback.
+					System.Action moveArrivedCallback = _moveArrivedCallback;
 					_moveArrivedCallback = null;
+					moveArrivedCallback();
 				}
 			}
 		}

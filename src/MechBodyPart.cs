@@ -296,11 +296,11 @@ public class MechBodyPart : MonoBehaviour
 
 					for (int j = 0; j < bodyPartVoxelGroups.Count; j++)
 					{
-						// This can split a group once for each larger island that has children. No
-						// break guards against repeats.
+						// One larger island that has children is enough to split the group off, once.
 						if (bodyPartVoxelGroups[j] != currentGroup && bodyPartVoxelGroups[j].ChildPartsInGroup.Count > 0 && currentGroup.Positions.Count < bodyPartVoxelGroups[j].Positions.Count)
 						{
 							CreateFreeChunkFromGroup(currentGroup, allBodyParts, impactDirection);
+							break;
 						}
 					}
 				}
@@ -682,7 +682,7 @@ public class MechBodyPart : MonoBehaviour
 						State = VoxelState.Active
 					};
 
-					Vector3 worldPosition = transform.TransformPoint(currentPosition);
+					Vector3 worldPosition = currentFrame.transform.TransformPoint(currentPosition);
 
 					Frame volumeFrame = _volume.GetCurrentFrame();
 					Vector3 volumeCenter = volumeFrame.GetVoxelWorldPosition(volumeFrame.XSize / 2, volumeFrame.YSize / 2, volumeFrame.ZSize / 2);

@@ -33,6 +33,7 @@ public class Projectile : MonoBehaviour
     public virtual void SetInactive()
     {
         _isFlying = false;
+        CancelInvoke("enableTrailRenderer");
 
         DestroyPooledAfterWait destroyAfter = gameObject.GetComponent<DestroyPooledAfterWait>();
 

@@ -118,6 +118,25 @@ public class CombatTests : GameTest {
 	}
 
 	[Fact]
+	public void AFloatingIslandSmallerThanTwoIslandsWithChildren_IsSplitOffOnce() {
+		var (_, enemy) = startGame();
+		MechBodyPart torso = part(enemy, MechBodyPartType.Torso);
+		Frame frame = torso.GetComponent<Volume>().GetCurrentFrame();
+		PicaVoxelPoint point(int i) => new PicaVoxelPoint(i % frame.XSize, i / frame.XSize % frame.YSize, i / (frame.XSize * frame.YSize));
+		// Islands: one joint voxel of the head, the left arm's joint voxels, and all the rest.
+		int headJoint = part(enemy, MechBodyPartType.Head).ParentConnection.PositionsInParent[0];
+		List<int> armJoints = part(enemy, MechBodyPartType.LeftArm).ParentConnection.PositionsInParent;
+		var islands = new List<List<PicaVoxelPoint>> { new List<PicaVoxelPoint> { point(headJoint) }, armJoints.Select(point).ToList(),
+			Enumerable.Range(0, frame.Voxels.Length).Where(i => i != headJoint && !armJoints.Contains(i)).Select(point).ToList() };
+
+		torso.DisconnectSegmentsAfterCut(islands, 1, Vector3.up);
+
+		SeveredBodyPart[] pieces = Object.FindObjectsOfType<SeveredBodyPart>();
+		Assert.Equal(2, pieces.Length);
+		Assert.All(pieces, debris => Assert.NotEqual(0, voxels(debris.RootBodyPart)));
+	}
+
+	[Fact]
 	public void KickWithKickPower_LandsThroughTheLegsProbe_AndKnocksTheEnemyDownHarder() {
 		var (player, enemy) = startGame();
 		Do("call UpgradeManager.IncreaseSkillPoints", "call UpgradeManager.IncreaseSkillPoints", "call UpgradeUI.OnUpgradeButtonClicked KickUnlock",
@@ -207,6 +226,52 @@ public class CombatTests : GameTest {
 		player.transform.position += The<BulletProjectile>().transform.position - frame.GetVoxelWorldPosition(3, 2, 1);
 		Do("touch BulletProjectile Player(Clone)/Torso", "wait 0.05");
 		Assert.InRange(voxels(torso), 1, 89);
+	}
+
+	[Fact]
+	public void PredictiveAiming_OfTheBowmanAndTheMortarWalker_LeadsAPlayerWhoKeepsMoving() {
+		FirstPersonMover player = startGame().player;
+		player.transform.position = new Vector3(0f, 0f, 20f);
+		var bowman = Singleton<EnemyFactory>.Instance.SpawnEnemy(EnemyType.Bowman1, new Vector3(-3f, 0f, 0f), player.transform.position).GetComponent<AIBowmanController>();
+		var walker = Singleton<EnemyFactory>.Instance.SpawnEnemy(EnemyType.Spidertron6000, new Vector3(3f, 0f, 0f), player.transform.position).GetComponent<AIMortarWalkerController>();
+		Do("wait 0.1");
+		bowman.AllowStrafing = bowman.AllowMovingTowardsPlayer = walker.AllowStrafing = walker.AllowMovingTowardsPlayer = false;
+		bowman.UsePredictiveAiming = walker.UsePredictiveAiming = true;
+		bowman.RandomAimError = walker.RandomAimError = Vector3.zero;
+		walker.WaitBetweenAttacks = new MinMaxRange { Min = 3f, Max = 3f };
+		walker.AimTimeBeforeAttack = new MinMaxRange { Min = 2f, Max = 2f };
+		bowman.enabled = walker.enabled = true;
+
+		// The player runs to the right at 5 a second; in the walker's aim window both aim ahead of it.
+		for (int i = 0; i < 150; i++) {
+			player.transform.position += new Vector3(5f * Actions.FrameTime, 0f, 0f);
+			Do("wait " + Actions.FrameTime);
+		}
+		float bearing(Component from) => Mathf.Atan2(player.transform.position.x - from.transform.position.x, player.transform.position.z - from.transform.position.z) * Mathf.Rad2Deg;
+		Assert.InRange(Mathf.DeltaAngle(bearing(bowman), bowman.transform.eulerAngles.y), 1f, 20f);
+		Assert.InRange(Mathf.DeltaAngle(bearing(walker), walker.GetComponent<MortarWalker>().Head.eulerAngles.y), 1f, 60f);
+	}
+
+	[Fact]
+	public void GarbageRobots_AnArrivalMayChainTheNextMove_AndAnotherEscapeRobotTakesThePlayerWhenTheChaserDies() {
+		PlayToRound("OnPlayStoryButtonClicked", "call GameDataManager.SetCurrentLevelID Story7", "call LevelManager.CleanUpLevel", "call LevelManager.SpawnCurrentLevel");
+		var robot = Singleton<EnemyFactory>.Instance.SpawnEnemy(Singleton<GarbageManager>.Instance.CleanerRobotPrefab, new Vector3(0f, 5f, 0f), Vector3.zero).GetComponent<GarbageRobot>();
+		var arrivals = new List<string>();
+		robot.SetTargetMovePosition(new Vector3(3f, 5f, 0f), () => {
+			arrivals.Add("first");
+			robot.SetTargetMovePosition(new Vector3(3f, 5f, 3f), () => arrivals.Add("second"));
+		});
+		Do("wait 2");
+		Assert.Equal(new[] { "first", "second" }, arrivals);
+
+		int pickedUp = 0;
+		Singleton<GlobalEventManager>.Instance.AddEventListener("EscapeBotPickedUpPlayer", () => pickedUp++);
+		Do("call DebugMenu.OnKillAllEnemiesClicked", "wait 2.1");
+		List<Character> robots = Singleton<CharacterTracker>.Instance.GetAllLivingCharactersOfType(EnemyType.EscapeGarbageRobot);
+		Assert.Equal(3, robots.Count);
+		robots[0].Kill(null);
+		Do("wait 8");
+		Assert.Equal(1, pickedUp);
 	}
 
 	[Fact]

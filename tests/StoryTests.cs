@@ -30,6 +30,17 @@ public class StoryTests : GameTest {
 	}
 
 	[Fact]
+	public void TheStationsJetpackBots_ComeFastForTheSetTimeFromWhenSpawningBegins() {
+		Boot();
+		Do("wait 5");
+		CentauriStationScene station = UnityEngine.Object.Instantiate(Singleton<CentauriStationCinematicManager>.Instance.ScenePrefab);
+		station.TimeToTransitionToSlowerSpawns = 3f;
+		station.BeginSpawningJetpackBots();
+		Do("wait 1.9");
+		Assert.InRange(UnityEngine.Object.FindObjectsOfType<CentauriJetpackMover>().Length, 4, 6);
+	}
+
+	[Fact]
 	public void HighestProgress_OnlyRises_AndComesBackAtTheNextStart() {
 		Boot();
 		Do("call MetagameProgressManager.SetProgress P3_ReachedAlphaCentauri", "call MetagameProgressManager.SetProgress P1_EmperorArrived");
