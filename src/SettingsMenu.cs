@@ -48,8 +48,12 @@ public class SettingsMenu : MonoBehaviour
 			screenResolutionOptionDatas.Add(new Dropdown.OptionData(screenResolutionOptions[i]));
 		}
 		ScreenResolutionDropDown.options = screenResolutionOptionDatas;
-		// May be -1 when the window size is not a listed resolution.
-		ScreenResolutionDropDown.value = Singleton<SettingsManager>.Instance.GetCurrentScreenResolutionIndex();
+		// Left as it is when the window size is not a listed resolution (-1), since the dropdown would
+		// clamp -1 to the first resolution and apply it.
+		int screenResolutionIndex = Singleton<SettingsManager>.Instance.GetCurrentScreenResolutionIndex();
+		if (screenResolutionIndex >= 0) {
+			ScreenResolutionDropDown.value = screenResolutionIndex;
+		}
 		
 		string[] qualityOptions = QualitySettings.names;
 		List<Dropdown.OptionData> qualityOptionDatas = new List<Dropdown.OptionData>();

@@ -60,6 +60,17 @@ public class UiTests : GameTest {
 	}
 
 	[Fact]
+	public void OptionsMenu_OpenedWithAWindowSizeNotListed_KeepsThatSize() {
+		Boot();
+		Do("call TitleScreenUI.OnOptionsButtonClicked", "call SettingsMenu.OnReturnToGameClicked");
+		Screen.SetResolution(1000, 700, false);
+		Do("call TitleScreenUI.OnOptionsButtonClicked");
+		int width = Screen.width;
+		Screen.SetResolution(1920, 1080, true);
+		Assert.Equal(1000, width);
+	}
+
+	[Fact]
 	public void ChatEnemyLimits_SetInTheirMenu_AreSavedPerPlayerAndPerEnemy() {
 		Boot();
 		Do("call SettingsMenu.OnTwitchEnemyLimitButtonClicked");
