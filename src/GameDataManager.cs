@@ -319,6 +319,7 @@ public class GameDataManager : Singleton<GameDataManager> {
 
 	public void ResetHumansInStorage() {
 		getCurrentGameData().NumHumansInStorage = 0;
+		setDirty();
 	}
 
 }

@@ -34,6 +34,11 @@ public class SaveDataTests : GameTest {
 		Assert.Equal(0.3f, Singleton<SettingsManager>.Instance.GetCommentatorVolume());
 		Assert.Equal(MetagameProgress.P1_EmperorArrived, Singleton<MetagameProgressManager>.Instance.GetProgress());
 		Assert.True(Singleton<MetagameProgressManager>.Instance.HasBeatenFirstLevelOnce());
+
+		Do("call GameDataManager.ResetHumansInStorage");
+		Boot();
+		Do("call TitleScreenUI.OnPlayEndlessButtonClicked");
+		Assert.Equal(0, data.GetNumHumansInStorage());
 	}
 
 	[Fact]
