@@ -50,8 +50,7 @@ public class MetagameProgressManager : Singleton<MetagameProgressManager>
 		if (_data.NumHumansEscaped > 0 && !HasReached(MetagameProgress.P2_FirstHumanEscaped))
 		{
 			_data.NumHumansEscaped = 0;
-			_data.CurrentProgress = MetagameProgress.P2_FirstHumanEscaped;
-			saveData();
+			SetProgress(MetagameProgress.P2_FirstHumanEscaped);
 			Singleton<GameFlowManager>.Instance.ResetGameDataToStart();
 		}
 		if (HasReached(MetagameProgress.P2_FirstHumanEscaped) && _data.FirstEscapedHumansData == null)
@@ -60,6 +59,7 @@ public class MetagameProgressManager : Singleton<MetagameProgressManager>
 			escapedHumanData.HumanFacts = Singleton<HumanFactsManager>.Instance.GetRandomFactSet();
 			escapedHumanData.Upgrades = new Dictionary<UpgradeType, int>();
 			_data.FirstEscapedHumansData = escapedHumanData;
+			saveData();
 		}
 	}
 
