@@ -22,6 +22,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager> {
 	void OnDestroy() {
 		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "LevelDefeated", onLevelDefeated );
 		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "PlayerKilled", onPlayerKilled );
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription>( "UpgradeCompleted", onUpgradeCompleted );
 	}
 
 	public void onLevelDefeated() {
