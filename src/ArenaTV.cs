@@ -8,13 +8,18 @@ public class ArenaTV : MonoBehaviour {
 	/// Guards removal, so OnDisable followed by OnDestroy removes the TV only once.
 	/// </summary>
 	private bool _isRegistered = false;
+	private bool _hasStarted = false;
 
 	void OnEnable() {
-
+		// Start makes the first registration; this one follows a disable.
+		if (_hasStarted) {
+			tryRegisterWithManager();
+		}
 	}
 
 	// Use this for initialization
 	void Start () {
+		_hasStarted = true;
 		tryRegisterWithManager();
 	}
 
