@@ -23,13 +23,26 @@ public class AudienceRoot : Singleton<AudienceRoot>
     {
         AudienceSectionStatic staticSection = GetRandomAudienceSection();
         AudienceSectionAnimated animatedSection = staticSection.ReplaceByAnimatedVersion();
-        animatedSection.StartCheering(cheerTime, numBits, username, message);
+        // A section whose members are all busy shows no cheer.
+        if (animatedSection.CanCheer())
+        {
+            animatedSection.StartCheering(cheerTime, numBits, username, message);
+        }
     }
 
-    public void MakeRandomAudienceMemberSpawnEnemy(TwitchSpawnRequestData twitchSpawnRequestData, Vector3 spawnPosition)
+    /// <summary>
+    /// False when every member of the picked section is busy: then no one flies and the caller
+    /// keeps the request.
+    /// </summary>
+    public bool MakeRandomAudienceMemberSpawnEnemy(TwitchSpawnRequestData twitchSpawnRequestData, Vector3 spawnPosition)
     {
         AudienceSectionStatic staticSection = GetRandomAudienceSection();
         AudienceSectionAnimated animatedSection = staticSection.ReplaceByAnimatedVersion();
+        if (!animatedSection.CanCheer())
+        {
+            return false;
+        }
         animatedSection.SpawnEnemy(twitchSpawnRequestData, spawnPosition);
+        return true;
     }
 }

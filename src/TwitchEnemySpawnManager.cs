@@ -200,8 +200,13 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 			vector = raycastHit.point;
 		}
 
-		// Places the spawn 5 units above the chosen point.
-		Singleton<AudienceRoot>.Instance.MakeRandomAudienceMemberSpawnEnemy(twitchSpawnRequestData, vector + new Vector3(0f, 5f, 0f));
+		// Places the spawn 5 units above the chosen point. With the audience section busy, the
+		// request goes back in the queue.
+		if (!Singleton<AudienceRoot>.Instance.MakeRandomAudienceMemberSpawnEnemy(twitchSpawnRequestData, vector + new Vector3(0f, 5f, 0f)))
+		{
+			this._currentRound.TrackDoneSpawningEnemyFromAudience();
+			this._currentRound.EnqueueEnemy(twitchSpawnRequestData);
+		}
 	}
 
 	public void OnSpawnedEnemyFromAudience()
@@ -248,8 +253,8 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 	private class RoundSpawnInfo
 	{
 		/// <summary>
-		/// Goes up when a spawn starts and down in OnSpawnedEnemyFromAudience; while it is above
-		/// zero the manager reports that it is still waiting.
+		/// Goes up when a spawn starts and down in OnSpawnedEnemyFromAudience, or when the request
+		/// goes back in the queue; while it is above zero the manager reports that it is still waiting.
 		/// </summary>
 		private int _numEnemiesInSpawnAnimation;
 		private Dictionary<string, int> _enemyTypeSpawnCountDictionary;

@@ -163,6 +163,18 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
+	public void ABusyAudienceSkipsTheCheerButKeepsTheSpawn() {
+		login();
+		start();
+		toArena();
+		for (int i = 0; i < 6; i++) Do("chat c" + i + " cheer100");
+		Do("chat Alice !spawn swordsman1 cheer100");
+		Assert.Equal(90, coins("alice"));
+		Do("wait 5");
+		Assert.Contains("Alice", UnityEngine.Object.FindObjectsOfType<EnemyNameTag>().Select(t => t.NameText.text));
+	}
+
+	[Fact]
 	public void CloneIsBoughtForTheStreamerAndTheVoteScreenTakesViewersVotes() {
 		login();
 		start();
