@@ -79,9 +79,8 @@ public class AudienceSpawnEnemyAnimator : MonoBehaviour
         if(_twitchSpawnRequestData.EmoteData != null)
         {
             Singleton<TwitchAudienceEmoteManager>.Instance.StartEmoteForUser(_twitchSpawnRequestData.EmoteData, _twitchSpawnRequestData.UserName);
-
-            _twitchSpawnRequestData.MarkSpawned();
         }
+        _twitchSpawnRequestData.MarkSpawned();
 
         transform.LookAt(_originalPosition);
         GetComponent<ITweenMover>().MoveTo(_originalPosition, MoveBackHash, onMoveBackFinished);

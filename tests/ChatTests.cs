@@ -163,7 +163,7 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
-	public void ABusyAudienceSkipsTheCheerButKeepsTheSpawn() {
+	public void ABusyAudienceSkipsTheCheerButKeepsTheSpawnAndASpawnIsMarkedSpawned() {
 		login();
 		start();
 		toArena();
@@ -172,6 +172,11 @@ public class ChatTests : GameTest {
 		Assert.Equal(90, coins("alice"));
 		Do("wait 5");
 		Assert.Contains("Alice", UnityEngine.Object.FindObjectsOfType<EnemyNameTag>().Select(t => t.NameText.text));
+
+		var request = new TwitchSpawnRequestData("bob", Singleton<EnemyFactory>.Instance.GetEnemyPrefab(EnemyType.Swordsman1), null);
+		Singleton<AudienceRoot>.Instance.MakeRandomAudienceMemberSpawnEnemy(request, new UnityEngine.Vector3(0f, 5f, 10f));
+		Do("wait 3");
+		Assert.True(request.HasBeenSpawned());
 	}
 
 	[Fact]
