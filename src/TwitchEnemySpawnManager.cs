@@ -220,8 +220,8 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 	}
 
 	/// <summary>
-	/// Per-round counts start fresh, but the queue is shared, so enemies still waiting carry over
-	/// into the new round.
+	/// Per-round counts start fresh, but the queue is shared and the count of enemies still in their
+	/// spawn animation is kept, so enemies still waiting or coming down carry over into the new round.
 	/// </summary>
 	private void TargetNewRound()
 	{
@@ -271,6 +271,7 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 		public RoundSpawnInfo(RoundSpawnInfo lastRound)
 		{
 			this._enemySpawnQueue = lastRound._enemySpawnQueue;
+			this._numEnemiesInSpawnAnimation = lastRound._numEnemiesInSpawnAnimation;
 			this._enemyTypeSpawnCountDictionary = new Dictionary<string, int>();
 		}
 

@@ -180,6 +180,19 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
+	public void AnEnemyStillComingDownWhenTheRunIsLostCountsOnlyOnce() {
+		login();
+		start();
+		toArena();
+		Do("chat Alice !spawn swordsman1");
+		player.Kill(null);
+		Do("wait 8", "call EndlessResultScreen.OnNextHumanClicked", "wait 12");
+		toArena();
+		Do("chat bob !spawn swordsman1");
+		Assert.True(Singleton<TwitchEnemySpawnManager>.Instance.IsWaitingToSpawnEnemies());
+	}
+
+	[Fact]
 	public void CloneIsBoughtForTheStreamerAndTheVoteScreenTakesViewersVotes() {
 		login();
 		start();
