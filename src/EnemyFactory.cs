@@ -125,12 +125,12 @@ public class EnemyFactory : Singleton<EnemyFactory>
 		List<string> list = new List<string>();
 		for (int i = 0; i < Enemies.Length; i++)
 		{
-			// Unlike the cost list, this doesn't skip null prefabs or cost -1, and the IDs keep
-			// their original case.
-			string spawnID = Enemies[i].EnemyPrefab.GetComponent<Character>().SpawnID;
-			if (!string.IsNullOrEmpty(spawnID))
+			// Like the cost list, this skips rows without a prefab or a Character; unlike it, it
+			// doesn't skip cost -1, and the IDs keep their original case.
+			Character component = Enemies[i].EnemyPrefab != null ? Enemies[i].EnemyPrefab.GetComponent<Character>() : null;
+			if (component != null && !string.IsNullOrEmpty(component.SpawnID))
 			{
-				list.Add(spawnID);
+				list.Add(component.SpawnID);
 			}
 		}
 		list.Sort();

@@ -81,6 +81,16 @@ public class ChatTests : GameTest {
 		Assert.Equal(4, Singleton<SettingsManager>.Instance.GetMaxTwitchEnemiesPerPlayerPerRound());
 	}
 
+	[Fact]
+	public void EnemyLimitMenuSkipsRowsWithoutAnEnemyPrefabOrCharacter() {
+		login();
+		EnemyFactory factory = Singleton<EnemyFactory>.Instance;
+		int enemies = factory.GetAllTwitchSpawnIDs().Count;
+		factory.Enemies = factory.Enemies.Append(new EnemyConfiguration()).Append(new EnemyConfiguration { EnemyPrefab = new UnityEngine.GameObject("Prop").transform }).ToArray();
+		Do("call TwitchSetupScreen.OnEnemyConfigButtonClicked");
+		Assert.Equal(enemies, ui.TwitchEnemySettingsMenu.GridContainer.GetComponentsInChildren<TwitchEnemySettingDiplay>().Length);
+	}
+
 	// ---- job 19: coins ----
 
 	[Fact]
