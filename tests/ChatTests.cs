@@ -261,6 +261,13 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
+	public void BetWinTimeCountsTheWaitOfEachShownWinner() {
+		Boot();
+		// 1 s before, 2 s after, 0.5 s for each winner up to 3 s over at most 10 shown.
+		Assert.Equal((4.5f, 6f), (ui.TwitchKillerBetWinUI.GetTotalTimeEstimate(3), ui.TwitchKillerBetWinUI.GetTotalTimeEstimate(20)));
+	}
+
+	[Fact]
 	public void BetsAreRefusedWhenTheyCannotBePlaced() {
 		login();
 		start();
