@@ -41,8 +41,8 @@ public class EnemyNameTag : MonoBehaviour
 		// pool.
 		if(_character == null || !_character.IsAlive())
         {
-            // This removes the user's whole list, including other tags that are still alive.
-            Singleton<TwitchAudienceEmoteManager>.Instance.OnEnemyNameTagDestroyed(NameText.text);
+            // Only this tag leaves the user's list; the user's other tags still show emotes.
+            Singleton<TwitchAudienceEmoteManager>.Instance.OnEnemyNameTagDestroyed(NameText.text, this);
             GetComponent<PooledPrefabReference>().OwnerPool.DestroyObject(gameObject, true);
         }
 	}

@@ -152,11 +152,15 @@ public class TwitchAudienceEmoteManager : Singleton<TwitchAudienceEmoteManager>
 
         _enemyNameTagDictionary[userName].Add(enemyNameTag);
     }
-    public void OnEnemyNameTagDestroyed(string userName)
+    public void OnEnemyNameTagDestroyed(string userName, EnemyNameTag enemyNameTag)
     {
         if(_enemyNameTagDictionary.ContainsKey(userName))
         {
-            _enemyNameTagDictionary.Remove(userName);
+            _enemyNameTagDictionary[userName].Remove(enemyNameTag);
+            if(_enemyNameTagDictionary[userName].Count == 0)
+            {
+                _enemyNameTagDictionary.Remove(userName);
+            }
         }
     }
 }
