@@ -52,9 +52,8 @@ public class TwitchAudienceEmoteSprite : MonoBehaviour
 
         if (Time.time < _startScaleTime + TimeToScaleUp)
         {
-            // Grows by (TargetScale-StartScale) per second, so it reaches TargetScale only when
-            // TimeToScaleUp is 1.
-            transform.localScale = Vector3.one * (StartScale + (Time.time - _startScaleTime) * (TargetScale - StartScale));
+            // Grows from StartScale to TargetScale over TimeToScaleUp.
+            transform.localScale = Vector3.one * (StartScale + (Time.time - _startScaleTime) / TimeToScaleUp * (TargetScale - StartScale));
         }
         else
         {
