@@ -97,7 +97,7 @@ public class TwitchManager : Singleton<TwitchManager> {
     public void LogIn(string username, string authToken) {
         // The lowered user name doubles as the channel joined, so streamers always join their own
         // channel.
-        string usernameLowered = username.ToLower();
+        string usernameLowered = username.ToLowerInvariant();
         ChatClient.userName = usernameLowered;
         ChatClient.oAuthPassword = authToken;
 
