@@ -95,13 +95,13 @@ public class TwitchManager : Singleton<TwitchManager> {
     }
 
     public void LogIn(string username, string authToken) {
-        // The lowered user name doubles as the channel joined, so streamers always join their own
-        // channel.
+        // The lowered user name doubles as the channel joined, so streamers join their own channel
+        // unless an override channel is set.
         string usernameLowered = username.ToLowerInvariant();
         ChatClient.userName = usernameLowered;
         ChatClient.oAuthPassword = authToken;
 
-        string channel = usernameLowered;
+        string channel = string.IsNullOrEmpty(OverrideChannelName) ? usernameLowered : OverrideChannelName;
         _currentChannelName = channel;
         ChatClient.JoinChannel(channel);
     }
