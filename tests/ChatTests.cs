@@ -81,6 +81,16 @@ public class ChatTests : GameTest {
 		Assert.Equal(4, Singleton<SettingsManager>.Instance.GetMaxTwitchEnemiesPerPlayerPerRound());
 	}
 
+	[Fact]
+	public void EnemyLimitMenuSkipsRowsWithoutAnEnemyPrefabOrCharacter() {
+		login();
+		EnemyFactory factory = Singleton<EnemyFactory>.Instance;
+		int enemies = factory.GetAllTwitchSpawnIDs().Count;
+		factory.Enemies = factory.Enemies.Append(new EnemyConfiguration()).Append(new EnemyConfiguration { EnemyPrefab = new UnityEngine.GameObject("Prop").transform }).ToArray();
+		Do("call TwitchSetupScreen.OnEnemyConfigButtonClicked");
+		Assert.Equal(enemies, ui.TwitchEnemySettingsMenu.GridContainer.GetComponentsInChildren<TwitchEnemySettingDiplay>().Length);
+	}
+
 	// ---- job 19: coins ----
 
 	[Fact]
@@ -163,6 +173,36 @@ public class ChatTests : GameTest {
 	}
 
 	[Fact]
+	public void ABusyAudienceSkipsTheCheerButKeepsTheSpawnAndASpawnIsMarkedSpawned() {
+		login();
+		start();
+		toArena();
+		for (int i = 0; i < 6; i++) Do("chat c" + i + " cheer100");
+		Do("chat Alice !spawn swordsman1 cheer100");
+		Assert.Equal(90, coins("alice"));
+		Do("wait 5");
+		Assert.Contains("Alice", UnityEngine.Object.FindObjectsOfType<EnemyNameTag>().Select(t => t.NameText.text));
+
+		var request = new TwitchSpawnRequestData("bob", Singleton<EnemyFactory>.Instance.GetEnemyPrefab(EnemyType.Swordsman1), null);
+		Singleton<AudienceRoot>.Instance.MakeRandomAudienceMemberSpawnEnemy(request, new UnityEngine.Vector3(0f, 5f, 10f));
+		Do("wait 3");
+		Assert.True(request.HasBeenSpawned());
+	}
+
+	[Fact]
+	public void AnEnemyStillComingDownWhenTheRunIsLostCountsOnlyOnce() {
+		login();
+		start();
+		toArena();
+		Do("chat Alice !spawn swordsman1");
+		player.Kill(null);
+		Do("wait 8", "call EndlessResultScreen.OnNextHumanClicked", "wait 12");
+		toArena();
+		Do("chat bob !spawn swordsman1");
+		Assert.True(Singleton<TwitchEnemySpawnManager>.Instance.IsWaitingToSpawnEnemies());
+	}
+
+	[Fact]
 	public void CloneIsBoughtForTheStreamerAndTheVoteScreenTakesViewersVotes() {
 		login();
 		start();
@@ -218,6 +258,13 @@ public class ChatTests : GameTest {
 		Assert.Equal(110, coins("dave"));
 		Assert.Equal("Bronze", ui.TwitchGameOverBetWinUI.WinningBetIDLabel.text);
 		Assert.Equal((138, 70), (coins("bob"), coins("carol")));
+	}
+
+	[Fact]
+	public void BetWinTimeCountsTheWaitOfEachShownWinner() {
+		Boot();
+		// 1 s before, 2 s after, 0.5 s for each winner up to 3 s over at most 10 shown.
+		Assert.Equal((4.5f, 6f), (ui.TwitchKillerBetWinUI.GetTotalTimeEstimate(3), ui.TwitchKillerBetWinUI.GetTotalTimeEstimate(20)));
 	}
 
 	[Fact]
