@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -34,22 +33,22 @@ public class PlayerCameraMover : Singleton<PlayerCameraMover>
 
 	private void Update()
 	{
-		float num = _constantShakeAmount;
+		float shakeAmount = _constantShakeAmount;
 		// Real time is used, so temporary shakes run their full length while time is slowed.
 		if (Time.realtimeSinceStartup < _temporaryShakeStartTime + _temporaryShakeDuration)
 		{
 			// Fraction of the shake elapsed; amount 0.15 over 0.3 s gives 0.075 extra at 0.15 s,
 			// fading linearly to 0.
-			float num2 = (Time.realtimeSinceStartup - _temporaryShakeStartTime) / _temporaryShakeDuration;
-			num += _temporaryShakeAmount * (1f - num2);
+			float shakeProgress = (Time.realtimeSinceStartup - _temporaryShakeStartTime) / _temporaryShakeDuration;
+			shakeAmount += _temporaryShakeAmount * (1f - shakeProgress);
 		}
-		if (num > 0f)
+		if (shakeAmount > 0f)
 		{
-			transform.localPosition = new Vector3(UnityEngine.Random.Range(0f - num, num), UnityEngine.Random.Range(0f - num, num), 0f * UnityEngine.Random.Range(0f - num, num));
+			transform.localPosition = new Vector3(UnityEngine.Random.Range(-shakeAmount, shakeAmount), UnityEngine.Random.Range(-shakeAmount, shakeAmount), 0f * UnityEngine.Random.Range(-shakeAmount, shakeAmount));
 			// Rotation jitter in degrees is five times the position jitter, e.g. 0.15 gives up to
 			// ±0.75 degrees per axis.
-			float num3 = num * 5f;
-			transform.localEulerAngles = new Vector3(UnityEngine.Random.Range(0f - num3, num3), UnityEngine.Random.Range(0f - num3, num3), UnityEngine.Random.Range(0f - num3, num3));
+			float rotationShakeAmount = shakeAmount * 5f;
+			transform.localEulerAngles = new Vector3(UnityEngine.Random.Range(-rotationShakeAmount, rotationShakeAmount), UnityEngine.Random.Range(-rotationShakeAmount, rotationShakeAmount), UnityEngine.Random.Range(-rotationShakeAmount, rotationShakeAmount));
 		}
 		else
 		{
@@ -60,46 +59,46 @@ public class PlayerCameraMover : Singleton<PlayerCameraMover>
 		{
 			// Summed local pitch from this transform up to CameraRoot, converted to radians for
 			// the trigonometry below.
-			float num4 = getTotalCameraXAngle(transform) * ((float)Math.PI / 180f);
-			Vector3 vector = new Vector3(CenteredCameraRoot.position.x, transform.position.y, CenteredCameraRoot.position.z);
-			float magnitude = (transform.position - vector).magnitude;
-			float num5 = magnitude / Mathf.Cos(num4);
-			float num6 = num5 * Mathf.Sin(num4);
-			Vector3 vector2 = new Vector3(vector.x, vector.y - num6, vector.z);
-			Vector3 vector3 = transform.position - vector2;
-			float maxDistance = 2f * (vector3.magnitude + transform.localPosition.magnitude);
+			float cameraPitch = getTotalCameraXAngle(transform) * Mathf.Deg2Rad;
+			Vector3 centeredRootAtCameraHeight = new Vector3(CenteredCameraRoot.position.x, transform.position.y, CenteredCameraRoot.position.z);
+			float distanceFromCenteredRoot = (transform.position - centeredRootAtCameraHeight).magnitude;
+			float pitchedDistance = distanceFromCenteredRoot / Mathf.Cos(cameraPitch);
+			float dropBelowCenteredRoot = pitchedDistance * Mathf.Sin(cameraPitch);
+			Vector3 rayOrigin = new Vector3(centeredRootAtCameraHeight.x, centeredRootAtCameraHeight.y - dropBelowCenteredRoot, centeredRootAtCameraHeight.z);
+			Vector3 rayOriginToCamera = transform.position - rayOrigin;
+			float maxDistance = 2f * (rayOriginToCamera.magnitude + transform.localPosition.magnitude);
 			// Casts backward from a point below the centred root at the camera height, in line
 			// with the pitched view, to find the nearest environment hit.
-			RaycastHit[] array = Physics.RaycastAll(vector2, -transform.forward, maxDistance);
-			if (array.Length <= 0)
+			RaycastHit[] hits = Physics.RaycastAll(rayOrigin, -transform.forward, maxDistance);
+			if (hits.Length <= 0)
 			{
 				transform.localPosition = Vector3.zero;
 				_hasCollidedWithEnvironment = false;
 				return;
 			}
-			float num7 = -1f;
-			for (int i = 0; i < array.Length; i++)
+			float nearestEnvironmentDistance = -1f;
+			for (int i = 0; i < hits.Length; i++)
 			{
-				if (array[i].collider.tag == "Environment")
+				if (hits[i].collider.tag == "Environment")
 				{
-					if (num7 < 0f)
+					if (nearestEnvironmentDistance < 0f)
 					{
-						num7 = array[i].distance;
+						nearestEnvironmentDistance = hits[i].distance;
 					}
 					else
 					{
-						num7 = Mathf.Min(num7, array[i].distance);
+						nearestEnvironmentDistance = Mathf.Min(nearestEnvironmentDistance, hits[i].distance);
 					}
 				}
 			}
-			if (num7 > 0f)
+			if (nearestEnvironmentDistance > 0f)
 			{
 				// Pull-in depth is how much the camera path overshoots the nearest wall plus a
 				// fixed margin; the height rises by PositionYChangePerDistance per unit.
-				float num8 = vector3.magnitude - num7 + ShortenedDistanceAddition;
-				if (num8 > 0f)
+				float pullInDistance = rayOriginToCamera.magnitude - nearestEnvironmentDistance + ShortenedDistanceAddition;
+				if (pullInDistance > 0f)
 				{
-					transform.localPosition = new Vector3(0f, PositionYChangePerDistance * num8, num8);
+					transform.localPosition = new Vector3(0f, PositionYChangePerDistance * pullInDistance, pullInDistance);
 				}
 				else
 				{
