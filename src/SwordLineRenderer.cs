@@ -25,18 +25,18 @@ public class SwordLineRenderer : MonoBehaviour
 
 	private void Update()
 	{
-		float num = 1f * Time.deltaTime;
+		float shrinkDistance = 1f * Time.deltaTime;
 		// Walks the list backwards in pairs so removals do not shift pairs yet to be visited.
 		for (int i = _worldPositions.Count - 1; i >= 0; i -= 2)
 		{
-			Vector3 vector = _worldPositions[i - 1];
-			Vector3 vector2 = _worldPositions[i];
-			Vector3 b = (vector + vector2) / 2f;
+			Vector3 point1 = _worldPositions[i - 1];
+			Vector3 point2 = _worldPositions[i];
+			Vector3 midpoint = (point1 + point2) / 2f;
 			// Each pair closes toward its midpoint at 1 unit per second; the trail shrinks rather
 			// than fades.
-			_worldPositions[i - 1] = vector + (b - vector).normalized * num;
-			_worldPositions[i] = vector2 + (b - vector2).normalized * num;
-			if ((_worldPositions[i] - b).magnitude < 0.1f)
+			_worldPositions[i - 1] = point1 + (midpoint - point1).normalized * shrinkDistance;
+			_worldPositions[i] = point2 + (midpoint - point2).normalized * shrinkDistance;
+			if ((_worldPositions[i] - midpoint).magnitude < 0.1f)
 			{
 				// Removing the same index twice drops both points of the pair.
 				_worldPositions.RemoveAt(i - 1);
