@@ -136,10 +136,10 @@ public class Character : MonoBehaviour
 		GetComponent<Rigidbody>().useGravity = true;
 		Singleton<CharacterTracker>.Instance.OnCharacterDied(this, killer);
 		GetComponent<GarbageTarget>().State = GarbageState.ReadyToCollect;
-		AIController component = GetComponent<AIController>();
-		if (component != null)
+		AIController aiController = GetComponent<AIController>();
+		if (aiController != null)
 		{
-			component.OnDeath();
+			aiController.OnDeath();
 		}
 	}
 
@@ -149,36 +149,35 @@ public class Character : MonoBehaviour
 	/// </summary>
 	protected float getRotationDiffFromMove(bool movedThisFrame, bool isMovingBack, bool isMovingForward, bool isMovingLeft, bool isMovingRight, Vector3 moveDirection)
 	{
-		float num = 0f;
+		float rotationDiff = 0f;
 		if (movedThisFrame && (isMovingForward || isMovingLeft || isMovingRight))
 		{
 			float rotationYFromDirection = WorldQueries.GetRotationYFromDirection(moveDirection);
-			num = Mathf.DeltaAngle(transform.eulerAngles.y, rotationYFromDirection);
+			rotationDiff = Mathf.DeltaAngle(transform.eulerAngles.y, rotationYFromDirection);
 		}
 		else if (movedThisFrame && isMovingBack)
 		{
-			float rotationYFromDirection2 = WorldQueries.GetRotationYFromDirection(moveDirection);
+			float rotationYFromDirection = WorldQueries.GetRotationYFromDirection(moveDirection);
 			// Moving back faces the legs opposite the move direction, so walking backwards keeps
 			// the legs aimed forward.
-			float y = rotationYFromDirection2 + 180f;
-			num = Mathf.DeltaAngle(transform.eulerAngles.y, y);
+			rotationDiff = Mathf.DeltaAngle(transform.eulerAngles.y, rotationYFromDirection + 180f);
 		}
 		else
 		{
-			num = 0f;
+			rotationDiff = 0f;
 		}
 		// Normalises to -180..180 so the clamp below works on the shortest turn.
-		if (num > 180f)
+		if (rotationDiff > 180f)
 		{
-			num -= 360f;
+			rotationDiff -= 360f;
 		}
-		if (num < -180f)
+		if (rotationDiff < -180f)
 		{
-			num += 360f;
+			rotationDiff += 360f;
 		}
-		num = Mathf.Min(MaxLegsRotation, num);
-		num = Mathf.Max(0f - MaxLegsRotation, num);
-		return num;
+		rotationDiff = Mathf.Min(MaxLegsRotation, rotationDiff);
+		rotationDiff = Mathf.Max(-MaxLegsRotation, rotationDiff);
+		return rotationDiff;
 	}
 
 	public virtual void OnBodyPartsDamaged(MechBodyPart damagedBodyPart, List<MechBodyPart> disconnectedBodyParts, Vector3 impactDirection, int attackID, bool knockbackOnImpact, Character damageOrigin)
