@@ -48,7 +48,7 @@ public class WeaponModel : MonoBehaviour
         GameObject swordGarbage = new GameObject();
         swordGarbage.transform.position = transform.position;
 
-        Rigidbody gramps = swordGarbage.AddComponent<Rigidbody>();
+        Rigidbody swordGarbageRigidbody = swordGarbage.AddComponent<Rigidbody>();
 
         for(int i = 0; i < PartsToDrop.Length; i++)
         {
@@ -57,29 +57,29 @@ public class WeaponModel : MonoBehaviour
 
         swordGarbage.transform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, true);
 
-        gramps.velocity = new Vector3(0f, 5f, 0f);
-        PlaySoundOnHitGround bonk = swordGarbage.AddComponent<PlaySoundOnHitGround>();
-        bonk.SetClip(Singleton<AudioLibrary>.Instance.SwordHitGround);
+        swordGarbageRigidbody.velocity = new Vector3(0f, 5f, 0f);
+        PlaySoundOnHitGround hitGroundSound = swordGarbage.AddComponent<PlaySoundOnHitGround>();
+        hitGroundSound.SetClip(Singleton<AudioLibrary>.Instance.SwordHitGround);
 
         // Marks the debris as ready to collect and sortable by this weapon type.
-        GarbageTarget clean = swordGarbage.AddComponent<GarbageTarget>();
-        clean.State = GarbageState.ReadyToCollect;
-        clean.SortingWeaponType = WeaponType;
+        GarbageTarget garbageTarget = swordGarbage.AddComponent<GarbageTarget>();
+        garbageTarget.State = GarbageState.ReadyToCollect;
+        garbageTarget.SortingWeaponType = WeaponType;
 
         // Dropped volumes turn from triggers into solid convex colliders so they can rest on the
         // ground.
-        PicaVoxel.Volume[] toxins = swordGarbage.transform.GetComponentsInChildren<PicaVoxel.Volume>();
-        for(int i = 0; i < toxins.Length; i++)
+        PicaVoxel.Volume[] volumes = swordGarbage.transform.GetComponentsInChildren<PicaVoxel.Volume>();
+        for(int i = 0; i < volumes.Length; i++)
         {
-            toxins[i].CollisionTrigger = false;
-            toxins[i].ChangeCollisionMode(PicaVoxel.CollisionMode.MeshColliderConvex);
+            volumes[i].CollisionTrigger = false;
+            volumes[i].ChangeCollisionMode(PicaVoxel.CollisionMode.MeshColliderConvex);
         }
 
-        PicaVoxel.Volume cleanSword = swordGarbage.transform.GetComponent<PicaVoxel.Volume>();
-        if(cleanSword != null)
+        PicaVoxel.Volume rootVolume = swordGarbage.transform.GetComponent<PicaVoxel.Volume>();
+        if(rootVolume != null)
         {
-            cleanSword.CollisionTrigger = false;
-            cleanSword.ChangeCollisionMode(PicaVoxel.CollisionMode.MeshColliderConvex);
+            rootVolume.CollisionTrigger = false;
+            rootVolume.ChangeCollisionMode(PicaVoxel.CollisionMode.MeshColliderConvex);
         }
 
         // Hides whatever stays on the character.
