@@ -98,12 +98,12 @@ public class SeveredVolumeGenerator : Singleton<SeveredVolumeGenerator>
 		}
 
 		// Copy other body part properties
-		MechBodyPart originalBodyPart = volumeCopy.GetComponent<MechBodyPart>();
-		MechBodyPart newBodyPart = original.GetComponent<MechBodyPart>();
-		if (originalBodyPart != null &&
-			newBodyPart != null)
+		MechBodyPart newBodyPart = volumeCopy.GetComponent<MechBodyPart>();
+		MechBodyPart originalBodyPart = original.GetComponent<MechBodyPart>();
+		if (newBodyPart != null &&
+			originalBodyPart != null)
 		{
-			originalBodyPart.CopyValuesFromOldBodyPart(newBodyPart);
+			newBodyPart.CopyValuesFromOldBodyPart(originalBodyPart);
 		}
 
 		// Apply forces
