@@ -498,15 +498,15 @@ public class MechBodyPart : MonoBehaviour
 		if (newParentForChildren != null)
 		{
 			// Make a snapshot of the list of transforms so that we don't iterate over this as it changes
-			List<Transform> _tempTransformList = new List<Transform>();
+			List<Transform> childTransforms = new List<Transform>();
 			for (int i = 0; i < targetTransform.childCount; i++)
 			{
-				_tempTransformList.Add(targetTransform.GetChild(i));
+				childTransforms.Add(targetTransform.GetChild(i));
 			}
 
-			for (int i = 0; i < _tempTransformList.Count; i++)
+			for (int i = 0; i < childTransforms.Count; i++)
 			{
-				moveMatchingChildBodyParts(_tempTransformList[i], newParentForChildren, childPartsToDetach, childrenOfDetachedParts);
+				moveMatchingChildBodyParts(childTransforms[i], newParentForChildren, childPartsToDetach, childrenOfDetachedParts);
 			}
 		}
 	}
@@ -630,7 +630,7 @@ public class MechBodyPart : MonoBehaviour
 		int stepCount = Mathf.CeilToInt(furthestDistance / spaceBetweenSamples);
 		for (int i = 0; i <= stepCount; i++)
 		{
-			float distanceValue = (float)i / (float)stepCount;
+			float distanceValue = (float)i / stepCount;
 
 			Vector3 xyz;
 			xyz.x = l1.x + l1ToN1.x * distanceValue;
@@ -652,7 +652,7 @@ public class MechBodyPart : MonoBehaviour
 			{
 				// When the two edge points coincide, furthestAbcStepCount is 0 and this is 0/0,
 				// which gives NaN.
-				float abcDistanceValue = (float)j / (float)furthestAbcStepCount;
+				float abcDistanceValue = (float)j / furthestAbcStepCount;
 
 				Vector3 currentPosition;
 				currentPosition.x = xyz.x + xyzToAbc.x * abcDistanceValue;
@@ -768,14 +768,14 @@ public class MechBodyPart : MonoBehaviour
 		{
 			connectedVoxelGroups.Add(expandingVoxelGroups[i].GetPositionsExpandedTo());
 
-			List<PicaVoxelPoint> osoPoints = expandingVoxelGroups[i].GetPositionsNextToNeighbours();
+			List<PicaVoxelPoint> borderPoints = expandingVoxelGroups[i].GetPositionsNextToNeighbours();
 
 			// Limits particles to 20, taking every 10th boundary point. For example, 95 points
 			// give indices 0 through 90, which is 10 particles.
-			for (int j = 0, k = 0; k < osoPoints.Count && j < 20; j++, k += 10)
+			for (int j = 0, k = 0; k < borderPoints.Count && j < 20; j++, k += 10)
 			{
-				Vector3 position = currentFrame.GetVoxelWorldPosition(osoPoints[k].X, osoPoints[k].Y, osoPoints[k].Z);
-				Voxel? originalVoxel = currentFrame.GetVoxelAtArrayPosition(osoPoints[k]);
+				Vector3 position = currentFrame.GetVoxelWorldPosition(borderPoints[k].X, borderPoints[k].Y, borderPoints[k].Z);
+				Voxel? originalVoxel = currentFrame.GetVoxelAtArrayPosition(borderPoints[k]);
 				Voxel particleVoxel = new Voxel
 				{
 					Color = originalVoxel.Value.Color,
@@ -810,14 +810,14 @@ public class MechBodyPart : MonoBehaviour
 
 					if (voxel != null && voxel.Value.Active && voxel.Value.Value != 1)
 					{
-						float xSqr = (x - worldPositionAsPositionInVolume.X);
-						float ySqr = (y - worldPositionAsPositionInVolume.Y);
-						float zSqr = (z - worldPositionAsPositionInVolume.Z);
-						float total = xSqr * xSqr + ySqr * ySqr + zSqr * zSqr;
+						float xDelta = (x - worldPositionAsPositionInVolume.X);
+						float yDelta = (y - worldPositionAsPositionInVolume.Y);
+						float zDelta = (z - worldPositionAsPositionInVolume.Z);
+						float squaredDistance = xDelta * xDelta + yDelta * yDelta + zDelta * zDelta;
 
-						if (closestDistance < 0 || total < closestDistance)
+						if (closestDistance < 0 || squaredDistance < closestDistance)
 						{
-							closestDistance = total;
+							closestDistance = squaredDistance;
 							closestPoint.X = x;
 							closestPoint.Y = y;
 							closestPoint.Z = z;
@@ -848,7 +848,7 @@ public class MechBodyPart : MonoBehaviour
 		{
 			// When lastPosition equals newPosition, stepCount is 0 and this computes 0/0, giving
 			// NaN.
-			Vector3 checkPoint = lastPosition + sphereMoveDelta * ((float)stepIndex / (float)stepCount);
+			Vector3 checkPoint = lastPosition + sphereMoveDelta * ((float)stepIndex / stepCount);
 
 			Vector3 volumeFrameCenter = currentFrame.GetVoxelWorldPosition(currentFrame.XSize / 2, currentFrame.YSize / 2, currentFrame.ZSize / 2);
 
@@ -1088,11 +1088,11 @@ public class MechBodyPart : MonoBehaviour
 		{
 			if (parentVoxelAtPosition.Value.Active)
 			{
-				PicaVoxelPoint temp = parentFrame.GetVoxelArrayPosition(relativeVoxelWorldPosition);
+				PicaVoxelPoint parentPoint = parentFrame.GetVoxelArrayPosition(relativeVoxelWorldPosition);
 
-				Vector3 tempWorldPosition = parentFrame.GetVoxelWorldPosition(temp.X, temp.Y, temp.Z);
+				Vector3 parentVoxelWorldPosition = parentFrame.GetVoxelWorldPosition(parentPoint.X, parentPoint.Y, parentPoint.Z);
 				Vector3 ourVoxelWorldPositionInFullScaleCoordinates = ourFrame.GetVoxelWorldPosition(ourX, ourY, ourZ);
-				float distance = (tempWorldPosition - ourVoxelWorldPositionInFullScaleCoordinates).magnitude;
+				float distance = (parentVoxelWorldPosition - ourVoxelWorldPositionInFullScaleCoordinates).magnitude;
 				// Rejects matches more than 1.25 parent voxels away, which can happen when the two
 				// volumes have different voxel scales or offsets.
 				if (distance > parentFrame.ParentVolume.VoxelSize * 1.25f)
@@ -1100,13 +1100,13 @@ public class MechBodyPart : MonoBehaviour
 					return;
 				}
 
-				int OurArrayIndex = ourFrame.GetArrayIndex(ourX, ourY, ourZ);
-				int parentArrayIndex = parentFrame.GetArrayIndex(temp.X, temp.Y, temp.Z);
+				int ourArrayIndex = ourFrame.GetArrayIndex(ourX, ourY, ourZ);
+				int parentArrayIndex = parentFrame.GetArrayIndex(parentPoint.X, parentPoint.Y, parentPoint.Z);
 
 				ParentConnection.ParentBodyPart = parentBodyPart;
 				ParentConnection.ChildBodyPart = this;
 
-				ParentConnection.PositionsInChild.Add(OurArrayIndex);
+				ParentConnection.PositionsInChild.Add(ourArrayIndex);
 				ParentConnection.PositionsInParent.Add(parentArrayIndex);
 			}
 		}
