@@ -77,7 +77,7 @@ public class CharacterModel : MonoBehaviour
 	/// </summary>
 	public void SetUpperAnimator(RuntimeAnimatorController animationController)
 	{
-		if (!(UpperAnimator == null))
+		if (UpperAnimator != null)
 		{
 			if ((UpperAnimator.runtimeAnimatorController != animationController) && !_upperAnimatorSettingDisabled)
 			{
@@ -149,10 +149,10 @@ public class CharacterModel : MonoBehaviour
 	/// </summary>
 	public void OverridePatternColor(Color newColor)
 	{
-		Volume[] componentsInChildren = transform.GetComponentsInChildren<Volume>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Volume[] volumes = transform.GetComponentsInChildren<Volume>();
+		for (int i = 0; i < volumes.Length; i++)
 		{
-			ReplaceVoxelColor.ReplaceColors(componentsInChildren[i], PatternColor, newColor);
+			ReplaceVoxelColor.ReplaceColors(volumes[i], PatternColor, newColor);
 		}
 	}
 
@@ -161,11 +161,11 @@ public class CharacterModel : MonoBehaviour
 	/// </summary>
 	public void MakeAllCollidersNonTriggers()
 	{
-		Volume[] componentsInChildren = transform.GetComponentsInChildren<Volume>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Volume[] volumes = transform.GetComponentsInChildren<Volume>();
+		for (int i = 0; i < volumes.Length; i++)
 		{
-			componentsInChildren[i].CollisionTrigger = false;
-			componentsInChildren[i].ChangeCollisionMode(CollisionMode.MeshColliderConvex);
+			volumes[i].CollisionTrigger = false;
+			volumes[i].ChangeCollisionMode(CollisionMode.MeshColliderConvex);
 		}
 	}
 
