@@ -65,10 +65,10 @@ public class ExpandingVoxelGroup
 		while (_positionsToExpandTo.Count > 0)
 		{
 			// Take the first position and remove it from the list
-			int randomIndex = 0;
-			PicaVoxelPoint position = _positionsToExpandTo[randomIndex];
+			int firstIndex = 0;
+			PicaVoxelPoint position = _positionsToExpandTo[firstIndex];
 			int arrayIndex = _currentFrame.GetArrayIndex(position);
-			_positionsToExpandTo.RemoveAt(randomIndex);
+			_positionsToExpandTo.RemoveAt(firstIndex);
 			_positionsToExpandToDict.Remove(arrayIndex);
 			// Another group may have claimed this voxel after it was queued here, so ownership is
 			// checked again on pop.

@@ -130,11 +130,11 @@ public class Projectile : MonoBehaviour
         else
         {
             // A sword block area deflects for the owner of its sword.
-            SwordBlockArea swordBlockyThing = otherCollider.GetComponent<SwordBlockArea>();
+            SwordBlockArea swordBlockArea = otherCollider.GetComponent<SwordBlockArea>();
 
-            if(swordBlockyThing != null)
+            if(swordBlockArea != null)
             {
-                FirstPersonMover characterHit = swordBlockyThing.SwordHitArea.Owner;
+                FirstPersonMover characterHit = swordBlockArea.SwordHitArea.Owner;
 
                 if(characterHit != null)
                 {

@@ -56,11 +56,11 @@ public class UpgradeUI : MonoBehaviour
 	{
 		SkillPointsLabel.text = "Skill points: " + Singleton<UpgradeManager>.Instance.GetAvailableSkillPoints();
 		List<UpgradeDescription> nextUpgrades = Singleton<UpgradeManager>.Instance.GetNextUpgrades();
-		string text = "";
+		string upgradeListText = "";
 		for (int i = 0; i < nextUpgrades.Count; i++)
 		{
-			text += nextUpgrades[i].UpgradeType + ": " + nextUpgrades[i].UpgradeName + " (level " + nextUpgrades[i].Level + ")\n";
+			upgradeListText += nextUpgrades[i].UpgradeType + ": " + nextUpgrades[i].UpgradeName + " (level " + nextUpgrades[i].Level + ")\n";
 		}
-		UpgradeListLabel.text = text;
+		UpgradeListLabel.text = upgradeListText;
 	}
 }
