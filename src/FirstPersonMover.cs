@@ -1924,8 +1924,7 @@ public class FirstPersonMover : Character
             return;
         }
 
-        bool hammerQuick = _isJetpackEngaged && IsSwingingMeleeWeapon();
-        if (hammerQuick)
+        if (_isJetpackEngaged && IsSwingingMeleeWeapon())
         {
             _characterModel.PlayUpper("Idle_Sword");
         }

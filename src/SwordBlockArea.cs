@@ -15,8 +15,7 @@ public class SwordBlockArea : MonoBehaviour
 		{
 			SwordHitArea.Owner.OnWeaponCollidedWithEnvironment();
 			Singleton<AudioManager>.Instance.PlayClipAtTransform(Singleton<AudioLibrary>.Instance.SwordBlocks, base.transform, 0f, false, 1f);
-			Vector3 vfxPosition = SwordHitArea.GetEdgePointCenter();
-			Singleton<AttackManager>.Instance.CreateSwordBlockVFX(vfxPosition);
+			Singleton<AttackManager>.Instance.CreateSwordBlockVFX(SwordHitArea.GetEdgePointCenter());
 		}
 		else
 		{
@@ -34,8 +33,8 @@ public class SwordBlockArea : MonoBehaviour
 				SwordHitArea.OnCollidedWithSword(mover);
 				otherArea.SwordHitArea.OnCollidedWithSword(SwordHitArea.Owner);
 				// Average of the four blade edge points, placed between the two swords.
-				Vector3 vfxPosition2 = (SwordHitArea.EdgePoint1.position + SwordHitArea.EdgePoint2.position + otherArea.SwordHitArea.EdgePoint1.position + otherArea.SwordHitArea.EdgePoint2.position) * 0.25f;
-				Singleton<AttackManager>.Instance.CreateSwordBlockVFX(vfxPosition2);
+				Vector3 vfxPosition = (SwordHitArea.EdgePoint1.position + SwordHitArea.EdgePoint2.position + otherArea.SwordHitArea.EdgePoint1.position + otherArea.SwordHitArea.EdgePoint2.position) * 0.25f;
+				Singleton<AttackManager>.Instance.CreateSwordBlockVFX(vfxPosition);
 			}
 		}
 	}

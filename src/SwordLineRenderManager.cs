@@ -7,8 +7,7 @@ public class SwordLineRenderManager : Singleton<SwordLineRenderManager>
 	/// </summary>
 	public void AddPoints(int attackID, Vector3 point1, Vector3 point2)
 	{
-		SwordLineRenderer renderer = getRenderer(attackID);
-		renderer.AddPoints(point1, point2);
+		getRenderer(attackID).AddPoints(point1, point2);
 	}
 
 	private SwordLineRenderer getRenderer(int attackID)
