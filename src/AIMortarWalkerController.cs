@@ -80,7 +80,7 @@ public class AIMortarWalkerController : AIController
 		}
 		// One random error per shot, each axis in plus or minus RandomAimError, so a whole aim
 		// window misses by the same offset instead of jittering.
-		_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(0f - RandomAimError.x, RandomAimError.x), Random.Range(0f - RandomAimError.y, RandomAimError.y), Random.Range(0f - RandomAimError.z, RandomAimError.z));
+		_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(-RandomAimError.x, RandomAimError.x), Random.Range(-RandomAimError.y, RandomAimError.y), Random.Range(-RandomAimError.z, RandomAimError.z));
 		scheduleNextStrafe();
 		_targetDistanceToPlayer = TargetDistanceToPlayer.GetRandomValue();
 		_timeToPickNewTargetDistance = Time.time + TimeToStayAtTargetDistance.GetRandomValue();
@@ -105,13 +105,13 @@ public class AIMortarWalkerController : AIController
 			_character.SetAttackKeyDown(false);
 			return;
 		}
-		Vector3 vector = _playerTransform.position + _aimOffset - base.transform.position;
-		float num = vector.magnitude;
-		float rotationYFromDirection = WorldQueries.GetRotationYFromDirection(vector);
+		Vector3 targetPosition = _playerTransform.position + _aimOffset - base.transform.position;
+		float targetRange = targetPosition.magnitude;
+		float targetRotationY = WorldQueries.GetRotationYFromDirection(targetPosition);
 		// Signed turn in degrees within -180 to 180; scaling it by the cursor factor turns the
 		// body faster when the angle is wide.
-		float num2 = Mathf.DeltaAngle(base.transform.eulerAngles.y, rotationYFromDirection);
-		_character.SetHorizontalCursorMovement(num2 * HorzinotalCursorMovementPerRelativeRotation);
+		float relativeRotation = Mathf.DeltaAngle(base.transform.eulerAngles.y, targetRotationY);
+		_character.SetHorizontalCursorMovement(relativeRotation * HorzinotalCursorMovementPerRelativeRotation);
 		if (AllowStrafing && Time.time > _startStrafe)
 		{
 			if (_strafeRight)
@@ -131,11 +131,11 @@ public class AIMortarWalkerController : AIController
 		{
 			// TargetDistanceBuffer gives a dead band of plus or minus the buffer around the target
 			// distance, so the walker doesn't flicker between forward and back keys.
-			if (num > _targetDistanceToPlayer + TargetDistanceBuffer)
+			if (targetRange > _targetDistanceToPlayer + TargetDistanceBuffer)
 			{
 				_character.SetUpKeyDown(true);
 			}
-			else if (num < _targetDistanceToPlayer - TargetDistanceBuffer && Time.time > _endStrafe)
+			else if (targetRange < _targetDistanceToPlayer - TargetDistanceBuffer && Time.time > _endStrafe)
 			{
 				_character.SetDownKeyDown(true);
 			}
@@ -149,11 +149,11 @@ public class AIMortarWalkerController : AIController
 		// gives a noisy estimate.
 		if (UsePredictiveAiming && Time.time > _lastAimTime + WaitBetweenAimMeasurements)
 		{
-			float num3 = Time.time - _lastAimTime;
-			Vector3 b = _playerTransform.position - _lastPlayerPosition + _randomAimErrorAppliedToThisAim;
+			float t = Time.time - _lastAimTime;
+			Vector3 movement = _playerTransform.position - _lastPlayerPosition + _randomAimErrorAppliedToThisAim;
 			// Example: a 2 unit offset over 0.5 s gives 4 units per second, with the error folded
 			// into the guess.
-			_estimatedPlayerVelocity = b / num3;
+			_estimatedPlayerVelocity = movement / t;
 			_lastPlayerPosition = _playerTransform.position;
 			_lastAimTime = Time.time;
 		}
@@ -167,18 +167,18 @@ public class AIMortarWalkerController : AIController
 		{
 			if (UsePredictiveAiming)
 			{
-				float fireVelocityHorizontal = getFireVelocityHorizontal(vector);
+				float fireVelocityHorizontal = getFireVelocityHorizontal(targetPosition);
 				// Flight time is distance over horizontal launch speed; the target is moved ahead
 				// by the estimated velocity times that time.
-				float num4 = num / fireVelocityHorizontal;
-				vector += _estimatedPlayerVelocity * num4;
-				num = vector.magnitude;
-				float rotationYFromDirection2 = WorldQueries.GetRotationYFromDirection(base.transform.forward);
-				rotationYFromDirection = WorldQueries.GetRotationYFromDirection(vector);
-				num2 = Mathf.DeltaAngle(rotationYFromDirection2, rotationYFromDirection);
+				float timeToImpact = targetRange / fireVelocityHorizontal;
+				targetPosition += _estimatedPlayerVelocity * timeToImpact;
+				targetRange = targetPosition.magnitude;
+				float facingRotationY = WorldQueries.GetRotationYFromDirection(base.transform.forward);
+				targetRotationY = WorldQueries.GetRotationYFromDirection(targetPosition);
+				relativeRotation = Mathf.DeltaAngle(facingRotationY, targetRotationY);
 			}
-			_mortarWalker.RotateHeadTowards(num2);
-			_mortarWalker.SetProjectileVelocity(getFireVelocity(vector));
+			_mortarWalker.RotateHeadTowards(relativeRotation);
+			_mortarWalker.SetProjectileVelocity(getFireVelocity(targetPosition));
 		}
 		else
 		{
@@ -187,7 +187,7 @@ public class AIMortarWalkerController : AIController
 			// The next aim window opens no earlier than 0.5 s from now, even if the random aim
 			// time is longer than the wait between attacks.
 			_nextStartAim = Mathf.Max(_nextAttack - AimTimeBeforeAttack.GetRandomValue(), Time.time + 0.5f);
-			_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(0f - RandomAimError.x, RandomAimError.x), Random.Range(0f - RandomAimError.y, RandomAimError.y), Random.Range(0f - RandomAimError.z, RandomAimError.z));
+			_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(-RandomAimError.x, RandomAimError.x), Random.Range(-RandomAimError.y, RandomAimError.y), Random.Range(-RandomAimError.z, RandomAimError.z));
 		}
 	}
 
@@ -198,28 +198,26 @@ public class AIMortarWalkerController : AIController
 	/// </summary>
 	private float getFireVelocity(Vector3 playerPositionDiff)
 	{
-		Vector3 vector = base.transform.position + playerPositionDiff - _mortarWalker.GetFirePosition();
-		float num = Mathf.Sqrt(vector.x * vector.x + vector.z * vector.z);
+		Vector3 fireToTarget = base.transform.position + playerPositionDiff - _mortarWalker.GetFirePosition();
+		float horizontalDistance = Mathf.Sqrt(fireToTarget.x * fireToTarget.x + fireToTarget.z * fireToTarget.z);
 		Vector3 fireDirection = _mortarWalker.GetFireDirection();
-		Vector3 vector2 = new Vector3(fireDirection.x, 0f, fireDirection.z);
-		float magnitude = vector2.magnitude;
-		float y = fireDirection.y;
-		float num2 = Mathf.Atan2(y, magnitude);
+		Vector3 fireDirectionFlat = new Vector3(fireDirection.x, 0f, fireDirection.z);
+		float launchAngle = Mathf.Atan2(fireDirection.y, fireDirectionFlat.magnitude);
 		// The absolute value keeps the square root real when the target sits above the launch
 		// line; a zero gap becomes 0.01 so there is no division by zero.
-		float num3 = Mathf.Abs(num * Mathf.Tan(num2) - vector.y);
-		if (num3 == 0f)
+		float launchLineGap = Mathf.Abs(horizontalDistance * Mathf.Tan(launchAngle) - fireToTarget.y);
+		if (launchLineGap == 0f)
 		{
-			num3 = 0.01f;
+			launchLineGap = 0.01f;
 		}
 		// A straight-up fire direction gives a cos of 0; it is clamped to 0.01, which yields a
 		// very large but finite speed.
-		float num4 = Mathf.Abs(Mathf.Cos(num2));
-		if (num4 == 0f)
+		float cosLaunchAngle = Mathf.Abs(Mathf.Cos(launchAngle));
+		if (cosLaunchAngle == 0f)
 		{
-			num4 = 0.01f;
+			cosLaunchAngle = 0.01f;
 		}
-		return Mathf.Sqrt(0.5f * Physics.gravity.magnitude * num * num / num3) / num4;
+		return Mathf.Sqrt(0.5f * Physics.gravity.magnitude * horizontalDistance * horizontalDistance / launchLineGap) / cosLaunchAngle;
 	}
 
 	/// <summary>
@@ -229,9 +227,8 @@ public class AIMortarWalkerController : AIController
 	private float getFireVelocityHorizontal(Vector3 playerPositionDiff)
 	{
 		Vector3 fireDirection = _mortarWalker.GetFireDirection();
-		Vector3 a = new Vector3(fireDirection.x, 0f, fireDirection.z);
-		float num = Mathf.Atan2(fireDirection.y, a.magnitude);
-		float fireVelocity = getFireVelocity(playerPositionDiff);
-		return fireVelocity * Mathf.Abs(Mathf.Cos(num));
+		Vector3 fireDirectionFlat = new Vector3(fireDirection.x, 0f, fireDirection.z);
+		float launchAngle = Mathf.Atan2(fireDirection.y, fireDirectionFlat.magnitude);
+		return getFireVelocity(playerPositionDiff) * Mathf.Abs(Mathf.Cos(launchAngle));
 	}
 }
