@@ -21,10 +21,10 @@ public class AISummonWalker : AIController
 	{
 		if (Time.time > _timeToSummon && !_summonWalker.HasScheduledSpawn())
 		{
-			float num = SummonInterval.GetRandomValue();
-			_summonWalker.ScheduleNextSpawn(num);
+			float summonDelay = SummonInterval.GetRandomValue();
+			_summonWalker.ScheduleNextSpawn(summonDelay);
 			// The local timer matches the delay passed to the walker, so both expire together.
-			_timeToSummon = Time.time + num;
+			_timeToSummon = Time.time + summonDelay;
 		}
 	}
 }

@@ -102,26 +102,26 @@ public class AISwordsmanController : AIController
 		{
 			// While fallen down, one random direction key per frame makes it thrash until it
 			// recovers.
-			int num = UnityEngine.Random.Range(0, 4);
-			if (num == 0)
+			int direction = UnityEngine.Random.Range(0, 4);
+			if (direction == 0)
 			{
 				_firstPersonMover.SetUpKeyDown(true);
 			}
-			else if (num == 1)
+			else if (direction == 1)
 			{
 				_firstPersonMover.SetDownKeyDown(true);
 			}
-			else if (num == 2)
+			else if (direction == 2)
 			{
 				_firstPersonMover.SetRightKeyDown(true);
 			}
-			else if (num == 3)
+			else if (direction == 3)
 			{
 				_firstPersonMover.SetLeftKeyDown(true);
 			}
 			return;
 		}
-		bool flag = false;
+		bool isMovingAwayFromAlly = false;
 		// Ally avoidance runs during a move-away period, or after the commit time past the last
 		// attack; between those times it sticks to the attack.
 		if (KeepDistanceFromAllies > 0f && (Time.time < _timeToStopMovingAwayFromClosestAlly || Time.time > _timeToStartMovingAwayFromClosestAlly))
@@ -133,8 +133,8 @@ public class AISwordsmanController : AIController
 			}
 			if (_closestAlly != null && _closestAlly.IsAlive())
 			{
-				Vector3 vector = _closestAlly.transform.position - base.transform.position;
-				if (Time.time > _timeToStopMovingAwayFromClosestAlly && vector.magnitude < KeepDistanceFromAllies)
+				Vector3 allyOffset = _closestAlly.transform.position - base.transform.position;
+				if (Time.time > _timeToStopMovingAwayFromClosestAlly && allyOffset.magnitude < KeepDistanceFromAllies)
 				{
 					_timeToStopMovingAwayFromClosestAlly = Time.time + ClosestAllyMoveAwayDuration;
 					// After a move-away ends there is a 0.5 s grace period before avoidance can
@@ -143,38 +143,38 @@ public class AISwordsmanController : AIController
 				}
 				if (Time.time < _timeToStopMovingAwayFromClosestAlly)
 				{
-					float rotationYFromDirection = WorldQueries.GetRotationYFromDirection(vector);
-					float num2 = Mathf.DeltaAngle(base.transform.eulerAngles.y, rotationYFromDirection);
+					float allyRotationY = WorldQueries.GetRotationYFromDirection(allyOffset);
+					float relativeAllyRotation = Mathf.DeltaAngle(base.transform.eulerAngles.y, allyRotationY);
 					// The ally direction is relative to facing: for an ally 30 to 120 degrees off
 					// to one side it steps to the other side, for one within 20 degrees ahead it
 					// backs up, and for one more than 120 degrees off it moves forward.
-					if (num2 > 30f && num2 < 120f)
+					if (relativeAllyRotation > 30f && relativeAllyRotation < 120f)
 					{
 						_firstPersonMover.SetLeftKeyDown(true);
 					}
-					else if (num2 < -30f && num2 > -120f)
+					else if (relativeAllyRotation < -30f && relativeAllyRotation > -120f)
 					{
 						_firstPersonMover.SetRightKeyDown(true);
 					}
-					if (Mathf.Abs(num2) < 20f)
+					if (Mathf.Abs(relativeAllyRotation) < 20f)
 					{
 						_firstPersonMover.SetDownKeyDown(true);
 					}
-					else if (Mathf.Abs(num2) > 120f)
+					else if (Mathf.Abs(relativeAllyRotation) > 120f)
 					{
 						_firstPersonMover.SetUpKeyDown(true);
 					}
 					// While it is moving away, chase, strafe and jetpack input are suppressed so
 					// they don't cancel the escape.
-					flag = true;
+					isMovingAwayFromAlly = true;
 				}
 			}
 		}
-		Vector3 vector2 = _playerTransform.position - base.transform.position;
-		float magnitude = vector2.magnitude;
-		float rotationYFromDirection2 = WorldQueries.GetRotationYFromDirection(vector2);
-		float num3 = Mathf.DeltaAngle(base.transform.eulerAngles.y, rotationYFromDirection2);
-		if (!flag)
+		Vector3 targetPosition = _playerTransform.position - base.transform.position;
+		float targetRange = targetPosition.magnitude;
+		float targetRotationY = WorldQueries.GetRotationYFromDirection(targetPosition);
+		float relativeRotation = Mathf.DeltaAngle(base.transform.eulerAngles.y, targetRotationY);
+		if (!isMovingAwayFromAlly)
 		{
 			if (AllowStrafing && Time.time > _startStrafe)
 			{
@@ -200,18 +200,18 @@ public class AISwordsmanController : AIController
 			{
 				_firstPersonMover.SetJetPackKeyDown(false);
 			}
-			if (magnitude > RunForwardUntilRange)
+			if (targetRange > RunForwardUntilRange)
 			{
 				_firstPersonMover.SetUpKeyDown(true);
 			}
 		}
 		// With the jetpack engaged it turns only toward a player who is less than 90 degrees off
 		// facing.
-		if (!_firstPersonMover.IsJetpackEngaged() || Mathf.Abs(num3) < 90f)
+		if (!_firstPersonMover.IsJetpackEngaged() || Mathf.Abs(relativeRotation) < 90f)
 		{
-			_firstPersonMover.SetHorizontalCursorMovement(num3 * HorzinotalCursorMovementPerRelativeRotation);
+			_firstPersonMover.SetHorizontalCursorMovement(relativeRotation * HorzinotalCursorMovementPerRelativeRotation);
 		}
-		if (magnitude < MaxRangeToAttack)
+		if (targetRange < MaxRangeToAttack)
 		{
 			if (Time.time > _nextAttack)
 			{
