@@ -15,28 +15,28 @@ public class AIManager : Singleton<AIManager> {
     }
 
 	public void OnEnemySpawnedWhileCombatActive(Transform spawnedEnemy) {
-		AIController _aiController = spawnedEnemy.GetComponent<AIController>();
-		if (_aiController != null) {
-			_aiController.enabled = false;
-			_disabledAIControllers.Add(_aiController);
+		AIController aiController = spawnedEnemy.GetComponent<AIController>();
+		if (aiController != null) {
+			aiController.enabled = false;
+			_disabledAIControllers.Add(aiController);
 
 			// prevents distant spawned baddies from slowly approaching in a way they never would because the arena lift was down.
 			if (Singleton<ArenaLiftManager>.Instance.GetLiftTarget() == ArenaLiftPosition.Arena) {
-				_aiController.enabled = true;
+				aiController.enabled = true;
 			}
 		}
 	}
 
 	public void OnEnemySpawnedFromSpawnPoint(Transform spawnedEnemy, SpawnPoint spawnPoint) {
-		AIController _aiController = spawnedEnemy.GetComponent<AIController>();
-		if (_aiController != null) {
-			_aiController.enabled = false;
-			_disabledAIControllers.Add(_aiController);
+		AIController aiController = spawnedEnemy.GetComponent<AIController>();
+		if (aiController != null) {
+			aiController.enabled = false;
+			_disabledAIControllers.Add(aiController);
 			if (spawnPoint.ActivationTrigger != null) {
-				spawnPoint.ActivationTrigger.AddControllerToActivate(_aiController);
+				spawnPoint.ActivationTrigger.AddControllerToActivate(aiController);
 				// Trigger-bound controllers are skipped by ActivateEnemyAI; the trigger is
 				// responsible for enabling them.
-				_aiController.SetWaitingOnTrigger(true);
+				aiController.SetWaitingOnTrigger(true);
 			}
 		}
 	}
@@ -44,10 +44,10 @@ public class AIManager : Singleton<AIManager> {
 	public void DeactivateEnemyAI() {
 		List<Character> enemies = Singleton<CharacterTracker>.Instance.GetEnemyCharacters();
 		for (int i=0; i<enemies.Count; i++) {
-			AIController _aiController = enemies[i].GetComponent<AIController>();
-			if (_aiController != null) {
-				_aiController.enabled = false;
-				_disabledAIControllers.Add(_aiController);
+			AIController aiController = enemies[i].GetComponent<AIController>();
+			if (aiController != null) {
+				aiController.enabled = false;
+				_disabledAIControllers.Add(aiController);
 			}
 		}
 	}
@@ -64,9 +64,9 @@ public class AIManager : Singleton<AIManager> {
         _disabledAIControllers.Clear();
     }
 
-	public void OnAIControllerDestroyed(AIController aIController) {
-		if (_disabledAIControllers.Contains(aIController)) {
-			_disabledAIControllers.Remove(aIController);
+	public void OnAIControllerDestroyed(AIController aiController) {
+		if (_disabledAIControllers.Contains(aiController)) {
+			_disabledAIControllers.Remove(aiController);
 		}
 	}
 }

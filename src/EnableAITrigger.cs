@@ -44,14 +44,14 @@ public class EnableAITrigger : MonoBehaviour
 		}
 		if (EnableForProjectiles)
 		{
-			Projectile component = collider.attachedRigidbody.GetComponent<Projectile>();
-			if (component != null && component.IsOwnedByPlayer())
+			Projectile projectile = collider.attachedRigidbody.GetComponent<Projectile>();
+			if (projectile != null && projectile.IsOwnedByPlayer())
 			{
 				return true;
 			}
 		}
-		FirstPersonMover component2 = collider.attachedRigidbody.GetComponent<FirstPersonMover>();
-		if (component2 != null && component2.IsPlayer)
+		FirstPersonMover firstPersonMover = collider.attachedRigidbody.GetComponent<FirstPersonMover>();
+		if (firstPersonMover != null && firstPersonMover.IsPlayer)
 		{
 			return true;
 		}
