@@ -130,10 +130,10 @@ public class GarbageRobot : Character
 			if (_attachedGarbagePieces.Count == 0)
 			{
 				List<GarbageTarget> unclaimedGarbageAround = Singleton<GarbageManager>.Instance.GetUnclaimedGarbageAround(GarbageAttachPoint.position, RadiusToPickUpGarbage);
-				AIGarbageRobotController component = GetComponent<AIGarbageRobotController>();
-				if (component != null)
+				AIGarbageRobotController garbageRobotController = GetComponent<AIGarbageRobotController>();
+				if (garbageRobotController != null)
 				{
-					GarbageTarget garbageTarget = component.GetGarbageTarget();
+					GarbageTarget garbageTarget = garbageRobotController.GetGarbageTarget();
 					if (garbageTarget != null)
 					{
 						// The controller's current target goes first, so MaxPiecesToPickUp can't
@@ -200,25 +200,25 @@ public class GarbageRobot : Character
 		}
 		if (_isMoving)
 		{
-			Vector3 vector = _targetMovePosition - base.transform.position;
+			Vector3 toTarget = _targetMovePosition - base.transform.position;
 			if (Time.time < _timeToResumeNavigationAroundObstacle)
 			{
-				vector.y = 0f;
+				toTarget.y = 0f;
 				// During an obstacle detour the robot moves along the escape vector at 60% of max
 				// speed, ignoring the target.
 				base.transform.position += _obstacleNavigationVector.normalized * MaxSpeed * 0.6f * Time.deltaTime;
 			}
-			else if (vector.magnitude > MoveStopDistance)
+			else if (toTarget.magnitude > MoveStopDistance)
 			{
-				float num = MaxSpeed * Time.deltaTime;
+				float moveStep = MaxSpeed * Time.deltaTime;
 				// The step is capped at the remaining distance so it doesn't overshoot.
-				if (num > vector.magnitude)
+				if (moveStep > toTarget.magnitude)
 				{
-					num = vector.magnitude;
+					moveStep = toTarget.magnitude;
 				}
-				base.transform.position += vector.normalized * num;
-				float rotationYFromDirection = WorldQueries.GetRotationYFromDirection(vector);
-				base.transform.eulerAngles += new Vector3(0f, Mathf.DeltaAngle(base.transform.eulerAngles.y, rotationYFromDirection) * Time.deltaTime * RotationSpeed, 0f);
+				base.transform.position += toTarget.normalized * moveStep;
+				float targetRotationY = WorldQueries.GetRotationYFromDirection(toTarget);
+				base.transform.eulerAngles += new Vector3(0f, Mathf.DeltaAngle(base.transform.eulerAngles.y, targetRotationY) * Time.deltaTime * RotationSpeed, 0f);
 			}
 			else
 			{
