@@ -23,19 +23,19 @@ public class EnemyFactory : Singleton<EnemyFactory>
 
 	public Transform SpawnEnemy(Transform enemyPrefab, Vector3 spawnPosition, Vector3 lookAtPoint)
 	{
-		Transform transform = Object.Instantiate(enemyPrefab);
+		Transform enemy = Object.Instantiate(enemyPrefab);
 		// Parenting with worldPositionStays false, before the position is set, so the spawn point
 		// is applied after parenting.
-		transform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
-		transform.transform.position = spawnPosition;
+		enemy.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
+		enemy.position = spawnPosition;
 		// Yaw only, so the enemy stands upright while facing the look-at point.
-		transform.transform.eulerAngles = new Vector3(0f, WorldQueries.GetRotationYFromDirection(lookAtPoint - spawnPosition));
-		Character component = transform.GetComponent<Character>();
-		if (component != null)
+		enemy.eulerAngles = new Vector3(0f, WorldQueries.GetRotationYFromDirection(lookAtPoint - spawnPosition));
+		Character character = enemy.GetComponent<Character>();
+		if (character != null)
 		{
-			component.SetSpawnPosition(spawnPosition);
+			character.SetSpawnPosition(spawnPosition);
 		}
-		return transform;
+		return enemy;
 	}
 
 	public Character GetEnemyPrefabFromSpawnID(string spawnID)
@@ -51,12 +51,12 @@ public class EnemyFactory : Singleton<EnemyFactory>
 				{
 					continue;
 				}
-				Character component = Enemies[i].EnemyPrefab.GetComponent<Character>();
+				Character character = Enemies[i].EnemyPrefab.GetComponent<Character>();
 				// A spawn cost of -1 marks a prefab that can't be spawned by ID; it is also left
 				// out of the cost list.
-				if (component != null && !string.IsNullOrEmpty(component.SpawnID) && component.SpawnCost != -1)
+				if (character != null && !string.IsNullOrEmpty(character.SpawnID) && character.SpawnCost != -1)
 				{
-					_enemyCharactersBySpawnID[component.SpawnID.ToLower()] = component;
+					_enemyCharactersBySpawnID[character.SpawnID.ToLower()] = character;
 				}
 			}
 		}
@@ -69,33 +69,32 @@ public class EnemyFactory : Singleton<EnemyFactory>
 
 	public string GetEnemySpawnCostAndBetString()
 	{
-		string text = GetEnemySpawnCostString();
-		text += ", other (betting only)";
-		return text;
+		string spawnCostAndBetString = GetEnemySpawnCostString();
+		spawnCostAndBetString += ", other (betting only)";
+		return spawnCostAndBetString;
 	}
 
 	public string GetEnemySpawnCostString()
 	{
-		string text = "Enemies: ";
+		string spawnCostString = "Enemies: ";
 		for (int i = 0; i < Enemies.Length; i++)
 		{
 			if (Enemies[i].EnemyPrefab != null)
 			{
-				Character component = Enemies[i].EnemyPrefab.GetComponent<Character>();
-				if (component != null && !string.IsNullOrEmpty(component.SpawnID) && component.SpawnCost != -1)
+				Character character = Enemies[i].EnemyPrefab.GetComponent<Character>();
+				if (character != null && !string.IsNullOrEmpty(character.SpawnID) && character.SpawnCost != -1)
 				{
 					// A separator is added only after the first entry, e.g. "Enemies: a (3), b
 					// (5)".
-					if (text.Length > "Enemies: ".Length)
+					if (spawnCostString.Length > "Enemies: ".Length)
 					{
-						text += ", ";
+						spawnCostString += ", ";
 					}
-					string text2 = text;
-					text = text2 + component.SpawnID.ToLower() + " (" + component.SpawnCost + ")";
+					spawnCostString += character.SpawnID.ToLower() + " (" + character.SpawnCost + ")";
 				}
 			}
 		}
-		return text;
+		return spawnCostString;
 	}
 
 	public Character GetEnemyPrefab(EnemyType enemyType)
@@ -122,18 +121,18 @@ public class EnemyFactory : Singleton<EnemyFactory>
 
 	public List<string> GetAllTwitchSpawnIDs()
 	{
-		List<string> list = new List<string>();
+		List<string> spawnIDs = new List<string>();
 		for (int i = 0; i < Enemies.Length; i++)
 		{
 			// Like the cost list, this skips rows without a prefab or a Character; unlike it, it
 			// doesn't skip cost -1, and the IDs keep their original case.
-			Character component = Enemies[i].EnemyPrefab != null ? Enemies[i].EnemyPrefab.GetComponent<Character>() : null;
-			if (component != null && !string.IsNullOrEmpty(component.SpawnID))
+			Character character = Enemies[i].EnemyPrefab != null ? Enemies[i].EnemyPrefab.GetComponent<Character>() : null;
+			if (character != null && !string.IsNullOrEmpty(character.SpawnID))
 			{
-				list.Add(component.SpawnID);
+				spawnIDs.Add(character.SpawnID);
 			}
 		}
-		list.Sort();
-		return list;
+		spawnIDs.Sort();
+		return spawnIDs;
 	}
 }
