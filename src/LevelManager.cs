@@ -91,18 +91,18 @@ public class LevelManager : Singleton<LevelManager>
 	/// </summary>
 	private LevelDescription getStoryStartLevelForHighestMetaGameProgress()
 	{
-		List<LevelDescription> list = getLevelDescriptions();
+		List<LevelDescription> levelDescriptions = getLevelDescriptions();
 		LevelDescription result = null;
-		int num = -1;
-		for (int i = 0; i < list.Count; i++)
+		int highestProgress = -1;
+		for (int i = 0; i < levelDescriptions.Count; i++)
 		{
-			if (list[i].FirstLevelIfProgressReached != 0 && Singleton<MetagameProgressManager>.Instance.HasReached(list[i].FirstLevelIfProgressReached))
+			if (levelDescriptions[i].FirstLevelIfProgressReached != 0 && Singleton<MetagameProgressManager>.Instance.HasReached(levelDescriptions[i].FirstLevelIfProgressReached))
 			{
-				int num2 = (int)list[i].FirstLevelIfProgressReached;
-				if (num2 > num)
+				int progress = (int)levelDescriptions[i].FirstLevelIfProgressReached;
+				if (progress > highestProgress)
 				{
-					num = num2;
-					result = list[i];
+					highestProgress = progress;
+					result = levelDescriptions[i];
 				}
 			}
 		}
@@ -110,7 +110,7 @@ public class LevelManager : Singleton<LevelManager>
 		{
 			return result;
 		}
-		return list[0];
+		return levelDescriptions[0];
 	}
 
 	public void MarkCurrentLevelAsWon()
@@ -120,21 +120,21 @@ public class LevelManager : Singleton<LevelManager>
 
 	public void PickNextLevel()
 	{
-		string text = null;
+		string nextLevelID = null;
 		if (Singleton<GameFlowManager>.Instance.GetCurrentGameMode() == GameMode.Story)
 		{
-			text = getLevelIDAfterCurrentLevel();
+			nextLevelID = getLevelIDAfterCurrentLevel();
 		}
 		else if (Singleton<GameFlowManager>.Instance.GetCurrentGameMode() == GameMode.Endless || Singleton<GameFlowManager>.Instance.GetCurrentGameMode() == GameMode.Twitch)
 		{
 			DifficultyTier nextLevelDifficultyTier = Singleton<EndlessModeManager>.Instance.GetNextLevelDifficultyTier(GetNumberOfLevelsWon());
-			text = getRandomLeastPlayedLevelIDInTier(nextLevelDifficultyTier);
+			nextLevelID = getRandomLeastPlayedLevelIDInTier(nextLevelDifficultyTier);
 		}
 		// A null result leaves the stored ID unchanged. That happens at the end of the story list
 		// or when a tier has no levels.
-		if (text != null)
+		if (nextLevelID != null)
 		{
-			Singleton<GameDataManager>.Instance.SetCurrentLevelID(text);
+			Singleton<GameDataManager>.Instance.SetCurrentLevelID(nextLevelID);
 		}
 	}
 
@@ -151,12 +151,11 @@ public class LevelManager : Singleton<LevelManager>
 		LevelDescription levelWithID = getLevelWithID(currentLevelID);
 		if (levelWithID != null)
 		{
-			List<LevelDescription> list = getLevelDescriptions();
-			int num = list.IndexOf(levelWithID);
-			if (num + 1 < list.Count)
+			List<LevelDescription> levelDescriptions = getLevelDescriptions();
+			int currentIndex = levelDescriptions.IndexOf(levelWithID);
+			if (currentIndex + 1 < levelDescriptions.Count)
 			{
-				LevelDescription levelDescription = list[num + 1];
-				return levelDescription.LevelID;
+				return levelDescriptions[currentIndex + 1].LevelID;
 			}
 		}
 		return null;
@@ -164,34 +163,34 @@ public class LevelManager : Singleton<LevelManager>
 
 	private string getRandomLeastPlayedLevelIDInTier(DifficultyTier difficultyTier)
 	{
-		List<LevelDescription> list = getLevelDescriptions();
-		List<LevelDescription> list2 = new List<LevelDescription>();
-		int num = -1;
-		for (int i = 0; i < list.Count; i++)
+		List<LevelDescription> levelDescriptions = getLevelDescriptions();
+		List<LevelDescription> leastPlayedLevels = new List<LevelDescription>();
+		int lowestPlayScore = -1;
+		for (int i = 0; i < levelDescriptions.Count; i++)
 		{
-			if (list[i].DifficultyTier == difficultyTier)
+			if (levelDescriptions[i].DifficultyTier == difficultyTier)
 			{
 				// Level plays outweigh prefab plays. For example, 1 level play and 3 prefab plays
 				// scores 103, while 0 level plays and 50 prefab plays scores 50, so the second is
 				// chosen first.
-				int num2 = Singleton<GameDataManager>.Instance.GetNumTimesPlayedLevel(list[i].LevelID) * 100 + Singleton<GameDataManager>.Instance.GetNumTimesPlayedLevelPrefab(list[i].PrefabName);
+				int playScore = Singleton<GameDataManager>.Instance.GetNumTimesPlayedLevel(levelDescriptions[i].LevelID) * 100 + Singleton<GameDataManager>.Instance.GetNumTimesPlayedLevelPrefab(levelDescriptions[i].PrefabName);
 				// -1 marks that no candidate has been seen yet. Ties are collected so one can be
 				// chosen uniformly at random.
-				if (num == -1 || num2 < num)
+				if (lowestPlayScore == -1 || playScore < lowestPlayScore)
 				{
-					num = num2;
-					list2.Clear();
-					list2.Add(list[i]);
+					lowestPlayScore = playScore;
+					leastPlayedLevels.Clear();
+					leastPlayedLevels.Add(levelDescriptions[i]);
 				}
-				else if (num2 == num)
+				else if (playScore == lowestPlayScore)
 				{
-					list2.Add(list[i]);
+					leastPlayedLevels.Add(levelDescriptions[i]);
 				}
 			}
 		}
-		if (list2.Count > 0)
+		if (leastPlayedLevels.Count > 0)
 		{
-			return list2[UnityEngine.Random.Range(0, list2.Count)].LevelID;
+			return leastPlayedLevels[UnityEngine.Random.Range(0, leastPlayedLevels.Count)].LevelID;
 		}
 		Debug.LogError("Not enough levels set up for Difficulty Tier: " + difficultyTier);
 		return null;
@@ -234,16 +233,16 @@ public class LevelManager : Singleton<LevelManager>
 		}
 		currentLevelDescription = GetCurrentLevelDescription();
 		_lastSpawnedLevelID = currentLevelDescription.LevelID;
-		Transform original = Resources.Load<Transform>("Prefabs/Levels/" + currentLevelDescription.PrefabName);
-		_currentLevelTransform = UnityEngine.Object.Instantiate(original);
+		Transform levelPrefab = Resources.Load<Transform>("Prefabs/Levels/" + currentLevelDescription.PrefabName);
+		_currentLevelTransform = UnityEngine.Object.Instantiate(levelPrefab);
 		_currentLevelTransform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
 		// Spawn points are found after instantiating, so those in the new prefab are included.
-		SpawnPoint[] array = UnityEngine.Object.FindObjectsOfType<SpawnPoint>();
+		SpawnPoint[] spawnPoints = UnityEngine.Object.FindObjectsOfType<SpawnPoint>();
 		Singleton<CharacterTracker>.Instance.ResetEnemySpawnedCount();
 		for (int i = 0; i < currentLevelDescription.EnemyCounts.Count; i++)
 		{
 			EnemyCount enemyCount = currentLevelDescription.EnemyCounts[i];
-			List<SpawnPoint> activeSpawnPointsOfType = getActiveSpawnPointsOfType(array, enemyCount.EnemyType);
+			List<SpawnPoint> activeSpawnPointsOfType = getActiveSpawnPointsOfType(spawnPoints, enemyCount.EnemyType);
 			// Stops early when spawn points run out, so fewer enemies than Count may spawn.
 			for (int j = 0; j < enemyCount.Count && activeSpawnPointsOfType.Count > 0; j++)
 			{
@@ -252,14 +251,14 @@ public class LevelManager : Singleton<LevelManager>
 				activeSpawnPointsOfType.RemoveAt(index);
 				// Each used point is deactivated so a later enemy type cannot reuse it.
 				spawnPoint.gameObject.SetActive(false);
-				Transform transform = Singleton<EnemyFactory>.Instance.SpawnEnemy(enemyCount.EnemyType, spawnPoint.transform.position, Singleton<ArenaLiftManager>.Instance.Lift.transform.position);
-				Singleton<AIManager>.Instance.OnEnemySpawnedFromSpawnPoint(transform, spawnPoint);
+				Transform enemy = Singleton<EnemyFactory>.Instance.SpawnEnemy(enemyCount.EnemyType, spawnPoint.transform.position, Singleton<ArenaLiftManager>.Instance.Lift.transform.position);
+				Singleton<AIManager>.Instance.OnEnemySpawnedFromSpawnPoint(enemy, spawnPoint);
 			}
 		}
 		// All points are deactivated afterwards so unused ones stay out of later searches.
-		for (int k = 0; k < array.Length; k++)
+		for (int k = 0; k < spawnPoints.Length; k++)
 		{
-			array[k].gameObject.SetActive(false);
+			spawnPoints[k].gameObject.SetActive(false);
 		}
 		Singleton<GlobalEventManager>.Instance.Dispatch("LevelSpawned");
 		if (currentLevelDescription.ProgressTrigger != 0)
@@ -298,15 +297,15 @@ public class LevelManager : Singleton<LevelManager>
 				enemyType = EnemyType.SummonWalker;
 			}
 		}
-		List<SpawnPoint> list = new List<SpawnPoint>();
+		List<SpawnPoint> spawnPoints = new List<SpawnPoint>();
 		for (int i = 0; i < allSpawnPoints.Length; i++)
 		{
 			if (allSpawnPoints[i].EnemyType == enemyType && allSpawnPoints[i].gameObject.activeSelf)
 			{
-				list.Add(allSpawnPoints[i]);
+				spawnPoints.Add(allSpawnPoints[i]);
 			}
 		}
-		return list;
+		return spawnPoints;
 	}
 
 	/// <summary>
@@ -315,30 +314,30 @@ public class LevelManager : Singleton<LevelManager>
 	/// </summary>
 	public void CleanUpLevel()
 	{
-		Transform transform = Singleton<LevelSpecificWorldRoot>.Instance.transform;
-		for (int num = 0; num < transform.childCount; num++)
+		Transform levelRoot = Singleton<LevelSpecificWorldRoot>.Instance.transform;
+		for (int i = 0; i < levelRoot.childCount; i++)
 		{
-			GameObject gameObject = transform.GetChild(num).gameObject;
-			PooledPrefabReference component = gameObject.GetComponent<PooledPrefabReference>();
-			if (component != null)
+			GameObject child = levelRoot.GetChild(i).gameObject;
+			PooledPrefabReference pooledPrefabReference = child.GetComponent<PooledPrefabReference>();
+			if (pooledPrefabReference != null)
 			{
-				component.OwnerPool.DestroyObject(gameObject, true);
+				pooledPrefabReference.OwnerPool.DestroyObject(child, true);
 			}
 			else
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(child);
 			}
 		}
 	}
 
 	private LevelDescription getLevelWithID(string levelID)
 	{
-		List<LevelDescription> list = getLevelDescriptions();
-		for (int i = 0; i < list.Count; i++)
+		List<LevelDescription> levelDescriptions = getLevelDescriptions();
+		for (int i = 0; i < levelDescriptions.Count; i++)
 		{
-			if (list[i].LevelID == levelID)
+			if (levelDescriptions[i].LevelID == levelID)
 			{
-				return list[i];
+				return levelDescriptions[i];
 			}
 		}
 		return null;
@@ -359,66 +358,66 @@ public class LevelManager : Singleton<LevelManager>
 	/// </summary>
 	private List<LevelDescription> parseLevelSpreadSheet(string levelResourceName)
 	{
-		string text = (Resources.Load(levelResourceName) as TextAsset).text;
-		string[] array = text.Split(Environment.NewLine.ToCharArray());
-		List<LevelDescription> list = new List<LevelDescription>();
+		string spreadSheetText = (Resources.Load(levelResourceName) as TextAsset).text;
+		string[] rows = spreadSheetText.Split(Environment.NewLine.ToCharArray());
+		List<LevelDescription> levelDescriptions = new List<LevelDescription>();
 		LevelDescription levelDescription = null;
-		for (int i = 1; i < array.Length; i++)
+		for (int i = 1; i < rows.Length; i++)
 		{
-			if (array[i].Trim().Length == 0)
+			if (rows[i].Trim().Length == 0)
 			{
 				continue;
 			}
 			// Rows need at least seven columns. Column 7 is optional.
-			string[] array2 = array[i].Split("\t".ToCharArray());
-			if (!string.IsNullOrEmpty(array2[0].Trim()))
+			string[] columns = rows[i].Split("\t".ToCharArray());
+			if (!string.IsNullOrEmpty(columns[0].Trim()))
 			{
 				levelDescription = new LevelDescription();
 				levelDescription.EnemyCounts = new List<EnemyCount>();
 				levelDescription.LevelTags = new List<LevelTags>();
-				list.Add(levelDescription);
-				levelDescription.LevelID = array2[0].Trim();
+				levelDescriptions.Add(levelDescription);
+				levelDescription.LevelID = columns[0].Trim();
 			}
 			if (levelDescription == null)
 			{
 				continue;
 			}
-			if (!string.IsNullOrEmpty(array2[1].Trim()))
+			if (!string.IsNullOrEmpty(columns[1].Trim()))
 			{
-				levelDescription.DifficultyTier = (DifficultyTier)Enum.Parse(typeof(DifficultyTier), array2[1].Trim());
+				levelDescription.DifficultyTier = (DifficultyTier)Enum.Parse(typeof(DifficultyTier), columns[1].Trim());
 			}
-			if (!string.IsNullOrEmpty(array2[2].Trim()))
+			if (!string.IsNullOrEmpty(columns[2].Trim()))
 			{
-				levelDescription.PrefabName = array2[2].Trim();
+				levelDescription.PrefabName = columns[2].Trim();
 			}
-			if (!string.IsNullOrEmpty(array2[3].Trim()))
+			if (!string.IsNullOrEmpty(columns[3].Trim()))
 			{
 				EnemyCount enemyCount = new EnemyCount();
 				levelDescription.EnemyCounts.Add(enemyCount);
-				enemyCount.EnemyType = (EnemyType)Enum.Parse(typeof(EnemyType), array2[3].Trim());
+				enemyCount.EnemyType = (EnemyType)Enum.Parse(typeof(EnemyType), columns[3].Trim());
 				// An enemy type cell requires an integer count in column 4, or int.Parse throws.
-				enemyCount.Count = int.Parse(array2[4].Trim());
+				enemyCount.Count = int.Parse(columns[4].Trim());
 			}
-			if (!string.IsNullOrEmpty(array2[5].Trim()))
+			if (!string.IsNullOrEmpty(columns[5].Trim()))
 			{
-				levelDescription.ProgressTrigger = (MetagameProgress)Enum.Parse(typeof(MetagameProgress), array2[5].Trim());
+				levelDescription.ProgressTrigger = (MetagameProgress)Enum.Parse(typeof(MetagameProgress), columns[5].Trim());
 			}
-			if (!string.IsNullOrEmpty(array2[6].Trim()))
+			if (!string.IsNullOrEmpty(columns[6].Trim()))
 			{
 				// Tags are separated by commas without spaces. Entries are not trimmed, so "A, B"
 				// fails to parse.
-				string[] array3 = array2[6].Trim().Split(',');
-				for (int j = 0; j < array3.Length; j++)
+				string[] tags = columns[6].Trim().Split(',');
+				for (int j = 0; j < tags.Length; j++)
 				{
-					levelDescription.LevelTags.Add((LevelTags)Enum.Parse(typeof(LevelTags), array3[j]));
+					levelDescription.LevelTags.Add((LevelTags)Enum.Parse(typeof(LevelTags), tags[j]));
 				}
 			}
-			if (array2.Length > 7 && !string.IsNullOrEmpty(array2[7].Trim()))
+			if (columns.Length > 7 && !string.IsNullOrEmpty(columns[7].Trim()))
 			{
-				levelDescription.FirstLevelIfProgressReached = (MetagameProgress)Enum.Parse(typeof(MetagameProgress), array2[7].Trim());
+				levelDescription.FirstLevelIfProgressReached = (MetagameProgress)Enum.Parse(typeof(MetagameProgress), columns[7].Trim());
 			}
 		}
-		return list;
+		return levelDescriptions;
 	}
 
 	public Transform GetCurrentLevelTransform()
