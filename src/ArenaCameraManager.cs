@@ -60,14 +60,14 @@ public class ArenaCameraManager : Singleton<ArenaCameraManager>
 
 	private void Start()
 	{
-		Singleton<GlobalEventManager>.Instance.AddEventListener("ArenaLiftArrived", (System.Action)onArenaLiftArrived);
-		Singleton<GlobalEventManager>.Instance.AddEventListener("GameRestarted", (System.Action)onGameRestarted);
+		Singleton<GlobalEventManager>.Instance.AddEventListener("ArenaLiftArrived", onArenaLiftArrived);
+		Singleton<GlobalEventManager>.Instance.AddEventListener("GameRestarted", onGameRestarted);
 	}
 
 	private void OnDestroy()
 	{
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("ArenaLiftArrived", (System.Action)onArenaLiftArrived);
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("GameRestarted", (System.Action)onGameRestarted);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener("ArenaLiftArrived", onArenaLiftArrived);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener("GameRestarted", onGameRestarted);
 	}
 
 	private void OnPostStart()

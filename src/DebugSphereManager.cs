@@ -9,7 +9,7 @@ public class DebugSphereManager : Singleton<DebugSphereManager>
   /// </summary>
   public void SpawnDebugSphere(Vector3 worldPosition)
   {
-    Transform debugSphereTransform = GameObject.Instantiate(DebugSpherePrefab) as Transform;
+    Transform debugSphereTransform = GameObject.Instantiate(DebugSpherePrefab);
     debugSphereTransform.SetParent(transform, true);
     debugSphereTransform.position = worldPosition;
   }

@@ -168,7 +168,7 @@ public class SpeedingBuildingContainer : MonoBehaviour
     // The override is used for one spawn only, then cleared.
     if (_hideoutOverridePrefab != null)
     {
-      buildingTransform = GameObject.Instantiate(_hideoutOverridePrefab) as Transform;
+      buildingTransform = GameObject.Instantiate(_hideoutOverridePrefab);
       _hideoutOverridePrefab = null;
     }
     else
