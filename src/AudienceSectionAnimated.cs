@@ -91,10 +91,10 @@ public class AudienceSectionAnimated : MonoBehaviour
     /// Releases the member's claim. When the last claim goes, the section returns to the pool and
     /// the hidden static section is shown again.
     /// </summary>
-    public void OnAudienceAnimationFinished(Transform cheeringAudienceMember)
+    public void OnAudienceAnimationFinished(Transform audienceMember)
     {
-        int indexOfCheeringAudience = AudienceMembers.IndexOf(cheeringAudienceMember);
-        _animatedIndexes.Remove(indexOfCheeringAudience);
+        int indexOfAudienceMember = AudienceMembers.IndexOf(audienceMember);
+        _animatedIndexes.Remove(indexOfAudienceMember);
 
         if (!IsAnyoneAnimated())
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AudienceSectionStatic : MonoBehaviour
 {
-    private AudienceSectionAnimated _replacedByAnimatedRow;
+    private AudienceSectionAnimated _replacedByAnimatedSection;
 
     /// <summary>
     /// A static section has at most one animated copy, reused while it exists so several members
@@ -10,7 +10,7 @@ public class AudienceSectionStatic : MonoBehaviour
     /// </summary>
     public AudienceSectionAnimated ReplaceByAnimatedVersion()
     {
-        if(_replacedByAnimatedRow == null)
+        if(_replacedByAnimatedSection == null)
         {
             PooledPrefab pooledPrefab = Singleton<AudienceRoot>.Instance.AudienceAnimatedSectionPool;
             Transform animatedVersion = pooledPrefab.InstantiateNewObject(false);
@@ -20,11 +20,11 @@ public class AudienceSectionStatic : MonoBehaviour
             animatedVersion.localScale = transform.localScale;
 
             gameObject.SetActive(false);
-            _replacedByAnimatedRow = animatedVersion.GetComponent<AudienceSectionAnimated>();
-            _replacedByAnimatedRow.SetStaticSectionReplaced(this);
+            _replacedByAnimatedSection = animatedVersion.GetComponent<AudienceSectionAnimated>();
+            _replacedByAnimatedSection.SetStaticSectionReplaced(this);
         }
 
-        return _replacedByAnimatedRow;
+        return _replacedByAnimatedSection;
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ public class AudienceSectionStatic : MonoBehaviour
     /// </summary>
     public void onAnimatedSectionDestroyed()
     {
-        _replacedByAnimatedRow = null;
+        _replacedByAnimatedSection = null;
         gameObject.SetActive(true);
     }
 }
