@@ -130,7 +130,7 @@ public class TwitchBetPoolDisplay : MonoBehaviour {
             return _betDisplays[betName];
         }
         
-        TwitchBetAlternativeDisplay newDisplay = (TwitchBetAlternativeDisplay)Instantiate(BetAlternativePrefab);
+        TwitchBetAlternativeDisplay newDisplay = Instantiate(BetAlternativePrefab);
         newDisplay.transform.SetParent(transform, false);
         newDisplay.Initialize(betName);
         _betDisplays[betName] = newDisplay;

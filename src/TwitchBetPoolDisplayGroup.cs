@@ -15,25 +15,25 @@ public class TwitchBetPoolDisplayGroup : MonoBehaviour
 	{
 		for (int i = 0; i < this.Children.Length; i++)
 		{
-			Vector2 vector = Vector2.zero;
+			Vector2 position = Vector2.zero;
 			if (i > 0)
 			{
-				TwitchBetPoolDisplay twitchBetPoolDisplay = this.Children[i - 1];
-				vector = twitchBetPoolDisplay.GetComponent<RectTransform>().anchoredPosition;
+				TwitchBetPoolDisplay previousDisplay = this.Children[i - 1];
+				position = previousDisplay.GetComponent<RectTransform>().anchoredPosition;
 				// Each display sits below the previous one's position, lowered by its content
 				// height plus spacing.
-				vector.y -= this.SpacingBetweenGroups + twitchBetPoolDisplay.GetHeightOfChildren();
+				position.y -= this.SpacingBetweenGroups + previousDisplay.GetHeightOfChildren();
 			}
 			// Shifts right per digit over the limit, e.g. 2 extra digits and offset 10 give x 20.
-			vector.x = this.XOffsetPerExtraDigit * (float)this.Children[i].GetNumBetDigitsAboveMax();
+			position.x = this.XOffsetPerExtraDigit * this.Children[i].GetNumBetDigitsAboveMax();
 			if (this.Children[i].HasHadInitialPositionSet())
 			{
-				this.Children[i].GetComponent<ITweenMover>().MoveTo(vector, this.MoveHash, null);
+				this.Children[i].GetComponent<ITweenMover>().MoveTo(position, this.MoveHash, null);
 			}
 			else
 			{
 				// First placement is set directly instead of animating from an unset spot.
-				this.Children[i].SetInitialPosition(vector);
+				this.Children[i].SetInitialPosition(position);
 			}
 		}
 	}

@@ -82,12 +82,12 @@ public class TwitchBetWinUI : MonoBehaviour {
                     targetScaleMultiplier = MinScaleMultiplier;
                 }
 
-                TwitchBetWinUsername username = (TwitchBetWinUsername)Instantiate(UsernamePrefab);
-                username.transform.SetParent(UsernameContainer, false);
+                TwitchBetWinUsername usernameDisplay = Instantiate(UsernamePrefab);
+                usernameDisplay.transform.SetParent(UsernameContainer, false);
                 // Each name lands at a random point within the container's width and height,
                 // centred on the container.
-                username.GetComponent<RectTransform>().anchoredPosition = new Vector2(Random.Range(-UsernameContainer.rect.width/2, UsernameContainer.rect.width/2), Random.Range(-UsernameContainer.rect.height/2, UsernameContainer.rect.height/2));
-                username.Show(bet.UserName, MaxScale * targetScaleMultiplier, bet.BetAmount);
+                usernameDisplay.GetComponent<RectTransform>().anchoredPosition = new Vector2(Random.Range(-UsernameContainer.rect.width/2, UsernameContainer.rect.width/2), Random.Range(-UsernameContainer.rect.height/2, UsernameContainer.rect.height/2));
+                usernameDisplay.Show(bet.UserName, MaxScale * targetScaleMultiplier, bet.BetAmount);
 
                 yield return new WaitForSeconds(waitTimeBetweenWinDisplays);
             }
