@@ -410,14 +410,14 @@ public class TwitchBettingManager : Singleton<TwitchBettingManager>
 
         foreach (KeyValuePair<string, List<TwitchBet>> kvp in betDictionary)
         {
-            TwitchBetAlternative tierBetAlt = new TwitchBetAlternative();
-            tierBetAlt.BetName = kvp.Key;
-            tierBetAlt.BetAmount = 0;
+            TwitchBetAlternative betAlternative = new TwitchBetAlternative();
+            betAlternative.BetName = kvp.Key;
+            betAlternative.BetAmount = 0;
             for (int i = 0; i < kvp.Value.Count; i++)
             {
-                tierBetAlt.BetAmount = NumberUtils.AddWithoutOverflowing(tierBetAlt.BetAmount, kvp.Value[i].BetAmount);
+                betAlternative.BetAmount = NumberUtils.AddWithoutOverflowing(betAlternative.BetAmount, kvp.Value[i].BetAmount);
             }
-            results.Add(tierBetAlt);
+            results.Add(betAlternative);
         }
 
         results.Sort(TwitchBetAlternative.CompareBetAmountDesc);
@@ -524,7 +524,7 @@ public class TwitchBettingManager : Singleton<TwitchBettingManager>
         List<TwitchBet> resultList = new List<TwitchBet>(); // userName, amount won
         for (int i = 0; i < winners.Count; i++)
         {
-            float betRatio = (float)winners[i].BetAmount / (float)winTotal;
+            float betRatio = (float)winners[i].BetAmount / winTotal;
             int betWinAmount = NumberUtils.FloatCeilToPositiveInt(betRatio * totalSize);
             resultList.Add(new TwitchBet() { BetAmount = betWinAmount, UserName = winners[i].UserName });
             Singleton<TwitchCurrencyManager>.Instance.IncreaseCoinsForWatcher(winners[i].UserName, betWinAmount);
@@ -551,11 +551,11 @@ public class TwitchBettingManager : Singleton<TwitchBettingManager>
             return;
         }
 
-        foreach (List<TwitchBet> barts in _gameOverBets.Values)
+        foreach (List<TwitchBet> tierBets in _gameOverBets.Values)
         {
-            for (int i = 0; i < barts.Count; i++)
+            for (int i = 0; i < tierBets.Count; i++)
             {
-                barts[i].BetAmount = NumberUtils.FloatCeilToPositiveInt(barts[i].BetAmount * GameOverPoolRoundWinMultiplier);
+                tierBets[i].BetAmount = NumberUtils.FloatCeilToPositiveInt(tierBets[i].BetAmount * GameOverPoolRoundWinMultiplier);
             }
         }
 
