@@ -48,8 +48,7 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 			!SpawningCurrentlyDisabled() && 
 			Time.time - this._lastEnemySpawnTime >= SecondsBetweenSpawns)
 		{
-			var enemy = this._currentRound.DequeueEnemy();
-			SpawnEnemy(enemy);
+			SpawnEnemy(this._currentRound.DequeueEnemy());
 		}
 	}
 
@@ -59,9 +58,9 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 
 		if (msg.chatMessagePlainText.ToLower().StartsWith("!clone"))
 		{
-			string[] message = msg.chatMessagePlainText.ToLower().Split(" ".ToCharArray());
+			string[] splitMessage = msg.chatMessagePlainText.ToLower().Split(" ".ToCharArray());
 			// Guards against longer words such as "!clones" that also pass the prefix check.
-			if (message[0] != "!clone")
+			if (splitMessage[0] != "!clone")
 			{
 				return;
 			}
@@ -78,37 +77,37 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 				return;
 			}
 
-			var IdentitiesUsed = Singleton<GameDataManager>.Instance.GetNumberOfClonesSpawnedByTwitchAudience();
+			var numClones = Singleton<GameDataManager>.Instance.GetNumberOfClonesSpawnedByTwitchAudience();
 
 			// The clone cap uses the game's count of audience clones, not the current round's, so
 			// it is not reset by TargetNewRound.
-			if (IdentitiesUsed >= this.MaxClones)
+			if (numClones >= this.MaxClones)
 			{
-				Singleton<TwitchManager>.Instance.SendChatMessage(userName + " Max audience clones spawned! (" + IdentitiesUsed + "/" + this.MaxClones + ")");
+				Singleton<TwitchManager>.Instance.SendChatMessage(userName + " Max audience clones spawned! (" + numClones + "/" + this.MaxClones + ")");
 				return;
 			}
 
 			Singleton<TwitchCurrencyManager>.Instance.DeductCoins(userName, this.CloneCost);
 
 			Singleton<GameDataManager>.Instance.IncreaseNumTwitchClones(1);
-			IdentitiesUsed++;
+			numClones++;
 
 			Singleton<CloneManager>.Instance.CreateClone(false);
 
-			Singleton<TwitchManager>.Instance.SendChatMessage(userName + " <3 CLONE CREATED! (" + IdentitiesUsed + "/" + this.MaxClones + ")");
+			Singleton<TwitchManager>.Instance.SendChatMessage(userName + " <3 CLONE CREATED! (" + numClones + "/" + this.MaxClones + ")");
 
-			Singleton<GameUIRoot>.Instance.TwitchCloneCreatedUI.Show(userName, IdentitiesUsed, this.MaxClones);
+			Singleton<GameUIRoot>.Instance.TwitchCloneCreatedUI.Show(userName, numClones, this.MaxClones);
 		}
 
 		if (msg.chatMessagePlainText.ToLower().StartsWith("!spawn"))
 		{
-			string[] message = msg.chatMessagePlainText.ToLower().Split(" ".ToCharArray());
-			if (message.Length < 2)
+			string[] splitMessage = msg.chatMessagePlainText.ToLower().Split(" ".ToCharArray());
+			if (splitMessage.Length < 2)
 			{
 				Singleton<TwitchManager>.Instance.SendChatMessage(userName + " Command usage: !spawn [enemyType] SSSsss");
 				return;
 			}
-			string enemyType = message[1];
+			string enemyType = splitMessage[1];
 			Character enemyCharacterPrefab = Singleton<EnemyFactory>.Instance.GetEnemyPrefabFromSpawnID(enemyType);
 
 			if (enemyCharacterPrefab == null)
@@ -188,21 +187,21 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 	{
 		this._currentRound.TrackSpawningEnemyFromAudience();
 		this._lastEnemySpawnTime = Time.time;
-		Bounds myBounds = this.ReinforcementSpawnArea.bounds;
-		Vector3 min = myBounds.min;
-		Vector3 max = myBounds.max;
+		Bounds spawnAreaBounds = this.ReinforcementSpawnArea.bounds;
+		Vector3 min = spawnAreaBounds.min;
+		Vector3 max = spawnAreaBounds.max;
 		// Picks a random XZ point inside the spawn area and casts down from height 200 to find the
 		// ground; if nothing is hit, the enemy spawns at y = 200.
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(min.x, max.x), 200f, UnityEngine.Random.Range(min.z, max.z));
+		Vector3 spawnPoint = new Vector3(UnityEngine.Random.Range(min.x, max.x), 200f, UnityEngine.Random.Range(min.z, max.z));
 		RaycastHit raycastHit;
-		if (Physics.Raycast(vector, -Vector3.up, out raycastHit))
+		if (Physics.Raycast(spawnPoint, -Vector3.up, out raycastHit))
 		{
-			vector = raycastHit.point;
+			spawnPoint = raycastHit.point;
 		}
 
 		// Places the spawn 5 units above the chosen point. With the audience section busy, the
 		// request goes back in the queue.
-		if (!Singleton<AudienceRoot>.Instance.MakeRandomAudienceMemberSpawnEnemy(twitchSpawnRequestData, vector + new Vector3(0f, 5f, 0f)))
+		if (!Singleton<AudienceRoot>.Instance.MakeRandomAudienceMemberSpawnEnemy(twitchSpawnRequestData, spawnPoint + new Vector3(0f, 5f, 0f)))
 		{
 			this._currentRound.TrackDoneSpawningEnemyFromAudience();
 			this._currentRound.EnqueueEnemy(twitchSpawnRequestData);
