@@ -134,9 +134,9 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 		// 50", only that watcher does. Amounts of zero or less are ignored without a reply.
 		if (msg.chatMessagePlainText.ToLower().StartsWith("!givecoins") && VerifyUserIsStreamerOrComplain(userName))
 		{
-			string[] message = msg.chatMessagePlainText.Split(" ".ToCharArray());
+			string[] splitMessage = msg.chatMessagePlainText.Split(" ".ToCharArray());
 			int numCoins;
-			if (message.Length == 2 && Int32.TryParse(message[1], out numCoins))
+			if (splitMessage.Length == 2 && Int32.TryParse(splitMessage[1], out numCoins))
 			{
 				if (numCoins > 0)
 				{
@@ -144,19 +144,19 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 					Singleton<TwitchManager>.Instance.SendChatMessage("Everyone got " + numCoins + " Danger Coins!!! KappaWealth KappaWealth KappaWealth");
 				}
 			}
-			if (message.Length == 3 && Int32.TryParse(message[2], out numCoins))
+			if (splitMessage.Length == 3 && Int32.TryParse(splitMessage[2], out numCoins))
 			{
 				//this is just for streamer testing, don't bother with plurals. 
 				if (numCoins > 0)
 				{
-					if (HasWatcherWithName(message[1]))
+					if (HasWatcherWithName(splitMessage[1]))
 					{
-						IncreaseCoinsForWatcher(message[1], numCoins);
-						Singleton<TwitchManager>.Instance.SendChatMessage(message[1] + " now has " + GetNumCoins(message[1]) + " Coins!!! KappaWealth");
+						IncreaseCoinsForWatcher(splitMessage[1], numCoins);
+						Singleton<TwitchManager>.Instance.SendChatMessage(splitMessage[1] + " now has " + GetNumCoins(splitMessage[1]) + " Coins!!! KappaWealth");
 					}
 					else
 					{
-						Singleton<TwitchManager>.Instance.SendChatMessage("No such watcher: " + message[1]);
+						Singleton<TwitchManager>.Instance.SendChatMessage("No such watcher: " + splitMessage[1]);
 					}
 				}
 			}
@@ -166,9 +166,9 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 		// form applies to every known watcher, not only active ones.
 		if (msg.chatMessagePlainText.ToLower().StartsWith("!setcoins") && VerifyUserIsStreamerOrComplain(userName))
 		{
-			string[] message = msg.chatMessagePlainText.Split(" ".ToCharArray());
+			string[] splitMessage = msg.chatMessagePlainText.Split(" ".ToCharArray());
 			int numCoins;
-			if (message.Length == 2 && Int32.TryParse(message[1], out numCoins))
+			if (splitMessage.Length == 2 && Int32.TryParse(splitMessage[1], out numCoins))
 			{
 				if (numCoins >= 0)
 				{
@@ -176,19 +176,19 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 					Singleton<TwitchManager>.Instance.SendChatMessage("Everyone now has " + numCoins + " Danger Coins. Kappa");
 				}
 			}
-			if (message.Length == 3 && Int32.TryParse(message[2], out numCoins))
+			if (splitMessage.Length == 3 && Int32.TryParse(splitMessage[2], out numCoins))
 			{
 				//this is just for streamer testing, don't bother with plurals. 
 				if (numCoins >= 0)
 				{
-					if (HasWatcherWithName(message[1]))
+					if (HasWatcherWithName(splitMessage[1]))
 					{
-						SetCoinsForWatcher(message[1], numCoins);
-						Singleton<TwitchManager>.Instance.SendChatMessage(message[1] + " now has " + GetNumCoins(message[1]) + " Coins. Kappa");
+						SetCoinsForWatcher(splitMessage[1], numCoins);
+						Singleton<TwitchManager>.Instance.SendChatMessage(splitMessage[1] + " now has " + GetNumCoins(splitMessage[1]) + " Coins. Kappa");
 					}
 					else
 					{
-						Singleton<TwitchManager>.Instance.SendChatMessage("No such watcher: " + message[1]);
+						Singleton<TwitchManager>.Instance.SendChatMessage("No such watcher: " + splitMessage[1]);
 					}
 				}
 			}
@@ -273,7 +273,7 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
 
 	private float SecondsBetweenCoinIncreases()
 	{
-		return 60.0f / (float)Singleton<TwitchManager>.Instance.GetCoinsEarnedPerMinute();
+		return 60.0f / Singleton<TwitchManager>.Instance.GetCoinsEarnedPerMinute();
 	}
 
 	public bool HasWatcherWithName(string userName)
