@@ -39,11 +39,11 @@ public class TwitchCommandDocsManager : Singleton<TwitchCommandDocsManager>
         }
 
         // A command counts as early only while its manager has not yet added its chat listener.
-        bool spawnJustOpened = chatMessagePlainText.StartsWith("!spawn") && !Singleton<TwitchEnemySpawnManager>.Instance.IsListening();
-        bool betJustOpened = chatMessagePlainText.StartsWith("!bet") && !Singleton<TwitchBettingManager>.Instance.IsListening();
-        bool coinsJustOpened = chatMessagePlainText.StartsWith("!coins") && !Singleton<TwitchCurrencyManager>.Instance.IsListening();
+        bool spawnTooEarly = chatMessagePlainText.StartsWith("!spawn") && !Singleton<TwitchEnemySpawnManager>.Instance.IsListening();
+        bool betTooEarly = chatMessagePlainText.StartsWith("!bet") && !Singleton<TwitchBettingManager>.Instance.IsListening();
+        bool coinsTooEarly = chatMessagePlainText.StartsWith("!coins") && !Singleton<TwitchCurrencyManager>.Instance.IsListening();
 
-        if (spawnJustOpened || betJustOpened|| coinsJustOpened)
+        if (spawnTooEarly || betTooEarly|| coinsTooEarly)
         {
             Singleton<TwitchManager>.Instance.SendChatMessage(msg.userName + " You have to wait for the game to start. FunRun");
         }
