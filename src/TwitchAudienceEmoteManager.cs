@@ -134,10 +134,10 @@ public class TwitchAudienceEmoteManager : Singleton<TwitchAudienceEmoteManager>
             }
         }
 
-        int i2 = 0;
-        if (Int32.TryParse(postCheer, out i2))
+        int cheerAmount = 0;
+        if (Int32.TryParse(postCheer, out cheerAmount))
         {
-            return i2;
+            return cheerAmount;
         }
 
         return 0;
