@@ -81,7 +81,7 @@ public class CentauriStationCinematicManager : Singleton<CentauriStationCinemati
 
     void createSceneIfNull () {
         if (_centauriStationScene == null) {
-            _centauriStationScene = GameObject.Instantiate(ScenePrefab) as CentauriStationScene;
+            _centauriStationScene = GameObject.Instantiate(ScenePrefab);
             Singleton<ArenaTVManager>.Instance.SetMainChannelMaterial(CentauriTVMaterial);
         }
     }

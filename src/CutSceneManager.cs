@@ -37,7 +37,7 @@ public class CutSceneManager : Singleton<CutSceneManager> {
     }
 
     public void ShowGhostLowerForcefield () {
-        GhostLowerForcefieldCutscene scene = GameObject.Instantiate(GhostLowerForcefieldPrefab) as GhostLowerForcefieldCutscene;
+        GhostLowerForcefieldCutscene scene = GameObject.Instantiate(GhostLowerForcefieldPrefab);
         scene.Initialize();
         Singleton<ArenaArrowManager>.Instance.GarbageEscapeArrows.SetActive(true);
     }
@@ -144,7 +144,7 @@ public class CutSceneManager : Singleton<CutSceneManager> {
 
     public void StartGarbageBotEscape () {
         ShowCityEscapeArea();
-        _garbageBotEscapeScene = (GameObject.Instantiate(GarbageBotEscapeScenePrefab) as GarbageBotEscapeScene);
+        _garbageBotEscapeScene = GameObject.Instantiate(GarbageBotEscapeScenePrefab);
         _garbageBotEscapeScene.Initialize();
     }
 

@@ -129,7 +129,7 @@ public class EmperorArrivalManager : Singleton<EmperorArrivalManager>
         {
             currentCentreOfMass += _hiddenEnemyCharacters[i].transform.position;
         }
-        currentCentreOfMass /= (float)_hiddenEnemyCharacters.Count;
+        currentCentreOfMass /= _hiddenEnemyCharacters.Count;
         Vector3 entireMove = BattleCruiserHangarSpawnPoint.position - currentCentreOfMass;
         for (int i = 0; i < _hiddenEnemyCharacters.Count; i++)
         {

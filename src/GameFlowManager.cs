@@ -238,7 +238,7 @@ public class GameFlowManager : Singleton<GameFlowManager> {
 	/// </summary>
 	public FirstPersonMover SpawnPlayer(Transform spawnPoint, bool destroyConstructionProps, bool assignMainPlayer, Color favouriteColor) {
 	
-		FirstPersonMover player = Instantiate(PlayerPrefab) as FirstPersonMover;
+		FirstPersonMover player = Instantiate(PlayerPrefab);
 		player.transform.SetParent(Singleton<WorldRoot>.Instance.transform, false);
 		player.transform.position = spawnPoint.position;
 		player.transform.eulerAngles = spawnPoint.eulerAngles;

@@ -28,7 +28,7 @@ public static class NumberUtils
 		{
 			return 0;
 		}
-		double ceiled = Math.Ceiling((double)value);
+		double ceiled = Math.Ceiling(value);
 		if (ceiled >= int.MaxValue)
 		{
 			return int.MaxValue;
