@@ -57,9 +57,9 @@ public class HumanFactsManager : Singleton<HumanFactsManager>
 		// The int overload of Random.Range excludes the max, so this yields 0 or 1 and gives a
 		// 50/50 gender split.
 		humanFactSet.GenderIsFemale = UnityEngine.Random.Range(0, 2) == 0;
-		List<string> list = (humanFactSet.GenderIsFemale ? _humanFactsCollection.FirstNamesF : _humanFactsCollection.FirstNamesM);
+		List<string> firstNames = (humanFactSet.GenderIsFemale ? _humanFactsCollection.FirstNamesF : _humanFactsCollection.FirstNamesM);
 		// Each pool must be non-empty. With Count 0, Range returns 0 and the indexer throws.
-		humanFactSet.FirstName = list[UnityEngine.Random.Range(0, list.Count)];
+		humanFactSet.FirstName = firstNames[UnityEngine.Random.Range(0, firstNames.Count)];
 		humanFactSet.LastName = _humanFactsCollection.LastNames[UnityEngine.Random.Range(0, _humanFactsCollection.LastNames.Count)];
 		humanFactSet.Age = (int)AgeRange.GetRandomValue();
 		humanFactSet.FavouriteColorIndex = UnityEngine.Random.Range(0, FavouriteColors.Length);
@@ -78,41 +78,41 @@ public class HumanFactsManager : Singleton<HumanFactsManager>
 		humanFactsCollection.FirstNamesF = new List<string>();
 		humanFactsCollection.LastNames = new List<string>();
 		humanFactsCollection.Occupations = new List<string>();
-		string text = (Resources.Load(SpreadsheetPathUnderAssets) as TextAsset).text;
+		string spreadsheetText = (Resources.Load(SpreadsheetPathUnderAssets) as TextAsset).text;
 		// Splitting on both CR and LF makes a CRLF file yield empty lines between rows, and the
 		// blank-line check skips them.
-		string[] array = text.Split(Environment.NewLine.ToCharArray());
-		for (int i = 1; i < array.Length; i++)
+		string[] lines = spreadsheetText.Split(Environment.NewLine.ToCharArray());
+		for (int i = 1; i < lines.Length; i++)
 		{
-			if (array[i].Trim().Length == 0)
+			if (lines[i].Trim().Length == 0)
 			{
 				continue;
 			}
-			// Every non-blank row needs at least four tab-separated columns, or array2[3] throws.
-			string[] array2 = array[i].Split("\t".ToCharArray());
-			string text2 = array2[0].Trim();
-			if (!string.IsNullOrEmpty(text2))
+			// Every non-blank row needs at least four tab-separated columns, or cells[3] throws.
+			string[] cells = lines[i].Split("\t".ToCharArray());
+			string maleFirstName = cells[0].Trim();
+			if (!string.IsNullOrEmpty(maleFirstName))
 			{
-				text2 = text2.Substring(0, 1).ToUpper() + text2.Substring(1).ToLower();
-				humanFactsCollection.FirstNamesM.Add(text2);
+				maleFirstName = maleFirstName.Substring(0, 1).ToUpper() + maleFirstName.Substring(1).ToLower();
+				humanFactsCollection.FirstNamesM.Add(maleFirstName);
 			}
-			string text3 = array2[1].Trim();
-			if (!string.IsNullOrEmpty(text3))
+			string femaleFirstName = cells[1].Trim();
+			if (!string.IsNullOrEmpty(femaleFirstName))
 			{
-				text3 = text3.Substring(0, 1).ToUpper() + text3.Substring(1).ToLower();
-				humanFactsCollection.FirstNamesF.Add(text3);
+				femaleFirstName = femaleFirstName.Substring(0, 1).ToUpper() + femaleFirstName.Substring(1).ToLower();
+				humanFactsCollection.FirstNamesF.Add(femaleFirstName);
 			}
-			string text4 = array2[2].Trim();
-			if (!string.IsNullOrEmpty(text4))
+			string lastName = cells[2].Trim();
+			if (!string.IsNullOrEmpty(lastName))
 			{
-				text4 = text4.Substring(0, 1).ToUpper() + text4.Substring(1).ToLower();
-				humanFactsCollection.LastNames.Add(text4);
+				lastName = lastName.Substring(0, 1).ToUpper() + lastName.Substring(1).ToLower();
+				humanFactsCollection.LastNames.Add(lastName);
 			}
-			string text5 = array2[3].Trim();
-			if (!string.IsNullOrEmpty(text5))
+			string occupation = cells[3].Trim();
+			if (!string.IsNullOrEmpty(occupation))
 			{
-				text5 = text5.Substring(0, 1).ToUpper() + text5.Substring(1).ToLower();
-				humanFactsCollection.Occupations.Add(text5);
+				occupation = occupation.Substring(0, 1).ToUpper() + occupation.Substring(1).ToLower();
+				humanFactsCollection.Occupations.Add(occupation);
 			}
 		}
 		return humanFactsCollection;

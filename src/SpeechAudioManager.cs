@@ -70,8 +70,8 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 
 	private void parseSpeechTable()
 	{
-		string text = (Resources.Load(SpeechTablePathUnderAssets) as TextAsset).text;
-		string[] lines = text.Split(Environment.NewLine.ToCharArray());
+		string speechTableText = (Resources.Load(SpeechTablePathUnderAssets) as TextAsset).text;
+		string[] lines = speechTableText.Split(Environment.NewLine.ToCharArray());
 		SpeechSequence sequence = null;
 		for (int i = 1; i < lines.Length; i++)
 		{
