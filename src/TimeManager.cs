@@ -47,8 +47,7 @@ public class TimeManager : Singleton<TimeManager>
 		if (_hasDistortedTimeScale)
 		{
 			// Uses real time since the last frame, unaffected by Time.timeScale.
-			float num = Time.realtimeSinceStartup - _lastRealTimeSinceStartup;
-			_timeUntilTimescaleRestored -= num;
+			_timeUntilTimescaleRestored -= Time.realtimeSinceStartup - _lastRealTimeSinceStartup;
 			if (_timeUntilTimescaleRestored <= 0f)
 			{
 				_hasDistortedTimeScale = false;
