@@ -164,11 +164,11 @@ public class EmperorArrivalManager : Singleton<EmperorArrivalManager>
         for (int i = 0; i < _hiddenEnemyCharacters.Count; i++)
         {
             Transform vfxPrefab = _hiddenEnemyCharacters[i] is MortarWalker ? BigLandingVFXPrefab : SmallLandingVFXPrefab;
-            Transform vfxGO = GameObject.Instantiate(vfxPrefab);
+            Transform vfx = GameObject.Instantiate(vfxPrefab);
             Vector3 adjustedPos = _hiddenEnemyCharacters[i].transform.position;
             // Effects are placed on the floor plane at y = 0, under each enemy.
             adjustedPos.y = 0f;
-            vfxGO.transform.position = adjustedPos;
+            vfx.transform.position = adjustedPos;
         }
         Singleton<PlayerCameraMover>.Instance.ShakeCamera(.1f, .5f);
     }

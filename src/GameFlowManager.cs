@@ -300,9 +300,9 @@ public class GameFlowManager : Singleton<GameFlowManager> {
 			
 			// The override is cleared as it is read, so a cutscene's music applies to one round
 			// only.
-			AudioClipDefinition override_clip = Singleton<CutSceneManager>.Instance.GetAndClearMusicOverride();
-			if(override_clip != null) {
-				Singleton<AudioManager>.Instance.PlayMusicClip(override_clip);
+			AudioClipDefinition overrideClip = Singleton<CutSceneManager>.Instance.GetAndClearMusicOverride();
+			if(overrideClip != null) {
+				Singleton<AudioManager>.Instance.PlayMusicClip(overrideClip);
 			} else {
 				Singleton<AudioManager>.Instance.PlayMusicClip(Singleton<AudioLibrary>.Instance.CombatMusic);
 			}

@@ -58,10 +58,10 @@ public class HideoutBuilding : MonoBehaviour
         TransformUtils.DestroyAllChildren(PlayerContainer);
         TransformUtils.DestroyAllChildren(PreviousHumanContainer);
         EscapedHumanData previousHumanData = Singleton<MetagameProgressManager>.Instance.GetFirstEscapedHumanData();
-        Color favValColor = Singleton<HumanFactsManager>.Instance.GetFavColor(previousHumanData.HumanFacts.FavouriteColorIndex).ColorValue;
+        Color favouriteColor = Singleton<HumanFactsManager>.Instance.GetFavColor(previousHumanData.HumanFacts.FavouriteColorIndex).ColorValue;
         // Spawned as a player robot, then stripped of input and frozen in place so it only acts as
         // a prop.
-        _prevHumanRobot = Singleton<GameFlowManager>.Instance.SpawnPlayer(PreviousHumanContainer, true, false, favValColor);
+        _prevHumanRobot = Singleton<GameFlowManager>.Instance.SpawnPlayer(PreviousHumanContainer, true, false, favouriteColor);
         _prevHumanCharacterModel = _prevHumanRobot.GetCharacterModel();
         _prevHumanRobot.SetEquippedWeaponType(WeaponType.Sword);
         _prevHumanRobot.GetComponent<Rigidbody>().isKinematic = true;

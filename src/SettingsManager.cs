@@ -122,17 +122,17 @@ public class SettingsManager : Singleton<SettingsManager>
 	}
 
 	public string[] GetScreenResolutionStrings() {
-		string[] _screenOutputs = new string[Screen.resolutions.Length];
+		string[] resolutionStrings = new string[Screen.resolutions.Length];
 		for (int i = 0; i < Screen.resolutions.Length; ++i) {
 			Resolution resolution = Screen.resolutions[i];
-			_screenOutputs[i] = resolution.width + " x " + resolution.height;
+			resolutionStrings[i] = resolution.width + " x " + resolution.height;
 			// Compares against the monitor's current desktop resolution, not the game window size.
 			if (Screen.currentResolution.width == resolution.width &&
 			    Screen.currentResolution.height == resolution.height) {
-				_screenOutputs[i] += " (native)";
+				resolutionStrings[i] += " (native)";
 			}
 		}
-		return _screenOutputs;
+		return resolutionStrings;
 	}
 
 	/// <summary>
