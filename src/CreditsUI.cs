@@ -4,12 +4,12 @@ public class CreditsUI : MonoBehaviour
 {
     public void Hide()
     {
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 
     public void Show()
     {
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 
     /// <summary>

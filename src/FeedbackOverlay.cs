@@ -14,19 +14,19 @@ public class FeedbackOverlay : MonoBehaviour
     {
         if (Singleton<MetagameProgressManager>.Instance.HasBeatenFirstLevelOnce())
         {
-            base.gameObject.SetActive(true);
+            gameObject.SetActive(true);
             SmallFeedbackButton.gameObject.SetActive(Singleton<SettingsManager>.Instance.HasSentFeedback());
             FeedbackPanel.gameObject.SetActive(!Singleton<SettingsManager>.Instance.HasSentFeedback());
         }
         else
         {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 
     public void Hide()
     {
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 
     public void OnFeedbackButtonClicked()

@@ -9,7 +9,7 @@ public class HideoutPlayerTrigger : MonoBehaviour
 		if (otherCollider.attachedRigidbody != null && otherCollider.attachedRigidbody.GetComponent<FirstPersonMover>() != null)
 		{
 			Hideout.OnPlayerDroppedByGarbageBot();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -65,7 +65,7 @@ public class TimeManager : Singleton<TimeManager>
 		{
 			// A strong slow-down (0.1 or less) is kept while paused instead of switching to the
 			// paused scale.
-			if (!_hasDistortedTimeScale || this._distortedTimeScale > 0.1f)
+			if (!_hasDistortedTimeScale || _distortedTimeScale > 0.1f)
 			{
 				Time.timeScale = PausedTimeScale;
 			}
@@ -89,7 +89,7 @@ public class TimeManager : Singleton<TimeManager>
 
 	public bool HasModifiedBaseTimeScale()
 	{
-		return this._baseTimeScale != 1f;
+		return _baseTimeScale != 1f;
 	}
 
 	public float PausedTimeScale;
